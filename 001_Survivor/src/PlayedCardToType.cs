@@ -1,0 +1,13 @@
+namespace Survivor
+{
+    public enum PlayedCardToType
+    {
+        /// <summary>
+        /// Where a card goes after being played.
+        /// </summary>
+        Destroy,        
+        DiscardPile,    
+        ExhaustPile,    
+        DrawPile,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Survivor
+{
+    public enum SlowMotionType
+    {
+        Hit,
+        LastHit,
+
+        ComboHit,
+        LastComboHit,
+    }
+}
