@@ -4,7 +4,6 @@ using UnityEngine;
 using NPBehave;
 
 using DrabeVan;
-using ExcelData;
 
 namespace Survivor
 {

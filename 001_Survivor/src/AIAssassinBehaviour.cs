@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using NPBehave;
 using DrabeVan;
-using ExcelData;
 
 namespace Survivor
 {

@@ -118,7 +118,7 @@ namespace Survivor
 
             // MoveMap is used rather than an action map, so the move only approaches the closest
             // movable tile without checking attack reach.
-            MoveMap actMap = new MoveMap(this.characterBase, this.characterBase.locationTile, this.movePoint, ignoreTarget: false);
+            MoveMap actMap = new MoveMap(this.characterBase, this.characterBase.locationTile, this.movePoint, isSkipCharacterStatus: false);
 
             return new Sequence(
                 new AIMoveToClosestMovableTile(this, actMap),
@@ -188,7 +188,7 @@ namespace Survivor
             return new Sequence(
                 // 跳開後進行強化
                 new AIJumpLeftTracingTarget(
-                    this, jumpPoint: 2, avoidRange: 1, ignoreTarget: true, ignoreStruggle: false, useChaseCamera: true
+                    this, 2, 1, true, false, true
                 ),
                 new Action("DoPowerUp", DoPowerUp)
             );
@@ -221,7 +221,7 @@ namespace Survivor
             );
 
             return new Sequence(
-                new AIMoveToClosestMovableTile(this, actMap, ignoreStruggle: true),
+                new AIMoveToClosestMovableTile(this, actMap, isSkipDangerousTile: true),
                 new Action("DoPrepareMeleeAttack", ()=> DoPrepareMeleeAttack(actMethod))
             );
         }

@@ -260,7 +260,7 @@ namespace Survivor
         protected Node DoMoveCloseTarget(AIActionMap actMap)
         {
             return new Sequence(
-                new AIFetchTargetFromCamp(this, GameTags.Hero, ignoreTarget:true),
+                new AIFetchTargetFromCamp(this, GameTags.Hero, isReFetch:true),
                 new AIMoveToClosestMovableTile(this, actMap)
             );
         }

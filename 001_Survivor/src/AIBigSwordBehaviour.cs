@@ -174,7 +174,7 @@ namespace Survivor
         {
             return new Sequence(
                 // 找到最近的英雄
-                new AIFetchTargetFromCamp(this, GameTags.Hero, ignoreTarget: true),
+                new AIFetchTargetFromCamp(this, GameTags.Hero, isReFetch: true),
                 // 逐步step進closeTile zeroput進攻
                 new Selector(
                     // 直接或找能去的地方走

@@ -29,7 +29,7 @@ namespace Survivor
 
         Node DoKillSelfBomb()
         {
-            var actMap = new MoveMap(this.characterBase, this.characterBase.locationTile, this.movePoint, ignoreTarget: false);
+            var actMap = new MoveMap(this.characterBase, this.characterBase.locationTile, this.movePoint, isSkipCharacterStatus: false);
 
             return new Sequence(
                 new AIFetchTargetFromCamp(this, GameTags.Hero),

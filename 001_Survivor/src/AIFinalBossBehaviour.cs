@@ -3,7 +3,6 @@ using UnityEngine;
 using DrabeVan;
 using DG.Tweening;
 using Survivor.AI;
-using Survivor.Model;
 
 namespace Survivor
 {
@@ -283,7 +282,7 @@ namespace Survivor
             if (tracingTarget == null)
                 return;
 
-            List<TileUnit> srcTiles = tracingTarget.tile.GetNoCharaNeighborTiles();
+            List<TileUnit> srcTiles = tracingTarget.tile.GetNoCharaNeighborTiles(2);
             if (srcTiles.Count <= 0)
             {
                 Debug.LogWarning("DoCreateFireballs fail, srcTiles is zero");
@@ -529,7 +528,7 @@ namespace Survivor
                 characterBase.AddBlockValue(addBlock);
 
                 float delay = 0.5f;
-                float totalWaitTime = osn.executeSystem.PlayAddBlock(characterBase, addBlock, delay);
+                var totalWaitTime = osn.executeSystem.PlayAddBlock(characterBase, addBlock, delay);
                 // Wait on the add-block visual, which starts 0.5 seconds after the command.
                 visualActsCmd.Add(totalWaitTime, delay);
             }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using DrabeVan;
 using DG.Tweening;
-using Survivor.AI;
-using Survivor.Model;
 
 namespace Survivor
 {

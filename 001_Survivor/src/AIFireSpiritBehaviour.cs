@@ -1,7 +1,5 @@
 using UnityEngine;
 using DrabeVan;
-using Survivor.AI;
-using Survivor.Model;
 
 namespace Survivor
 {

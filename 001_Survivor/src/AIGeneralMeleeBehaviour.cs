@@ -1,8 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using DrabeVan;
-using Survivor.AI;
-using Survivor.Model;
 
 namespace Survivor
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DrabeVan;
-using Survivor.AI;
 
 namespace Survivor
 {

@@ -1,6 +1,5 @@
 using DrabeVan;
 using UnityEngine;
-using Survivor.AI;
 
 namespace Survivor
 {

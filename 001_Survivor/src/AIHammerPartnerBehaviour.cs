@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DrabeVan;
-using Survivor.AI;
 
 namespace Survivor
 {

@@ -63,7 +63,7 @@ namespace Survivor
                 return;
             }
 
-            if(!(underAttInfo.returnDmgType== CharacterDamageType.MyBase))
+            if(!(underAttInfo.returnDmgType== CharacterUnderAttackInfo.ReturnDmgType.MyBase))
             {
                 return;
             }

@@ -89,10 +89,9 @@ namespace Survivor
             this.powerUpCdTime += 1;
             this.powerUpTimer = this.powerUpCdTime;
 
-            // canTargetOccupied is false, so the monk retreats only to an empty tile before it
-            // charges up.
+            // The monk retreats to the farthest tile it can stand on before it charges up.
             MoveMap moveMap = new MoveMap(this.characterBase, this.characterBase.locationTile,
-                this.movePoint, canTargetOccupied: false);
+                this.movePoint, isSkipCharacterStatus: false);
 
             NPBehave.Sequence seq = new NPBehave.Sequence(
                 new AIMoveToFarestMovableTile(this, moveMap),

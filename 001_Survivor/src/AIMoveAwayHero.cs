@@ -15,7 +15,7 @@ namespace Survivor
         bool isSkipDangerousTile;
         bool isAlwaysTrue;
 
-        public AIMoveAwayHero(AIBehaviourBase aiBeha, MapBase map, int detectDistance, bool isAlwaysTrue, bool isSkipDangerousTile = false)
+        public AIMoveAwayHero(AIBehaviourBase aiBeha, MapBase map, int detectDistance, bool isAlwaysTrue = true, bool isSkipDangerousTile = false)
             : base("AIMoveAwayHero", aiBeha)
         {
             this.map = map;

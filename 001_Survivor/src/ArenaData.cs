@@ -97,7 +97,7 @@ namespace Survivor
         [DrabeVan.MWReadOnly, SerializeField]
         bool access = true;
 
-        public AccessControl(bool access)
+        public AccessControl(bool access = true)
         {
             this.access = access;
         }
@@ -410,13 +410,13 @@ namespace Survivor
             }
             
             GameProgressEventType gameProgressEventType = GameProgressEventType.Event;
-            if (DrabeVan.StringExtension.TryEnum<GameProgressEventType>(sgpe.gameEvent, ref gameProgressEventType) == false) {
+            if (DrabeVan.StringExtension.TryEnum<GameProgressEventType>(sgpe.gameEvent, out gameProgressEventType) == false) {
                 return ;
             }
 
-            if (gameProgressEventType != GameProgressEventType.ArenaWar &&
-                gameProgressEventType != GameProgressEventType.MiniBoss && 
-                gameProgressEventType != GameProgressEventType.ArenaWarBoss ) {
+            if (gameProgressEventType != GameProgressEventType.Fight &&
+                gameProgressEventType != GameProgressEventType.Elite && 
+                gameProgressEventType != GameProgressEventType.Boss ) {
                 return ;
             }
 

@@ -155,7 +155,7 @@ namespace Survivor
             return true;
         }
 
-        bool IEquippableSlot.IsEquippingTwoHand()
+        public bool IsEquippingTwoHand()
         {
             if(this.card == null)return false;
             return this.card.isRequireTwoHands;

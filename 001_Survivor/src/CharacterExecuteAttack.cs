@@ -1,14 +1,10 @@
 namespace Survivor
 {
-    using Survivor.Characters;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using DG.Tweening;
-    using Survivor.Effects;
-    using Survivor.Renders;
-    using Survivor.Command;
     using UnityEngine;
 
     /// <summary>

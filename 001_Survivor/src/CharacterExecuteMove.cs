@@ -434,7 +434,7 @@ namespace Survivor
 					Debug.LogWarning("[AIExecuteJumpEndAndPushOthers] warning, no any tile for originChara");
 					// Widens the search to distance 6 so the displaced unit still visibly moves
 					// somewhere.
-					canPushDstTile = dstTile.GetNoCharaRandomNeighborTile(distance : 6);
+					canPushDstTile = dstTile.GetNoCharaRandomNeighborTile(radius : 6);
 
 					originChar.ResetLocationTile(canPushDstTile);
 					sq.Join(rootSys.attack.VisualPushTo(originChar, dstTile, canPushDstTile));
@@ -455,7 +455,7 @@ namespace Survivor
 			{
 				var heroChar = rootSys.gamePlayCtrl.charaCtrl.GetHero();
 				var addInfos = new AddCardInfos(rootSys.gamePlayCtrl.cardCtrl.AddStunCardToPlayer(execResult.addStunCardCnt));
-				visualCmd.Add(rootSys.gamePlayCtrl.PlayAddCardsToHandProcess(addInfos, targetC : heroChar), 0, CommandWaitRate.Short);
+				visualCmd.Add(rootSys.gamePlayCtrl.PlayAddCardsToHandProcess(addInfos, false, heroChar), 0, CommandWaitRate.Short);
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace Survivor
 		/// </summary>
 		public int excecuteCount = 1;
 
-		public CharacterExecuteResult(CharacterBase executer)
+		public CharacterExecuteResult(CharacterBase executer = null)
 		{
 			this.executer = executer;
 		}

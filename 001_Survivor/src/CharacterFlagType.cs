@@ -150,6 +150,8 @@ namespace Survivor
         MissionPass,                // 任务完成
         MissionReward,              // 任务奖励
         MissionFail,                // 任务失败
+        NegativeHP,
+        NegativeAP,
     }
 
     /// <summary>

@@ -139,6 +139,7 @@ namespace Survivor
         public enum ReturnDmgType
         {
             None,
+            MyBase = None,  // the attacker's own hit: nothing returned it
             Spike,
             ShieldReturn
         }

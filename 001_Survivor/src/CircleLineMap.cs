@@ -10,7 +10,7 @@ namespace Survivor
     {
         CharacterBase ignoreChara;
         bool isThrough = true;
-        public CircleLineMap(TileUnit srcTile, int range, int minRange, bool isThrough, CharacterBase ignoreChara = null)
+        public CircleLineMap(TileUnit srcTile, int range, int minRange = -1, bool isThrough = false, CharacterBase ignoreChara = null)
         {
             Init(srcTile, this.mapUnits);
 

@@ -53,7 +53,7 @@ namespace Survivor
         /// <summary>
         /// Null input is ignored, so callers may pass a draw result straight through.
         /// </summary>
-        public void AddNewCards(List<Card> cards, GameObject fromPileObj)
+        public void AddNewCards(List<Card> cards, GameObject fromPileObj = null)
         {
             if (cards == null)
             {

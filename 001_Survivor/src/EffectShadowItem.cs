@@ -15,7 +15,7 @@ namespace Survivor
             var sprite = atlas.GetSprite(shadowType.ToString());
             img.sprite = sprite;
         }
-        public Sequence PlayMove(ShadowType shadowType, EffectController effectCtrl, Vector3 srcPos, Vector3 dstPos, float duration, bool isFadeOut, AnimationCurve curve = null)
+        public Sequence PlayMove(ShadowType shadowType, EffectController effectCtrl, Vector3 srcPos, Vector3 dstPos, float duration, bool isFadeOut = false, AnimationCurve curve = null)
         {
             // Pooled items may come back faded out, so alpha is reset before reuse.
             img.SetAlpha(1.0f);

@@ -1,7 +1,5 @@
 using TMPro;
 using UnityEngine;
-using Lean.Pool;
-using UnityEngine.AI;
 using UnityEngine.UI;
 
 namespace Survivor

@@ -15,5 +15,6 @@ namespace Survivor
         General,
         Elite,
         Boss,
+        Story,
     }
 }

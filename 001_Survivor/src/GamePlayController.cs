@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using DrabeVan;
 
@@ -729,7 +728,7 @@ namespace Survivor
         /// </summary>
         public void SaveGameProgress(
                                         GameProgressStatus status,
-                                        double playingSec
+                                        double playingSec = 0
                                     )
         {
             //Player當前的角色資訊
@@ -3420,7 +3419,7 @@ namespace Survivor
                                                                         gameProgressCtrl.currentGameProgress,
                                                                         statisticInfo,
                                                                         unlockedInfo,
-                                                                        playFromRecord: false
+                                                                        isFullDarkBg: false
                                                                     );
 
             //先存檔
@@ -3467,7 +3466,7 @@ namespace Survivor
                                                                         gameProgressCtrl.currentGameProgress,
                                                                         statisticInfo,
                                                                         unlockedInfo,
-                                                                        playFromRecord: false
+                                                                        isFullDarkBg: false
                                                                     );
 
             //之後才更新匯集目前總遊玩記錄並存檔，以确保遊玩記錄中的資訊與存檔内一致
@@ -3512,7 +3511,7 @@ namespace Survivor
                                                                         gameProgressCtrl.currentGameProgress,
                                                                         statisticInfo,
                                                                         unlockedInfo,
-                                                                        playFromRecord: false
+                                                                        isFullDarkBg: false
                                                                     );
 
             //============================
@@ -3578,7 +3577,7 @@ namespace Survivor
                                                                         gameProgressCtrl.currentGameProgress,
                                                                         statisticInfo,
                                                                         unlockedInfo,
-                                                                        playFromRecord: true
+                                                                        isFullDarkBg: true
                                                                     );
 
             uiRootCtrl.FadeInGlobalScreen(0.1f);

@@ -11,7 +11,7 @@ namespace Survivor
         /// <summary>
         /// Select takes a screen position; Deselect undoes it.
         /// </summary>
-        void SetSelect(float x, float y);
+        void SetSelect(float x = 0f, float y = 10f);
         void SetDeselect();
         void HideLightBorder();
         void ShowLightBorder();

@@ -5,8 +5,6 @@ using UnityEngine;
 using DrabeVan;
 using Sirenix.OdinInspector;
 using System;
-using Sirenix.Utilities;
-using UnityEngine.Assertions;
 
 namespace Survivor
 {

@@ -260,7 +260,7 @@ namespace Survivor
         /// Returns the unit nearest to dstTile. Ties keep the first unit in list order. Returns
         /// null when nothing passes the filters.
         /// </summary>
-        public MapUnit GetClosestTile(TileUnit dstTile, MapUnitType filter, List<TileUnit> ignoreTiles = null)
+        public MapUnit GetClosestTile(TileUnit dstTile, MapUnitType filter = MapUnitType.None, List<TileUnit> ignoreTiles = null)
         {
             MapUnit mapUnit = null;
             int distance = 1000;

@@ -9,5 +9,6 @@ namespace Survivor
         DiscardPile,    
         ExhaustPile,    
         DrawPile,
+        Recycle,
     }
 }

@@ -2,7 +2,6 @@ using DrabeVan;
 using System.IO;
 using UnityEngine;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using System;
 
 namespace Survivor

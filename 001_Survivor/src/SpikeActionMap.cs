@@ -19,7 +19,7 @@ namespace Survivor
             int mapPoint = 1;
             var isStruggling = charaBase.IsStruggling();
             var isFreezeMove = charaBase.IsFreezeMove();
-            var moveMap = new MoveMap(charaBase, srcTile, mapPoint, canShowPush: true);
+            var moveMap = new MoveMap(charaBase, srcTile, mapPoint, isSkipCharacterStatus: true);
             foreach (var mapUnit in moveMap)
             {
                 MapUnitType mapUnitType = mapUnit.unitType;

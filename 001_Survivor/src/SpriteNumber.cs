@@ -31,7 +31,7 @@ namespace Survivor
         }
         
         // isShowAllNumber如為true則會在左邊空位補上0
-        public void SetNum(int num, bool isShowAllNumber)
+        public void SetNum(int num, bool isShowAllNumber = false)
         {
             if (views.Length == 0)
             {

@@ -2,7 +2,6 @@ using System.Collections;
 using DG.Tweening;
 using DrabeVan;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace Survivor

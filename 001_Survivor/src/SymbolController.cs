@@ -503,7 +503,7 @@ namespace Survivor
 
         // ================ Add Sub文字表现 ================
 
-        public float ShowActionText(CharacterBase character, string text, bool isSub, Sprite icon)
+        public float ShowActionText(CharacterBase character, string text, bool isSub = false, Sprite icon = null)
         {
             Color color = GameColorData.instance.SYMBOL_ADD;
             if(isSub) color = GameColorData.instance.SYMBOL_SUB;

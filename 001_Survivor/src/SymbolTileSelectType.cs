@@ -12,5 +12,9 @@ namespace Survivor
         Attack,         // 攻击
         UseCard,        // 使用卡片
         EnemyAttack,    // 敌方攻击
+        Combine,
+        CombineTile,
+        SelectRange,
+        SelectRangeTile,
     }
 }

@@ -2,7 +2,6 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions.Must;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DrabeVan;
@@ -682,7 +681,7 @@ namespace Survivor
 					// The array slot index is turned back into a HexDirect through its string
 					// form. This assumes neighborTiles is indexed by the enum's underlying values.
 					// Passing a null dstTile matches the first empty border slot.
-					if (DrabeVan.StringExtension.TryEnum<HexDirect>(i.ToString(), ref outDirect))
+					if (DrabeVan.StringExtension.TryEnum<HexDirect>(i.ToString(), out outDirect))
 					{
 						return outDirect;
 					}
@@ -935,7 +934,7 @@ namespace Survivor
 			return tiles;
 		}
 
-		public TileUnit GetNoCharaRandomNeighborTile(int radius)
+		public TileUnit GetNoCharaRandomNeighborTile(int radius = 1)
 		{
 			CircleMap circleMap = new CircleMap(this, radius);
 

@@ -1158,7 +1158,7 @@ namespace Survivor
         /// Ends the hero's turn visuals. Selections and borders are cleared before the slot
         /// callbacks are removed, so no card stays highlighted.
         /// </summary>
-        public void StopPlayerRoundStyle(float duration)
+        public void StopPlayerRoundStyle(float duration = 0f)
         {
             this.isInPlayerRound = false;
 

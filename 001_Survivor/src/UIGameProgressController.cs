@@ -590,7 +590,7 @@ namespace Survivor
                         // even when nothing is picked.
                         List<CardData> cardDatas = gamePlayCtrl.GetRewardCardDatas(4);
 
-                        string rewardCardRule = DrabeVan.Singleton<StringDB_UI>.instance.GetLocString(StringDB_UI_Keys.UIReward_MeditationCreate);
+                        string rewardCardRule = StringDB_UI.instance.GetLocString(StringDB_UI_Keys.UIReward_MeditationCreate);
                         yield return this.uiRewardCardCtrl.PlayProcessInGPE(rewardCardRule, cardDatas);
 
                         List<CardData> selectedCardDatas = this.uiRewardCardCtrl.GetResultByProgressAndResetIt();
@@ -848,7 +848,7 @@ namespace Survivor
 
         private void SetChallengeText(int leftCnt)
         {
-            string rule = DrabeVan.Singleton<StringDB_UI>.instance.GetLocString(StringDB_UI_Keys.UIGameProgress_ChallengeRule);
+            string rule = StringDB_UI.instance.GetLocString(StringDB_UI_Keys.UIGameProgress_ChallengeRule);
             this.view.challengeText.text = string.Format(rule, leftCnt);
         }
 
@@ -1050,8 +1050,8 @@ namespace Survivor
                     int healValuePerLeftEvent = this.gamePlayCtrl.arenaInfo.arenaData.healValuePerLastEvent;
                     int healSum = healValuePerLeftEvent * leftEventsCnt;
 
-                    title = DrabeVan.Singleton<StringDB_General>.instance.GetLocString(StringDB_General_Keys.GPE_HealByLastEvent);
-                    desc = DrabeVan.Singleton<StringDB_General>.instance.GetLocString(StringDB_General_Keys.GPE_Desc_HealByLastEvent);
+                    title = StringDB_General.instance.GetLocString(StringDB_General_Keys.GPE_HealByLastEvent);
+                    desc = StringDB_General.instance.GetLocString(StringDB_General_Keys.GPE_Desc_HealByLastEvent);
                     desc = string.Format(desc
                         , ConstValue.KEYWORD_COLOR_TAG_S + healValuePerLeftEvent + ConstValue.GAMEEVENT_CARD_COLOR_TAG_E
                         , ConstValue.KEYWORD_COLOR_TAG_S + healSum + ConstValue.GAMEEVENT_CARD_COLOR_TAG_E);

@@ -164,11 +164,11 @@ namespace Survivor {
 						slot.HideUnlockedPanel();
 					}
 					else {
-						slot.ShowUnlockedPanel(locked: false);
+						slot.ShowUnlockedPanel(isShowUnlockBtn: false);
 					}
 				}
 				else {
-					slot.ShowUnlockedPanel(locked: true);
+					slot.ShowUnlockedPanel(isShowUnlockBtn: true);
 				}
 
 				// Unlike UpdateItemPackView, every slot here stays enabled, locked or not, even

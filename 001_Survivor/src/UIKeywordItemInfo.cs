@@ -167,7 +167,7 @@ namespace Survivor
             // 加給自己的 charaflag
             if (cardData.cardType == CardType.Power || cardData.cardType == CardType.Trinket)
             {
-                foreach (AddCharacterFlag addCharFlag in cardData.addCharaFlagsToSrcChara)
+                foreach (AddableCharacterFlagData addCharFlag in cardData.addCharaFlagsToSrcChara)
                 {
                     if (addCharFlag == null) continue;
                     if (addCharFlag.flagData == null) continue;
@@ -262,26 +262,6 @@ namespace Survivor
         /// Lists each added flag and then the flags its functions refer to. Repeats collapse in
         /// AddInfo because each entry carries the flag name.
         /// </summary>
-        public static void AddInfoByAddCharacterFlags(ref List<UIKeywordItemInfo> infos, List<AddCharacterFlag> addCharacterFlags)
-        {
-            foreach (AddCharacterFlag addCharFlag in addCharacterFlags)
-            {
-                if (addCharFlag == null) continue;
-                if (addCharFlag.flagData == null) continue;
-                //
-                AddInfo(ref infos, new UIKeywordItemInfo(addCharFlag.flagData));
-                foreach (CharacterFlagFunction charFlag in addCharFlag.flagData.functions)
-                {
-                    if (charFlag.charaFlagRef != null)
-                    {
-                        AddInfo(ref infos, new UIKeywordItemInfo(charFlag.charaFlagRef));
-                    }
-                }
-            }
-        }
-        /// <summary>
-        /// Same walk as the overload above, for AddableCharacterFlagData lists.
-        /// </summary>
         public static void AddInfoByAddCharacterFlags(ref List<UIKeywordItemInfo> infos, List<AddableCharacterFlagData> addCharacterFlags)
         {
             foreach (AddableCharacterFlagData addCharFlag in addCharacterFlags)
@@ -353,7 +333,7 @@ namespace Survivor
         /// The tile's remaining round count is shown as the flag count. Referenced flags are added
         /// only when asked for.
         /// </summary>
-        public static void AddInfosByTileStatus(ref List<UIKeywordItemInfo> infos, TileUnit tile, bool isShowCharaFlagRef)
+        public static void AddInfosByTileStatus(ref List<UIKeywordItemInfo> infos, TileUnit tile, bool isShowCharaFlagRef = false)
         {
             if (tile == null) return;
             if (tile.tileStatus == null) return;

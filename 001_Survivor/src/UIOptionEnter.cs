@@ -8,6 +8,7 @@ namespace Survivor
         MainMenu,
         GameProgressEvent,
         Fighting,
+        Replay,
     }
 
     public enum UIOptionReturnStatus

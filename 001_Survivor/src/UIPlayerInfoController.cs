@@ -499,7 +499,7 @@ namespace Survivor {
 
 		#region Btns Visuals
 
-		public void EnableInteractable (bool enableCardItem, bool enableBorder) {
+		public void EnableInteractable (bool enableCardItem, bool enableBorder = true) {
 			view.EnableInteractable ();
 
 			if (enableCardItem) {

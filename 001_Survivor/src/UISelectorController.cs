@@ -63,7 +63,7 @@ namespace Survivor
             this.isPlaying = false;
         }
 
-        public void HideView(float duration)
+        public void HideView(float duration = 0.5f)
         {
             if (this.view == null)
             {
@@ -92,7 +92,7 @@ namespace Survivor
             // Reset before showing so a cancelled pick never reports a previous run's index.
             this.result = -1;
             this.audioCtrl.PlaySFX(GameSFX.UIGeneral_Enter, 1f);
-            this.view.Show(fadeInduration, isInteractable:true);
+            this.view.Show(fadeInduration, isFromZero:true);
             this.view.DisableInteractable();
             yield return new WaitForSeconds(fadeInduration);
             this.view.EnableInteractable();

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using DrabeVan;
-using ArenaMods;
 using Sirenix.OdinInspector;
 
 namespace Survivor

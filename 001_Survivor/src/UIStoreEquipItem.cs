@@ -1,8 +1,5 @@
-using Cysharp.Threading.Tasks;
-using MWUI;
 using DrabeVan;
 using Survivor;
-using Survivor.Cratos;
 using UnityEngine;
 using UnityEngine.UI;
 

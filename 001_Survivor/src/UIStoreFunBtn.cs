@@ -1,10 +1,6 @@
-using Cysharp.Threading.Tasks;
-using MWUI;
 using DrabeVan;
-using Shapes;
 using Sirenix.OdinInspector;
 using Survivor;
-using Survivor.Cratos;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using MWUI;
 using DrabeVan;
 using Survivor;
-using Survivor.Cratos;
 using System;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

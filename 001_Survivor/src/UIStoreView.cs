@@ -1,8 +1,5 @@
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
-using MWUI;
 using DrabeVan;
-using Shapes;
 using Sirenix.OdinInspector;
 using Survivor;
 using System;

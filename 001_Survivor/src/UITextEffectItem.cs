@@ -1,5 +1,4 @@
 using DG.Tweening;
-using MEC;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;

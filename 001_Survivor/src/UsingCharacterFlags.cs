@@ -1274,8 +1274,8 @@ public class UsingCharacterFlags : IEnumerable<CharacterFlagInfo>
                                 var flagData = charaFlagFunc.charaFlagRef;
                                 if (flagData != null)
                                 {
-                                    var flags = new List<AddCharacterFlag>();
-                                    flags.Add(new AddCharacterFlag(flagData, addAmount));
+                                    var flags = new List<AddableCharacterFlagData>();
+                                    flags.Add(new AddableCharacterFlagData(flagData, addAmount));
                                     AddCharaFlagToChara(symbolTextInfos, _character, flags, null);
                                 }
                             }
@@ -1322,8 +1322,8 @@ public class UsingCharacterFlags : IEnumerable<CharacterFlagInfo>
                             var flagValue = charaFlagInfo.amount;
                             if (flagData != null)
                             {
-                                var flags = new List<AddCharacterFlag>();
-                                flags.Add(new AddCharacterFlag(flagData, flagValue));
+                                var flags = new List<AddableCharacterFlagData>();
+                                flags.Add(new AddableCharacterFlagData(flagData, flagValue));
                                 AddCharaFlagToChara(symbolTextInfos, _character, flags, null);
                             }
                         }
@@ -1784,7 +1784,7 @@ public class UsingCharacterFlags : IEnumerable<CharacterFlagInfo>
             }
             else if (usingCard.HasCardFlag(CardFlagType.AddSrcCharFlagByCostHand))
             {
-                CardFlagData cardFlag = usingCard.GetCardFlag(CardFlagType.AddSrcCharFlagByCostHand);
+                CardFlag cardFlag = usingCard.GetCardFlag(CardFlagType.AddSrcCharFlagByCostHand);
                 CardData costCardRef = cardFlag.cardDataRef;
                 if (costCardRef == null)
                 {
@@ -1866,7 +1866,7 @@ public class UsingCharacterFlags : IEnumerable<CharacterFlagInfo>
     /// Null characters, items and null lists are ignored. The immunity and stacking rules of
     /// AddNewFlag decide each entry on its own, so one refused flag does not stop the rest.
     /// </summary>
-    private static void AddCharaFlagToChara(ShowSymbolTextInfos addSymbolTextInfos, CharacterBase dstChar, List<AddCharacterFlag> addCharaFlags, CharacterUnderAttackInfo underAttackInfo = null)
+    private static void AddCharaFlagToChara(ShowSymbolTextInfos addSymbolTextInfos, CharacterBase dstChar, List<AddableCharacterFlagData> addCharaFlags, CharacterUnderAttackInfo underAttackInfo = null)
     {
         if (dstChar == null)
         {
@@ -1923,7 +1923,7 @@ public class UsingCharacterFlags : IEnumerable<CharacterFlagInfo>
             aliveCnt += 1;
             // The flags are gathered first and added after the loop over the character's own
             // flags, which keeps new entries out of that loop.
-            var tryAddCharaFlags = new List<AddCharacterFlag>();
+            var tryAddCharaFlags = new List<AddableCharacterFlagData>();
             // 迭代角色的狀態
             foreach (var addableCharaFlag in chara.usingCharaFlags)
             {
@@ -1940,7 +1940,7 @@ public class UsingCharacterFlags : IEnumerable<CharacterFlagInfo>
                             {
                                 CharacterFlagData flagData = charaFlagFunc.charaFlagRef;
                                 int willAddAmount = addableCharaFlag.amount;
-                                tryAddCharaFlags.Add(new AddCharacterFlag(flagData, willAddAmount));
+                                tryAddCharaFlags.Add(new AddableCharacterFlagData(flagData, willAddAmount));
                             }
                             break;
                     }

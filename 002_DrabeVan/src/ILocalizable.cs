@@ -12,6 +12,9 @@ namespace DrabeVan
         None,
         New,
         Changed,
+        Edit,
+        NoInfo,
+        Translate,
     }
 
     public interface ILocalizableDatabase

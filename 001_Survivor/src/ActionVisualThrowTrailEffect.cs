@@ -1,0 +1,14 @@
+namespace Survivor
+{
+    public enum ActionVisualThrowTrailEffect
+    {
+        /// <summary>
+        /// Trail drawn behind a thrown object. EffectThrowItem turns on the child trail whose
+        /// index matches the value; None shows no trail.
+        /// </summary>
+        None,
+        Normal,
+        Fire,
+        Magic,
+    }
+}

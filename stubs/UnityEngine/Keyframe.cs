@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Keyframe (Unity engine): written for this project, not Unity's code.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>A point of an AnimationCurve with its tangents.</summary>
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+
+        public float value;
+
+        public float inTangent;
+
+        public float outTangent;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = 0f;
+            this.outTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+}
