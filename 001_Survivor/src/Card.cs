@@ -276,13 +276,19 @@ namespace Survivor
         #region Use
         /// <summary>
         /// Cards whose action needs no tile picked (defend, use, around oneself, or no action) are
-        /// played by dropping them anywhere in the executable area.
+        /// played by dropping them anywhere in the executable area. Equipment never is: played
+        /// directly it carries no action (UsingActionMethod), and dropped on its slot it reloads.
         /// </summary>
         public bool CanUseByDropInExecutableArea()
         {
+            if (this.data.IsEquipment())
+            {
+                return false;
+            }
+
             if (this.data.actionMethod == null)
             {
-                return !this.data.IsEquipment();
+                return true;
             }
 
             switch (this.data.actionMethod.cardActMap)
@@ -478,13 +484,14 @@ namespace Survivor
         }
 
         /// <summary>
-        /// The main number as it would work now: with the owner's equipment for this hand, and
-        /// damage or block worked out against the owner's and the target's statuses.
+        /// The main number as it would work now: a combat card adds the numbers of the owner's
+        /// equipment for its hand (as UsingActionMethod does), and damage or block is worked out
+        /// against the owner's and the target's statuses.
         /// </summary>
         public int GetAdjustNumberByEnvironment(CardNumberEnvironment env)
         {
             CharacterEquipment equipment = env.GetUsingEquipment(this);
-            Card equipCard = equipment != null ? equipment.card : null;
+            Card equipCard = equipment != null && equipment.card != this && this.data.cardType == CardType.UseEquip ? equipment.card : null;
             UsingCardFlags usingCardFlags = new UsingCardFlags(this, equipment);
 
             switch (this.GetMainNumberType())

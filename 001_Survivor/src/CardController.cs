@@ -215,7 +215,8 @@ namespace Survivor
             this.discardPile.Clear();
             this.exhaustPile.Clear();
 
-            List<Card> shuffled = this.deck.ResortByRandom();
+            // ResortByRandom empties the list it is given, so the deck is shuffled as a copy.
+            List<Card> shuffled = new List<Card>(this.deck).ResortByRandom();
             List<Card> innateCards = shuffled.FindAll(o => o.HasCardFlag(CardFlagType.Innate));
             shuffled.RemoveAll(o => innateCards.Contains(o));
 
@@ -730,24 +731,16 @@ namespace Survivor
         }
 
         /// <summary>
-        /// Sizes the item pack to the limit less the hero's SubItemPackLimit statuses (not below
-        /// zero). Returns the cards of the slots that were taken away.
+        /// Sizes the item pack to the limit less the hero's SubItemPackLimit statuses (amount *
+        /// value, not below zero). Cards of the slots taken away move into empty slots that are
+        /// left; the ones that no longer fit are returned.
         /// </summary>
         public List<Card> ResetItemPack(CharacterBase hero)
         {
             int size = this.itemPackLimit;
-            if (hero != null)
+            if (hero != null && hero.usingCharaFlags != null)
             {
-                foreach (CharacterFlagInfo info in hero.usingCharaFlags)
-                {
-                    foreach (CharacterFlagFunction function in info.data.functions)
-                    {
-                        if (function.type == CharacterFlagType.SubItemPackLimit)
-                        {
-                            size -= info.amount * Mathf.Max(1, (int)function.value);
-                        }
-                    }
-                }
+                size -= hero.usingCharaFlags.GetTotalValueOfFlagInfos(CharacterFlagType.SubItemPackLimit);
             }
 
             size = Mathf.Max(0, size);
@@ -759,13 +752,27 @@ namespace Survivor
                 this.itemPack.RemoveAt(this.itemPack.Count - 1);
                 if (last != null && last.card != null)
                 {
-                    lostCards.Add(last.card);
+                    lostCards.Insert(0, last.card);
                 }
             }
 
             while (this.itemPack.Count < size)
             {
                 this.itemPack.Add(new ItemPackInfo());
+            }
+
+            foreach (ItemPackInfo info in this.itemPack)
+            {
+                if (lostCards.Count <= 0)
+                {
+                    break;
+                }
+
+                if (info != null && info.card == null)
+                {
+                    info.card = lostCards[0];
+                    lostCards.RemoveAt(0);
+                }
             }
 
             return lostCards;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using DrabeVan;
 using TMPro;
 using UnityEngine;
@@ -14,58 +13,35 @@ namespace Survivor
     /// (remove, swap colour, level up, upgrade, clone, select). The action is carried out here
     /// before the picked card is handed back.
     /// </summary>
-    public class UIDeckController : MonoBehaviour
+    public class UIDeckController : UIDeckScreenBase
     {
         #region Fields
-        /// <summary>
-        /// On the screen panel, a child of this controller: the panel is switched off while
-        /// closed, the controller stays on to run the screens.
-        /// </summary>
-        [SerializeField] private CanvasGroup rootCanvasGroup;
-        [SerializeField] private TextMeshProUGUI titleText;
-        [SerializeField] private TextMeshProUGUI subTitleText;
         [SerializeField] private TextMeshProUGUI hintText;
         [SerializeField] private ObjectPool cardItemPool;
         [SerializeField] private UIButton confirmBtn;
         [SerializeField] private CanvasGroup confirmCanvasGroup;
         [SerializeField] private UIButton exitBtn;
 
-        private AudioController audioCtrl;
-        private UIKeywordController uiKeywordCtrl;
-        private UIEffectController uiEffectCtrl;
         private UILevelupCardController uiLvupCardCtrl;
         private UIPlayCardGotoController uiPlayCardGotoCtrl;
-        private GamePlayController gamePlayCtrl;
 
         private List<UICardItem> usingItems = new List<UICardItem>();
         private UIDeckMode mode = UIDeckMode.Read;
         private ArenaInfo usingArenaInfo;
         private UICardItem selectingItem;
         private bool isCanExit;
-        private bool isOpen;
-        private bool isPlaying;
         private bool isConfirmed;
         #endregion
 
         #region Init
         public void Init(UIRootController uiRootCtrl)
         {
-            this.audioCtrl = MainController.instance.audioCtrl;
-            this.uiKeywordCtrl = uiRootCtrl.uiKeywordCtrl;
-            this.uiEffectCtrl = uiRootCtrl.uiEffectCtrl;
+            InitScreen(uiRootCtrl);
             this.uiLvupCardCtrl = uiRootCtrl.uiLvupCardCtrl;
             this.uiPlayCardGotoCtrl = uiRootCtrl.uiPlayCardGotoCtrl;
 
             this.confirmBtn.SetCallback(OnConfirmClick);
             this.exitBtn.SetCallback(OnExitClick);
-            this.rootCanvasGroup.DisableInteractable();
-            this.rootCanvasGroup.alpha = 0f;
-            this.rootCanvasGroup.gameObject.SetActive(false);
-        }
-
-        public void InitOnGamePlay(GamePlayController gamePlayCtrl)
-        {
-            this.gamePlayCtrl = gamePlayCtrl;
         }
 
         public void FreeOnGamePlay()
@@ -308,22 +284,18 @@ namespace Survivor
         private void ShowRead(string titleKey, string subTitleKey, List<Card> cards, Action<List<Card>> onEnd)
         {
             IEnumerator process = PlayProcess(GetLocString(titleKey), GetLocString(subTitleKey), string.Empty, UIDeckMode.Read, cards, null, true, null);
-            StartCoroutine(ShowProcess(process, null, onEnd));
+            StartScreen(process, new List<Card>(), onEnd);
         }
 
         private void ShowMode(UIDeckMode mode, List<Card> cards, Action<List<Card>> onEnd)
         {
             List<Card> selectedCards = new List<Card>();
-            StartCoroutine(ShowProcess(PlayMode(mode, cards, selectedCards, true), selectedCards, onEnd));
+            StartScreen(PlayMode(mode, cards, selectedCards, true), selectedCards, onEnd);
         }
 
-        private IEnumerator ShowProcess(IEnumerator process, List<Card> selectedCards, Action<List<Card>> onEnd)
+        private void StartScreen(IEnumerator process, List<Card> selectedCards, Action<List<Card>> onEnd)
         {
-            yield return process;
-            if (onEnd != null)
-            {
-                onEnd(selectedCards ?? new List<Card>());
-            }
+            StartCoroutine(ShowProcess(process, () => onEnd?.Invoke(selectedCards)));
         }
         #endregion
 
@@ -331,12 +303,6 @@ namespace Survivor
         private IEnumerator PlayProcess(string title, string subTitle, string hint, UIDeckMode mode, List<Card> cards, List<Card> selectedCards,
             bool isCanExit, CardNumberEnvironment env)
         {
-            if (this.isOpen)
-            {
-                Debug.LogWarning("[UIDeckController] Play fail, the deck screen is already open");
-                yield break;
-            }
-
             // Nothing to pick from: a screen that cannot be left would never end.
             if (mode != UIDeckMode.Read && (cards == null || cards.Count <= 0))
             {
@@ -344,7 +310,10 @@ namespace Survivor
                 yield break;
             }
 
-            this.isOpen = true;
+            if (!TryOpen())
+            {
+                yield break;
+            }
             this.mode = mode;
             this.isCanExit = isCanExit;
             this.selectingItem = null;
@@ -357,15 +326,7 @@ namespace Survivor
             UpdateConfirmBtn();
 
             ShowCards(cards, env);
-
-            float duration = 0.3f;
-            this.rootCanvasGroup.gameObject.SetActive(true);
-            this.rootCanvasGroup.DisableInteractable();
-            this.rootCanvasGroup.alpha = 0f;
-            this.rootCanvasGroup.DOFade(1f, duration);
-            this.audioCtrl.PlaySFX(GameSFX.UIGeneral_Enter);
-            yield return new WaitForSeconds(duration);
-            this.rootCanvasGroup.EnableInteractable();
+            yield return FadeInScreen();
 
             bool isDone = false;
             while (!isDone)
@@ -402,15 +363,9 @@ namespace Survivor
                 }
             }
 
-            this.uiKeywordCtrl.Hide();
-            this.rootCanvasGroup.DisableInteractable();
-            this.audioCtrl.PlaySFX(GameSFX.UIGeneral_Exit);
-            this.rootCanvasGroup.DOFade(0f, duration);
-            yield return new WaitForSeconds(duration);
+            yield return FadeOutScreen();
             FreeCards();
-            this.rootCanvasGroup.gameObject.SetActive(false);
             this.usingArenaInfo = null;
-            this.isOpen = false;
         }
 
         /// <summary>
@@ -566,30 +521,9 @@ namespace Survivor
             }
             return cards;
         }
-
-        private CardController GetCardCtrl()
-        {
-            return this.gamePlayCtrl.cardCtrl;
-        }
-
-        private static string GetLocString(string key)
-        {
-            return StringDB_UI.instance.GetLocString(key);
-        }
         #endregion
 
         #region UI Callbacks
-        private void OnCardEnter(UICardItem item, PointerEventData eventData)
-        {
-            this.audioCtrl.PlaySFX(GameSFX.UICard_Enter);
-            this.uiKeywordCtrl.ShowCard(item);
-        }
-
-        private void OnCardExit(UICardItem item, PointerEventData eventData)
-        {
-            this.uiKeywordCtrl.Hide();
-        }
-
         /// <summary>
         /// Picks a card (a second click on it drops it again). Reading a card that can level up
         /// shows its level-up.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using DrabeVan;
 using TMPro;
 using UnityEngine;
@@ -15,15 +14,9 @@ namespace Survivor
     /// item pack, or on the recycle panel for coins. New cards left over when the screen closes
     /// are recycled.
     /// </summary>
-    public class UIDeckEquipController : MonoBehaviour
+    public class UIDeckEquipController : UIDeckScreenBase
     {
         #region Fields
-        /// <summary>
-        /// On the screen panel, a child of this controller; the panel is off while closed.
-        /// </summary>
-        [SerializeField] private CanvasGroup rootCanvasGroup;
-        [SerializeField] private TextMeshProUGUI titleText;
-        [SerializeField] private TextMeshProUGUI subTitleText;
         [SerializeField] private TextMeshProUGUI recycleTitleText;
         [SerializeField] private UIEquipmentItem leftEquip;
         [SerializeField] private UIEquipmentItem rightEquip;
@@ -33,36 +26,26 @@ namespace Survivor
         [SerializeField] private UICoinView coinView;
         [SerializeField] private UIButton confirmBtn;
 
-        private AudioController audioCtrl;
-        private UIKeywordController uiKeywordCtrl;
-        private UIEffectController uiEffectCtrl;
-        private GamePlayController gamePlayCtrl;
-
         private UIDeckEquipMode mode = UIDeckEquipMode.Equip;
         private List<Card> newCards = new List<Card>();
         private Card holdingCard;
-        private bool isOpen;
-        private bool isPlaying;
         #endregion
 
         #region Init
         public void Init(UIRootController uiRootCtrl)
         {
-            this.audioCtrl = MainController.instance.audioCtrl;
-            this.uiKeywordCtrl = uiRootCtrl.uiKeywordCtrl;
-            this.uiEffectCtrl = uiRootCtrl.uiEffectCtrl;
-
+            InitScreen(uiRootCtrl);
             this.confirmBtn.SetCallback(OnConfirmClick);
             this.recycleArea.onClick = OnRecycleClick;
             this.recycleArea.onDrop = OnRecycleClick;
 
-            this.leftEquip.SetColor(GameColorData.instance.COLOR_CARD_LEFT);
+            this.leftEquip.SetColor(MainController.instance.gameColorData.COLOR_CARD_LEFT);
             this.leftEquip.SetSlotScaleX(1);
             this.leftEquip.HideIncreaseBtn();
             this.leftEquip.SetCallbacks(OnCardEnter, OnCardExit, null, OnEquipCardDown);
             this.leftEquip.SetBorderCallbacks(OnEquipBorderClick, null, null, null);
 
-            this.rightEquip.SetColor(GameColorData.instance.COLOR_CARD_RIGHT);
+            this.rightEquip.SetColor(MainController.instance.gameColorData.COLOR_CARD_RIGHT);
             this.rightEquip.SetSlotScaleX(-1);
             this.rightEquip.HideIncreaseBtn();
             this.rightEquip.SetCallbacks(OnCardEnter, OnCardExit, null, OnEquipCardDown);
@@ -76,15 +59,6 @@ namespace Survivor
             {
                 item.SetCallbacks(OnCardEnter, OnCardExit, OnNewCardClick);
             }
-
-            this.rootCanvasGroup.DisableInteractable();
-            this.rootCanvasGroup.alpha = 0f;
-            this.rootCanvasGroup.gameObject.SetActive(false);
-        }
-
-        public void InitOnGamePlay(GamePlayController gamePlayCtrl)
-        {
-            this.gamePlayCtrl = gamePlayCtrl;
         }
 
         public void FreeOnGamePlay()
@@ -228,27 +202,15 @@ namespace Survivor
         {
             StartCoroutine(ShowProcess(PlayNewCards(UIDeckEquipMode.LostItems, lostCards), onEnd));
         }
-
-        private IEnumerator ShowProcess(IEnumerator process, Action onEnd)
-        {
-            yield return process;
-            if (onEnd != null)
-            {
-                onEnd();
-            }
-        }
         #endregion
 
         #region Process
         private IEnumerator PlayProcess(UIDeckEquipMode mode, List<Card> cards)
         {
-            if (this.isOpen)
+            if (!TryOpen())
             {
-                Debug.LogWarning("[UIDeckEquipController] Play fail, the equipment screen is already open");
                 yield break;
             }
-
-            this.isOpen = true;
             this.mode = mode;
             this.holdingCard = null;
             this.newCards.Clear();
@@ -259,15 +221,7 @@ namespace Survivor
 
             SetTitles(mode);
             RefreshView();
-
-            float duration = 0.3f;
-            this.rootCanvasGroup.gameObject.SetActive(true);
-            this.rootCanvasGroup.DisableInteractable();
-            this.rootCanvasGroup.alpha = 0f;
-            this.rootCanvasGroup.DOFade(1f, duration);
-            this.audioCtrl.PlaySFX(GameSFX.UIGeneral_Enter);
-            yield return new WaitForSeconds(duration);
-            this.rootCanvasGroup.EnableInteractable();
+            yield return FadeInScreen();
 
             this.isPlaying = true;
             while (this.isPlaying)
@@ -291,12 +245,8 @@ namespace Survivor
                 yield return new WaitForSeconds(0.5f);
             }
 
-            this.audioCtrl.PlaySFX(GameSFX.UIGeneral_Exit);
-            this.rootCanvasGroup.DOFade(0f, duration);
-            yield return new WaitForSeconds(duration);
-            this.rootCanvasGroup.gameObject.SetActive(false);
+            yield return FadeOutScreen();
             this.holdingCard = null;
-            this.isOpen = false;
         }
 
         private void SetTitles(UIDeckEquipMode mode)
@@ -347,11 +297,6 @@ namespace Survivor
         private CharacterBase GetHero()
         {
             return this.gamePlayCtrl.charaCtrl.GetHero();
-        }
-
-        private CardController GetCardCtrl()
-        {
-            return this.gamePlayCtrl.cardCtrl;
         }
 
         /// <summary>
@@ -613,25 +558,9 @@ namespace Survivor
                 equipItem.HideLightBorder();
             }
         }
-
-        private static string GetLocString(string key)
-        {
-            return StringDB_UI.instance.GetLocString(key);
-        }
         #endregion
 
         #region UI Callbacks
-        private void OnCardEnter(UICardItem item, PointerEventData eventData)
-        {
-            this.audioCtrl.PlaySFX(GameSFX.UICard_Enter);
-            this.uiKeywordCtrl.ShowCard(item);
-        }
-
-        private void OnCardExit(UICardItem item, PointerEventData eventData)
-        {
-            this.uiKeywordCtrl.Hide();
-        }
-
         private void OnSmallCardEnter(UISmallCard item, PointerEventData eventData)
         {
             this.audioCtrl.PlaySFX(GameSFX.UICard_Enter);

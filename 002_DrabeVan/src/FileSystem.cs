@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using UnityEngine;
 
 namespace DrabeVan
 {
@@ -13,9 +15,24 @@ namespace DrabeVan
 			return File.ReadAllBytes(path);
 		}
 
+		/// <summary>
+		/// Returns null when the file is missing or cannot be read, as the callers expect.
+		/// </summary>
 		public string LoadText(string path)
 		{
-			return File.ReadAllText(path);
+			try
+			{
+				return File.ReadAllText(path);
+			}
+			catch (IOException e)
+			{
+				Debug.LogWarning("[FileSystem] LoadText fail: " + path + " " + e.Message);
+			}
+			catch (UnauthorizedAccessException e)
+			{
+				Debug.LogWarning("[FileSystem] LoadText fail: " + path + " " + e.Message);
+			}
+			return null;
 		}
 
 		public void SaveBytes(string path, byte[] data)

@@ -67,8 +67,9 @@ namespace DrabeVan
 
 		/// <summary>
 		/// Runs the current state's X_Exit, then the new state's X_Enter. During a transition a
-		/// Safe change waits until the transition ends, and Overwrite stops it at once. Changing
-		/// to the current state exits and enters it again.
+		/// Safe change is queued: asked for during the exit, it is entered instead of newState;
+		/// asked for during the enter, it follows once that enter ends. Overwrite stops the
+		/// transition at once. Changing to the current state exits and enters it again.
 		/// </summary>
 		public void ChangeState(T newState, StateTransition transition = StateTransition.Safe)
 		{
@@ -99,6 +100,13 @@ namespace DrabeVan
 				if (this.currentState != null && this.currentState.exit != null)
 				{
 					yield return this.currentState.exit();
+				}
+
+				// A change asked for during the exit replaces the state being entered.
+				if (this.queuedState != null)
+				{
+					next = this.queuedState;
+					this.queuedState = null;
 				}
 
 				this.currentState = next;

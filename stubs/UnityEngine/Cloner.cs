@@ -55,6 +55,7 @@ namespace UnityEngine
             GameObject go = new GameObject(source.name, source.transform is RectTransform);
             go.tag = source.tag;
             go.layer = source.layer;
+            go.isPlaceholder = source.isPlaceholder;
             go.SetActiveSilently(source.activeSelf);
             go.transform.CopyFrom(source.transform);
             map[source] = go;

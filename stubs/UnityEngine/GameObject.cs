@@ -11,6 +11,9 @@ namespace UnityEngine
 
         internal bool isPrefab;
 
+        /// <summary>A blank object made by SceneFiller (or its copy): GetComponent adds a filled component it lacks.</summary>
+        internal bool isPlaceholder;
+
         private bool active = true;
 
         private string objectTag = "Untagged";
@@ -135,7 +138,7 @@ namespace UnityEngine
                     return found;
                 }
             }
-            return default(T);
+            return this.isPlaceholder ? (T)(object)SceneFiller.AddFilled(this, typeof(T)) : default(T);
         }
 
         public Component GetComponent(Type type)
@@ -147,7 +150,7 @@ namespace UnityEngine
                     return c;
                 }
             }
-            return null;
+            return this.isPlaceholder ? SceneFiller.AddFilled(this, type) : null;
         }
 
         public T[] GetComponents<T>()
@@ -161,7 +164,7 @@ namespace UnityEngine
         {
             List<T> list = new List<T>();
             this.CollectComponents(list, true, false);
-            return list.Count > 0 ? list[0] : default(T);
+            return list.Count > 0 ? list[0] : this.isPlaceholder ? this.GetComponent<T>() : default(T);
         }
 
 

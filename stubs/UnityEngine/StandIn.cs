@@ -85,6 +85,26 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Starts loading a scene as the engine reads a scene file: a root object with its components, asleep
+        /// (no Awake) until WakeScene. The host sets the fields it knows on its components.</summary>
+        public static GameObject SceneObject(string name, params Type[] components)
+        {
+            return SceneFiller.NewSceneObject(name, components);
+        }
+
+        /// <summary>An asset (ScriptableObject) the loading scene holds: the one a field of its type gets.</summary>
+        public static void SceneAsset(ScriptableObject asset)
+        {
+            SceneFiller.AddAsset(asset);
+        }
+
+        /// <summary>Ends loading: fills every serialized field left unset with a blank placeholder (see SceneFiller),
+        /// then wakes the scene's objects in creation order.</summary>
+        public static void WakeScene()
+        {
+            SceneFiller.WakeScene();
+        }
+
         public static void Frames(int n, float deltaTime)
         {
             for (int i = 0; i < n; i++)
@@ -161,6 +181,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Clear();
             SceneManager.Clear();
+            SceneFiller.Clear();
             fixedClock = 0d;
             frame = 0;
             QuitRequested = false;

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Survivor.Host
+{
+    /// <summary>
+    /// The start: does Unity's part and no more. It loads the Main scene through SceneManager, steps
+    /// frames at 30 per second of game time, prints the game's own log, and stops after the number of
+    /// frames given. Usage: dotnet run --project host -- [FRAMES] [--save DIR]
+    /// Exit code: 0 when the main menu was reached, 1 when a script threw, 2 when the menu never came.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int frames = 300;
+            string save = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Survivor");
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--save" && i + 1 < args.Length)
+                {
+                    save = Path.GetFullPath(args[++i]);
+                }
+                else if (!int.TryParse(args[i], out frames) || frames < 0)
+                {
+                    Console.Error.WriteLine("usage: Host [FRAMES] [--save DIR]");
+                    return 64;
+                }
+            }
+            Directory.CreateDirectory(save);
+            Application.persistentDataPath = save;
+            Scenes.Install();
+            StandIn.ThrowExceptions = true;
+            Console.WriteLine("[Host] save folder " + save + ", data folder " + Scenes.DataFolder + ", " + frames + " frames");
+
+            int menuFrame = -1;
+            try
+            {
+                SceneManager.LoadScene(GameScenes.Main);
+                for (int frame = 1; frame <= frames && !StandIn.QuitRequested; frame++)
+                {
+                    StandIn.Step(1f / 30f);
+                    if (menuFrame < 0 && Scenes.AtMainMenu())
+                    {
+                        menuFrame = frame;
+                        Console.WriteLine("[Host] main menu reached at frame " + frame);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("[Host] " + e);
+                return 1;
+            }
+            if (menuFrame < 0)
+            {
+                Console.Error.WriteLine("[Host] the main menu was never reached");
+                return 2;
+            }
+            Console.WriteLine("[Host] stopped after " + frames + " frames");
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,395 @@
+// Part of the UnityEngine stand-in (not Unity's code): loads a scene as the engine reads a scene file, for a game whose
+// scene, prefab and art files are absent. Every serialized field the host left unset gets a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    /// <summary>Fills unset serialized fields as a scene file would hold them, with blanks that are never data: a
+    /// component gets the scene's one object of that type, else a new one on its own GameObject (engine components,
+    /// game widgets that the code holds several of, and the parts of such widgets always get a new one); a GameObject a blank
+    /// prefab whose instances get the component the code asks them for; a ScriptableObject the scene's one asset of
+    /// that type, else a new one; sprites, clips and the like blank ones; strings ""; lists and arrays empty; a
+    /// [Serializable] class a new instance, filled the same way. An abstract engine component (e.g. a Graphic) gets its
+    /// nearest concrete one; other abstract and interface fields stay null.
+    /// Then the scene wakes: every object is active before the first Awake, and Awake runs in creation order.</summary>
+    internal static class SceneFiller
+    {
+        private const int MaxDepth = 10;
+
+        /// <summary>The assets the loaded scenes hold; the latest of a type is "the scene's one".</summary>
+        private static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
+
+        /// <summary>The root objects of the scene being loaded, asleep until WakeScene.</summary>
+        private static readonly List<GameObject> loading = new List<GameObject>();
+
+        private static readonly List<ScriptableObject> loadingAssets = new List<ScriptableObject>();
+
+        private static readonly Dictionary<Assembly, HashSet<Type>> plural = new Dictionary<Assembly, HashSet<Type>>();
+
+        /// <summary>Where a placeholder component goes: a root of the loading scene (parent null, inScene), a child of a
+        /// placeholder prefab or its instance (parent), or a prefab of its own (neither, for assets).</summary>
+        private sealed class Where
+        {
+            internal bool inScene;
+            internal GameObject parent;
+            internal readonly List<Component> holders = new List<Component>();
+        }
+
+        internal static GameObject NewSceneObject(string name, Type[] components)
+        {
+            GameObject go = Holder(name, new Where { inScene = true });
+            foreach (Type type in components)
+            {
+                go.AddComponent(type);
+            }
+            return go;
+        }
+
+        internal static void AddAsset(ScriptableObject asset)
+        {
+            assets.Add(asset);
+            loadingAssets.Add(asset);
+        }
+
+        internal static void WakeScene()
+        {
+            foreach (GameObject root in loading.ToArray())
+            {
+                foreach (Component c in Components(root))
+                {
+                    Where where = new Where { inScene = true };
+                    where.holders.Add(c);
+                    FillFields(c, where, 0);
+                }
+            }
+            foreach (ScriptableObject asset in loadingAssets)
+            {
+                FillFields(asset, new Where(), 0);
+            }
+            GameObject[] roots = loading.ToArray();
+            loading.Clear();
+            loadingAssets.Clear();
+            foreach (GameObject root in roots)
+            {
+                root.isPrefab = false;
+            }
+            foreach (GameObject root in roots)
+            {
+                if (!root.isDestroyed && root.activeInHierarchy)
+                {
+                    Lifecycle.Activate(root);
+                }
+            }
+        }
+
+        /// <summary>Adds a filled component to a placeholder object, prefab or instance; it wakes after it is filled.</summary>
+        internal static Component AddFilled(GameObject go, Type type)
+        {
+            if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Object).Assembly)
+            {
+                type = Concrete(type);
+            }
+            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || IsEngineBase(type))
+            {
+                return null;
+            }
+            bool was = go.activeSelf;
+            go.SetActiveSilently(false);
+            Component c = go.AddComponent(type);
+            Where where = new Where { parent = go };
+            where.holders.Add(c);
+            FillFields(c, where, 0);
+            go.SetActiveSilently(was);
+            if (go.activeInHierarchy)
+            {
+                Lifecycle.Activate(go);
+            }
+            return c;
+        }
+
+        internal static void Clear()
+        {
+            assets.Clear();
+            loading.Clear();
+            loadingAssets.Clear();
+        }
+
+        private static bool IsEngineBase(Type t)
+        {
+            return t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject);
+        }
+
+        /// <summary>Serialized as the engine does: public or [SerializeField], not static, readonly, const or [NonSerialized].</summary>
+        private static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+        }
+
+        /// <summary>A [Serializable] class or struct of the game or the engine stand-in (not of the .NET library).</summary>
+        private static bool IsPlain(Type t)
+        {
+            string ns = t.Namespace ?? "";
+            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsPrimitive && !t.IsEnum && !typeof(Delegate).IsAssignableFrom(t)
+                && !ns.StartsWith("System") && !ns.StartsWith("Newtonsoft") && !ns.StartsWith("Microsoft");
+        }
+
+        /// <summary>Fills the fields of the game's own classes; the engine stand-in's classes keep their own defaults.</summary>
+        private static void FillFields(object target, Where where, int depth)
+        {
+            for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!IsSerialized(f))
+                    {
+                        continue;
+                    }
+                    object value = f.GetValue(target);
+                    object filled = Placeholder(f.FieldType, value, f.Name, where, depth);
+                    if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType)
+                    {
+                        f.SetValue(target, filled);
+                    }
+                }
+            }
+        }
+
+        private static object Placeholder(Type type, object value, string name, Where where, int depth)
+        {
+            if (value != null)
+            {
+                Type valueType = value.GetType();
+                if (!(value is Object) && IsPlain(valueType) && depth < MaxDepth)
+                {
+                    FillFields(value, where, depth + 1);
+                }
+                return value;
+            }
+            if (type == typeof(string))
+            {
+                return "";
+            }
+            if (type.IsArray)
+            {
+                return type.GetArrayRank() == 1 ? Array.CreateInstance(type.GetElementType(), 0) : null;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Object).Assembly)
+            {
+                type = Concrete(type);
+            }
+            if (type == null || type.IsAbstract || type.IsInterface || IsEngineBase(type))
+            {
+                return null;
+            }
+            if (type == typeof(GameObject))
+            {
+                GameObject prefab = new GameObject(name, true);
+                prefab.isPrefab = true;
+                prefab.isPlaceholder = true;
+                return prefab;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return ComponentFor(type, name, where);
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                return AssetFor(type);
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                Object blank = (Object)New(type);
+                blank.name = name;
+                return blank;
+            }
+            if (IsPlain(type) && depth < MaxDepth)
+            {
+                object instance = New(type);
+                FillFields(instance, where, depth + 1);
+                return instance;
+            }
+            return null;
+        }
+
+        /// <summary>For an abstract engine component (a Graphic, say), which a scene always fills with some concrete
+        /// one: the nearest concrete engine type deriving from it, the first by name.</summary>
+        private static Type Concrete(Type type)
+        {
+            Type best = null;
+            int bestDistance = int.MaxValue;
+            foreach (Type t in type.Assembly.GetTypes())
+            {
+                if (t.IsAbstract || !t.IsPublic || !type.IsAssignableFrom(t))
+                {
+                    continue;
+                }
+                int distance = 0;
+                for (Type b = t; b != type; b = b.BaseType)
+                {
+                    distance++;
+                }
+                if (distance < bestDistance || (distance == bestDistance && string.CompareOrdinal(t.FullName, best.FullName) < 0))
+                {
+                    best = t;
+                    bestDistance = distance;
+                }
+            }
+            return best;
+        }
+
+        private static Component ComponentFor(Type type, string name, Where where)
+        {
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                return Holder(name, where).transform;
+            }
+            if (type.Assembly != typeof(Object).Assembly)
+            {
+                bool shared = where.inScene && !IsPlural(type);
+                foreach (Component holder in where.holders)
+                {
+                    shared = shared && !IsPlural(holder.GetType());
+                }
+                Component found = shared ? OneInScene(type) : null;
+                for (int i = where.holders.Count - 1; found == null && i >= 0; i--)
+                {
+                    if (type.IsInstanceOfType(where.holders[i]))
+                    {
+                        found = where.holders[i];
+                    }
+                }
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            Component c = Holder(name, where).AddComponent(type);
+            if (type.Assembly != typeof(Object).Assembly)
+            {
+                where.holders.Add(c);
+                FillFields(c, where, 0);
+                where.holders.Remove(c);
+            }
+            return c;
+        }
+
+        /// <summary>A component type the game's code holds several of somewhere (two serialized fields of it in one class, or
+        /// an array or list of it): a widget, not one per scene, so each field gets its own.</summary>
+        private static bool IsPlural(Type type)
+        {
+            HashSet<Type> found;
+            if (!plural.TryGetValue(type.Assembly, out found))
+            {
+                found = new HashSet<Type>();
+                foreach (Type holder in type.Assembly.GetTypes())
+                {
+                    HashSet<Type> seen = new HashSet<Type>();
+                    foreach (FieldInfo f in holder.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        Type t = f.FieldType;
+                        if (!IsSerialized(f))
+                        {
+                            continue;
+                        }
+                        if (t.IsArray)
+                        {
+                            found.Add(t.GetElementType());
+                        }
+                        else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                        {
+                            found.Add(t.GetGenericArguments()[0]);
+                        }
+                        else if (!seen.Add(t))
+                        {
+                            found.Add(t);
+                        }
+                    }
+                }
+                plural[type.Assembly] = found;
+            }
+            return found.Contains(type);
+        }
+
+        /// <summary>The loading scene's one component of the type, or null if it has none or several.</summary>
+        private static Component OneInScene(Type type)
+        {
+            Component one = null;
+            foreach (GameObject root in loading)
+            {
+                foreach (Component c in Components(root))
+                {
+                    if (type.IsInstanceOfType(c))
+                    {
+                        if (one != null)
+                        {
+                            return null;
+                        }
+                        one = c;
+                    }
+                }
+            }
+            return one;
+        }
+
+        /// <summary>A new GameObject for a placeholder, asleep until its scene or prefab instance wakes. Like a blank
+        /// prefab, it gets the components the code asks it for.</summary>
+        private static GameObject Holder(string name, Where where)
+        {
+            GameObject go = new GameObject(name, true);
+            go.isPlaceholder = true;
+            if (where.inScene)
+            {
+                go.isPrefab = true;
+                loading.Add(go);
+            }
+            else if (where.parent != null)
+            {
+                go.transform.AttachSilently(where.parent.transform);
+            }
+            else
+            {
+                go.isPrefab = true;
+            }
+            return go;
+        }
+
+        private static List<Component> Components(GameObject root)
+        {
+            List<Component> list = new List<Component>();
+            root.CollectComponents(list, true, true);
+            return list;
+        }
+
+        private static ScriptableObject AssetFor(Type type)
+        {
+            for (int i = assets.Count - 1; i >= 0; i--)
+            {
+                if (assets[i] != null && type.IsInstanceOfType(assets[i]))
+                {
+                    return assets[i];
+                }
+            }
+            ScriptableObject asset = (ScriptableObject)New(type);
+            asset.name = type.Name;
+            assets.Add(asset);
+            FillFields(asset, new Where(), 0);
+            Lifecycle.Send(asset, "Awake");
+            Lifecycle.Send(asset, "OnEnable");
+            return asset;
+        }
+
+        private static object New(Type type)
+        {
+            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : RuntimeHelpers.GetUninitializedObject(type);
+        }
+    }
+}
