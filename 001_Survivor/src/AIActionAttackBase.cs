@@ -77,8 +77,9 @@ namespace Survivor
         }
 
         /// <summary>
-        /// aimTile itself when selectable; otherwise the selectable tile closest to it, or with no
-        /// aim the first tile holding someone this character can attack. Null if none.
+        /// aimTile itself when selectable; otherwise the selectable tile closest to it that holds
+        /// no ally (the hit would land on the ally), or with no aim the first tile holding someone
+        /// this character can attack. Null if none.
         /// </summary>
         protected TileUnit FindDstTile(TileUnit srcTile, TileUnit aimTile, SelectArea area)
         {
@@ -96,9 +97,14 @@ namespace Survivor
                 {
                     continue;
                 }
+                CharacterBase chara = unit.tile.charaBase;
+                if (chara != null && !this.characterBase.CanAttack(chara))
+                {
+                    continue;
+                }
                 if (aimTile == null)
                 {
-                    if (this.characterBase.CanAttack(unit.tile.charaBase))
+                    if (chara != null)
                     {
                         return unit.tile;
                     }

@@ -43,6 +43,9 @@ namespace Survivor
 				
 				jsonFileNames.Add(Path.GetFileName(fileEntries[i]));
 			}
+			// Directory.GetFiles gives no order; the names start with the run's date and time, so
+			// sorted by name the last file is the newest.
+			jsonFileNames.Sort(StringComparer.Ordinal);
 			
 			Debug.Log("LoadFileNames DONE");
 

@@ -594,6 +594,12 @@ namespace Survivor
                         yield return this.uiRewardCardCtrl.PlayProcessInGPE(rewardCardRule, cardDatas);
 
                         List<CardData> selectedCardDatas = this.uiRewardCardCtrl.GetResultByProgressAndResetIt();
+                        // The reward screen adds only combat and trinket picks, so the picked card
+                        // joins the deck here.
+                        foreach (CardData data in selectedCardDatas)
+                        {
+                            gamePlayCtrl.cardCtrl.AddCardsToDeck(new Card(data));
+                        }
                         DrabeVan.Singleton<AnalyticsController>.instance.SendRewardsOnMeditation(cardDatas, selectedCardDatas);
 
                         this.isExitSelectSubEvents = true;

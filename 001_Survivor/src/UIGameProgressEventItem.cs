@@ -116,12 +116,15 @@ namespace Survivor
         }
 
         /// <summary>
-        /// The done mark appears and the node fades out.
+        /// The done mark appears and the node fades out. The node is shown first: the map hides
+        /// the node just played with the other finished ones before its done effect plays.
         /// </summary>
         public void PlayDoneEffect(float duration)
         {
             DOTween.Kill(this.doneCanvasGroup);
             DOTween.Kill(this.canvasGroup);
+            this.gameObject.SetActive(true);
+            this.canvasGroup.alpha = 1f;
             this.doneCanvasGroup.alpha = 0f;
             Sequence seq = DOTween.Sequence();
             seq.Append(this.doneCanvasGroup.DOFade(1f, duration * 0.5f));

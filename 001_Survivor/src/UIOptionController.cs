@@ -386,8 +386,8 @@ namespace Survivor {
             var scrollSensitivitySliderValue = optionInfo.scrollSensitivity / ConstValue.SCROLL_SENSITIVITY_RATE;
             view.scrollSensitivitySlider.SetValue(scrollSensitivitySliderValue);
 
-            // The main menu offers exit and reset. A fight or replay offers back-to-menu and give
-            // up.
+            // The main menu offers exit and reset. A fight or the run's map offers back-to-menu
+            // and give up.
             switch (this.enterStatus) {
                 case UIOptionEnterStatus.MainMenu:
                     var titleExit = StringDB_UI.instance.GetLocString(StringDB_UI_Keys.UIOption_ExitGame);
@@ -396,7 +396,7 @@ namespace Survivor {
                     view.ShowResetBtn();
                     break;
                 case UIOptionEnterStatus.Fighting:
-                case UIOptionEnterStatus.Replay:
+                case UIOptionEnterStatus.GameProgressEvent:
                     var title = StringDB_UI.instance.GetLocString(StringDB_UI_Keys.UIOption_BackMainMenu);
                     view.SetBackBtn(title, OnBackMainMenuClick);
                     view.ShowGiveupBtn();

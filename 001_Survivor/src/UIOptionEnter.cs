@@ -8,7 +8,6 @@ namespace Survivor
         MainMenu,
         GameProgressEvent,
         Fighting,
-        Replay,
     }
 
     public enum UIOptionReturnStatus

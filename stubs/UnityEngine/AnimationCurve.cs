@@ -9,6 +9,11 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
 
+        /// <summary>An empty curve; a scene's serialized curve field is never null.</summary>
+        public AnimationCurve() : this(new Keyframe[0])
+        {
+        }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys ?? new Keyframe[0];

@@ -34,6 +34,8 @@ namespace UnityEngine
         private sealed class Where
         {
             internal bool inScene;
+            /// <summary>Filling a data asset the host or a test loaded: its links to other assets are data, and an unset one stays None.</summary>
+            internal bool inData;
             internal GameObject parent;
             internal readonly List<Component> holders = new List<Component>();
         }
@@ -67,7 +69,7 @@ namespace UnityEngine
             }
             foreach (ScriptableObject asset in loadingAssets)
             {
-                FillFields(asset, new Where(), 0);
+                FillFields(asset, new Where { inData = true }, 0);
             }
             GameObject[] roots = loading.ToArray();
             loading.Clear();
@@ -201,7 +203,7 @@ namespace UnityEngine
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                return AssetFor(type);
+                return where.inData ? null : AssetFor(type);
             }
             if (typeof(Object).IsAssignableFrom(type))
             {

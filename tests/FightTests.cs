@@ -1,0 +1,298 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Survivor.Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Survivor.Tests
+{
+    /// <summary>
+    /// A one-enemy fight started as the challenge picker starts one: the Main scene from the host, then GamePlay
+    /// with the fight's data (FightDatabase, hero setting and cards, ArenaData), mainCtrl.quickChallengeData naming
+    /// the fight. The hero stands on the centre, the enemy on the ring around it.
+    /// </summary>
+    public abstract class FightWorld : TestWorld
+    {
+        protected GamePlayController game;
+        protected StartCharacterSetting hero;
+        protected GameObject enemyPrefab;
+        protected CharacterBase theHero, theEnemy;
+        protected CardData attack, defend, move;
+        protected int heroHp = 70, enemyHp = 20, enemyRing = 1, enemyCount = 1, difficulty;
+        private ActionVisual visual;
+
+        protected static object Get(object target, string field)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (info != null) return info.GetValue(target);
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        protected CardData Card(string name, CardActionMap map)
+        {
+            var method = ScriptableObject.CreateInstance<ActionMethod>();
+            method.cardActMap = map;
+            method.selectArea = new SelectArea(SelectAreaType.Circle);
+            method.executeArea = new ExecuteArea(ExecuteAreaType.Single);
+            method.actionVisual = this.visual;
+            var card = ScriptableObject.CreateInstance<CardData>();
+            card.name = name;
+            card.energy = 1;
+            card.move = 1;
+            card.actionMethod = method;
+            return card;
+        }
+
+        /// <summary>
+        /// Starts the fight and plays until the player's first round. The enemy is an AIGeneralMeleeBehaviour with
+        /// hp 20 and a melee attack of power 4 unless enemyParts adds other parts to its prefab first.
+        /// </summary>
+        protected void StartFight(System.Action<GameObject> enemyParts = null)
+        {
+            // Placeholder number views have empty digit slots (SpriteNumber.views): drawing a number fails, logged.
+            StandIn.ThrowExceptions = false;
+            Scenes.Install();
+            StandIn.SceneBuilder = (scene, mode) =>
+            {
+                if (scene == GameScenes.GamePlay) this.BuildGamePlay(enemyParts);
+                else Scenes.Build(scene, mode);
+            };
+            SceneManager.LoadScene(GameScenes.Main);
+            SceneManager.LoadScene(GameScenes.GamePlay, LoadSceneMode.Additive);
+            this.RunUntil("PlayerRound");
+            this.theHero = this.game.charaCtrl.GetHero();
+            this.theEnemy = this.game.charaCtrl.enemyCamp.characters[0];
+        }
+
+        private void BuildGamePlay(System.Action<GameObject> enemyParts)
+        {
+            var enemy = ScriptableObject.CreateInstance<EnemyData>();
+            var fight = ScriptableObject.CreateInstance<FightSetting>();
+            fight.name = "OneEnemy";
+            fight.fightType = FightType.General;
+            fight.charactersSetting.Add(new FightSpawnData { enemyData = enemy, cnt = this.enemyCount, distanceBorder = 3 - this.enemyRing });
+            var fights = ScriptableObject.CreateInstance<FightDatabase>();
+            Set(fights, "datas", new List<FightSetting> { fight });
+            this.visual = ScriptableObject.CreateInstance<ActionVisual>();
+            this.attack = this.Card("Attack", CardActionMap.Attack);
+            this.attack.attack = 6;
+            this.defend = this.Card("Defend", CardActionMap.Defend);
+            this.defend.defend = 5;
+            this.move = this.Card("Move", CardActionMap.Move);
+            this.hero = ScriptableObject.CreateInstance<StartCharacterSetting>();
+            this.hero.hp = this.heroHp;
+            this.hero.cardsOfStartAct.Add(this.attack);
+            this.hero.cardsOfStartAct.Add(this.defend);
+            var tracks = new List<AudioBGMData>();
+            foreach (var key in new[] { "FirstArenaFight01", "FirstArenaFight02" })
+            {
+                var track = ScriptableObject.CreateInstance<AudioBGMData>();
+                track.name = key;
+                StandIn.SceneAsset(track);
+                tracks.Add(track);
+            }
+            StandIn.SceneAsset(this.visual);
+            StandIn.SceneAsset(enemy);
+            StandIn.SceneAsset(fights);
+            StandIn.SceneAsset(this.hero);
+            var arena = ScriptableObject.CreateInstance<ArenaData>();
+            arena.throwInFight.Add(new AtmosphereThrowInFight { fightType = FightType.General });
+            StandIn.SceneAsset(arena);
+            this.game = StandIn.SceneObject("GamePlayController", typeof(GamePlayController)).GetComponent<GamePlayController>();
+            StandIn.WakeScene();
+
+            // What the scene's prefabs hold: sides, hp, the enemy's AI; what stays empty in a prefab stays empty.
+            Set(this.game, "moveCardData", this.move);
+            var stage = Object.Instantiate(enemy.prefab);   // a blank placeholder prefab, before the enemy gets its parts
+            Set(this.hero.prefab.GetComponent<CharacterBase>(), "characterTag", GameTags.Hero);
+            this.enemyPrefab = enemy.prefab;
+            var enemyBase = this.enemyPrefab.GetComponent<CharacterBase>();
+            Set(enemyBase, "characterTag", GameTags.Enemy);
+            Set(enemyBase, "_minHpRange", this.enemyHp);
+            Set(enemyBase, "_maxHpRange", this.enemyHp);
+            if (enemyParts != null)
+            {
+                enemyParts(this.enemyPrefab);
+            }
+            else
+            {
+                var melee = this.enemyPrefab.GetComponent<AIActionMeleeAttack>();
+                Set(melee, "attackPower", 4);
+                this.enemyPrefab.GetComponent<AIGeneralMeleeBehaviour>().meleeAction = melee;
+            }
+            foreach (var prefab in new[] { this.hero.prefab, this.enemyPrefab })
+            {
+                NoDigits(prefab.transform);
+            }
+            var tile = ((GameObject)Get(this.game.tileCtrl, "tilePrefab")).GetComponent<TileUnit>();
+            tile.itemBase = null;
+            tile.deadBody = null;
+            var main = MainController.instance;
+            Set(main.stageCtrl, "stageSetings", new[] { new GameStageSettingGroup { stagePrefab = stage } });
+            Set(Get(main.audioCtrl, "bgmDB"), "datas", tracks);
+            Set(Get(main.audioCtrl, "bgmPlayer"), "channels", new List<AudioSource> { new GameObject("Music").AddComponent<AudioSource>() });
+            main.optionInfo.isDisableHoldEndTurn = true;
+            main.gameProgressCtrl.currentGameProgress.arenaKeepInfo.difficultyLevel = this.difficulty;
+            main.quickChallengeData = fight.name;
+        }
+
+        /// <summary>A number drawn with sprites has as many digits as the prefab gives it; these give none.</summary>
+        private static void NoDigits(Transform t)
+        {
+            var number = t.GetComponent<SpriteNumber>();
+            if (number != null) Set(number, "views", new SpriteRenderer[0]);
+            for (int i = 0; i < t.childCount; i++) NoDigits(t.GetChild(i));
+        }
+
+        protected string State()
+        {
+            var fsm = Get(this.game, "fsm");
+            return fsm.GetType().GetProperty("State").GetValue(fsm).ToString();
+        }
+
+        /// <summary>Plays frames until the state is reached and, in the player's round, until input is let through.</summary>
+        protected void RunUntil(string state)
+        {
+            for (int i = 0; i < 900 && !this.IsIn(state); i++)
+            {
+                StandIn.Step(1f / 30f);
+            }
+            Assert.Equal(state, this.State());
+            StandIn.Frames(30, 1f / 30f);
+        }
+
+        private bool IsIn(string state)
+        {
+            if (this.game == null || Get(this.game, "fsm") == null || this.State() != state) return false;
+            return state != "PlayerRound" || ((AccessControl)Get(this.game, "playerCtrlAcc")).CanPassAccess();
+        }
+
+        /// <summary>Clicks the hand card of that data, then the tile, and lets the action play.</summary>
+        protected void Play(CardData data, TileUnit tile)
+        {
+            var hand = MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiCardView.usingCardItems;
+            StandInPointer.Click(hand.Find(item => item.GetCard().data == data).gameObject);
+            StandInPointer.Click(tile.gameObject);
+            StandIn.Frames(60, 1f / 30f);
+        }
+
+        protected void EndTurn()
+        {
+            StandInPointer.Click(MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiEndTurnView.holdBtn.gameObject);
+            for (int i = 0; i < 300 && this.State() == "PlayerRound"; i++)
+            {
+                StandIn.Step(1f / 30f);
+            }
+        }
+
+        /// <summary>Clicks through banners until the state is reached.</summary>
+        protected void ClickUntil(string state)
+        {
+            for (int i = 0; i < 900 && this.State() != state; i++)
+            {
+                if (i % 10 == 0) StandIn.ClickMouse(0);
+                StandIn.Step(1f / 30f);
+            }
+            Assert.Equal(state, this.State());
+        }
+
+        /// <summary>A free tile next to the hero, away from the enemy.</summary>
+        protected TileUnit FreeTileAwayFromEnemy()
+        {
+            foreach (var tile in this.theHero.locationTile.neighborTiles)
+            {
+                if (tile != null && tile.charaBase == null && tile.GetHexDistance(this.theEnemy.locationTile) == 2) return tile;
+            }
+            return null;
+        }
+    }
+
+    public class FightTests : FightWorld
+    {
+
+        [Fact]
+        public void TheFightStartsWithTheEnemyPreparingItsAttackAndTheHeroDealt()
+        {
+            this.StartFight();
+
+            var hand = MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiCardView.usingCardItems.ConvertAll(item => item.GetCard().data.name);
+            hand.Sort();
+            Assert.Equal(new[] { "Attack", "Defend", "Move" }, hand);
+            Assert.Equal(3, this.game.arenaInfo.energyCnt);
+            Assert.Equal(70, this.theHero.hp);
+            Assert.Equal(20, this.theEnemy.hp);
+            Assert.Equal(1, this.theHero.locationTile.GetHexDistance(this.theEnemy.locationTile));
+            Assert.Equal(4, this.theEnemy.aiBehaviour.GetPrepareDamageTo(this.theHero));
+        }
+
+        [Fact]
+        public void AttackDefendAndMoveCardsHitBlockAndStepAndCostTheirEnergy()
+        {
+            this.StartFight();
+
+            this.Play(this.attack, this.theEnemy.locationTile);
+            this.Play(this.defend, this.theHero.locationTile);
+            var to = this.FreeTileAwayFromEnemy();
+            this.Play(this.move, to);
+
+            Assert.Equal(14, this.theEnemy.hp);
+            Assert.Equal(5, this.theHero.blockValue);
+            Assert.Same(to, this.theHero.locationTile);
+            Assert.Equal(0, this.game.arenaInfo.energyCnt);
+            Assert.Empty(MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiCardView.usingCardItems);
+        }
+
+        [Fact]
+        public void EndingTheTurnLetsTheEnemyStrikeFirstIntoTheBlockThenIntoHp()
+        {
+            this.StartFight();
+            this.Play(this.defend, this.theHero.locationTile);
+
+            this.EndTurn();
+            this.RunUntil("PlayerRound");
+            Assert.Equal(70, this.theHero.hp);
+            Assert.Equal(3, this.game.arenaInfo.energyCnt);
+            Assert.Equal(4, this.theEnemy.aiBehaviour.GetPrepareDamageTo(this.theHero));
+
+            this.EndTurn();
+            this.RunUntil("PlayerRound");
+            Assert.Equal(66, this.theHero.hp);
+        }
+
+        [Fact]
+        public void KillingTheLastEnemyWinsTheFightSavesTheRunAndGoesBackToTheMap()
+        {
+            this.enemyHp = 6;
+            this.StartFight();
+
+            this.Play(this.attack, this.theEnemy.locationTile);
+            this.RunUntil("EndFight");
+            this.ClickUntil("SelectGameProgressEvent");
+
+            Assert.True(this.theEnemy.isDead);
+            var gp = MainController.instance.gameProgressCtrl.currentGameProgress;
+            Assert.Equal(1, gp.levelOfStage);
+            Assert.Equal(GameProgressStatus.Normal, gp.status);
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(this.folder, "Save", "gameProgress.sav")));
+        }
+
+        [Fact]
+        public void TheHeroKilledOnTheEnemysTurnLosesTheFightAndTheRun()
+        {
+            this.heroHp = 4;
+            this.StartFight();
+
+            this.EndTurn();
+            this.RunUntil("EndFight");
+            this.ClickUntil("LoseTheGame");
+
+            Assert.True(this.theHero.isDead);
+            Assert.Equal(GameProgressStatus.Lose, MainController.instance.gameProgressCtrl.currentGameProgress.status);
+        }
+    }
+}
