@@ -54,8 +54,6 @@ namespace Survivor.Tests
         /// </summary>
         protected void StartFight(System.Action<GameObject> enemyParts = null)
         {
-            // Placeholder number views have empty digit slots (SpriteNumber.views): drawing a number fails, logged.
-            StandIn.ThrowExceptions = false;
             Scenes.Install();
             StandIn.SceneBuilder = (scene, mode) =>
             {
@@ -125,10 +123,6 @@ namespace Survivor.Tests
                 Set(melee, "attackPower", 4);
                 this.enemyPrefab.GetComponent<AIGeneralMeleeBehaviour>().meleeAction = melee;
             }
-            foreach (var prefab in new[] { this.hero.prefab, this.enemyPrefab })
-            {
-                NoDigits(prefab.transform);
-            }
             var tile = ((GameObject)Get(this.game.tileCtrl, "tilePrefab")).GetComponent<TileUnit>();
             tile.itemBase = null;
             tile.deadBody = null;
@@ -139,14 +133,6 @@ namespace Survivor.Tests
             main.optionInfo.isDisableHoldEndTurn = true;
             main.gameProgressCtrl.currentGameProgress.arenaKeepInfo.difficultyLevel = this.difficulty;
             main.quickChallengeData = fight.name;
-        }
-
-        /// <summary>A number drawn with sprites has as many digits as the prefab gives it; these give none.</summary>
-        private static void NoDigits(Transform t)
-        {
-            var number = t.GetComponent<SpriteNumber>();
-            if (number != null) Set(number, "views", new SpriteRenderer[0]);
-            for (int i = 0; i < t.childCount; i++) NoDigits(t.GetChild(i));
         }
 
         protected string State()

@@ -11,7 +11,8 @@ namespace UnityEngine
     /// component gets the scene's one object of that type, else a new one on its own GameObject (engine components,
     /// game widgets that the code holds several of, and the parts of such widgets always get a new one); a GameObject a blank
     /// prefab whose instances get the component the code asks them for; a ScriptableObject the scene's one asset of
-    /// that type, else a new one; sprites, clips and the like blank ones; strings ""; lists and arrays empty; a
+    /// that type, else a new one; sprites, clips and the like blank ones; strings ""; lists and arrays empty, but the
+    /// empty slots of an array of engine components that the code sized (digit views) each a new one; a
     /// [Serializable] class a new instance, filled the same way. An abstract engine component (e.g. a Graphic) gets its
     /// nearest concrete one; other abstract and interface fields stay null.
     /// Then the scene wakes: every object is active before the first Awake, and Awake runs in creation order.</summary>
@@ -87,14 +88,15 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Adds a filled component to a placeholder object, prefab or instance; it wakes after it is filled.</summary>
+        /// <summary>Adds a filled component to a placeholder object, prefab or instance, unless an object above it holds
+        /// one of the type (see Inside); it wakes after it is filled.</summary>
         internal static Component AddFilled(GameObject go, Type type)
         {
             if (type.IsAbstract && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Object).Assembly)
             {
                 type = Concrete(type);
             }
-            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || IsEngineBase(type))
+            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || IsEngineBase(type) || Inside(go, type))
             {
                 return null;
             }
@@ -110,6 +112,23 @@ namespace UnityEngine
                 Lifecycle.Activate(go);
             }
             return c;
+        }
+
+        /// <summary>Whether an object above the placeholder holds a component of the type: the parts of a T are not Ts,
+        /// so a T's filled part (a SpriteNumber's digit) asked for a T has none, and a walk asking each object for one ends.</summary>
+        private static bool Inside(GameObject go, Type type)
+        {
+            for (Transform up = go.transform.parent; up != null; up = up.parent)
+            {
+                foreach (Component c in up.gameObject.components)
+                {
+                    if (type.IsInstanceOfType(c) && !c.isDestroyed)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         internal static void Clear()
@@ -164,6 +183,19 @@ namespace UnityEngine
             if (value != null)
             {
                 Type valueType = value.GetType();
+                Type element = valueType.IsArray && valueType.GetArrayRank() == 1 ? valueType.GetElementType() : null;
+                if (element != null && typeof(Component).IsAssignableFrom(element) && element.Assembly == typeof(Object).Assembly)
+                {
+                    Array array = (Array)value;
+                    for (int i = 0; i < array.Length; i++)
+                    {
+                        if (array.GetValue(i) == null)
+                        {
+                            array.SetValue(Placeholder(element, null, name, where, depth + 1), i);
+                        }
+                    }
+                    return value;
+                }
                 if (!(value is Object) && IsPlain(valueType) && depth < MaxDepth)
                 {
                     FillFields(value, where, depth + 1);
