@@ -148,11 +148,15 @@ namespace Survivor
             return this.deck.FindAll(o => cardTypes.Contains(o.data.cardType));
         }
 
+        /// <summary>
+        /// Trinkets are worn, not played: a confirmed trinket reward comes here too, but only
+        /// its trinket slot (UIDeckEquipController) takes it.
+        /// </summary>
         public void AddCardsToDeck(params Card[] cards)
         {
             foreach (Card card in cards)
             {
-                if (card != null && !this.deck.Contains(card))
+                if (card != null && !card.data.IsTrinket() && !this.deck.Contains(card))
                 {
                     this.deck.Add(card);
                 }

@@ -111,11 +111,12 @@ namespace Survivor
         }
 
         /// <summary>
-        /// Equipment and consumables (trinkets are neither cards nor items).
+        /// Equipment, consumables and traps: what can lie on a tile as an item (trinkets are neither
+        /// cards nor items).
         /// </summary>
         public bool IsItem()
         {
-            return this.cardType == CardType.Equipment || this.cardType == CardType.Item;
+            return this.cardType == CardType.Equipment || this.cardType == CardType.Item || this.cardType == CardType.Trap;
         }
 
         public bool IsEquipment()

@@ -194,8 +194,14 @@ namespace Survivor
                 this.usingCard.AddTempNumbers(CardTempInfoAddTo.Fight, 0, 0, addCost, 0);
             }
 
-            // A weapon with Reload has to be reloaded after each attack.
-            if (this.usingEquipment != null && this.usingEquipment.card != null && resultBundle.IsActiveAttack()
+            // A card played while its weapon needs reloading has reloaded it (ReloadActionMap); otherwise
+            // a weapon with Reload has to be reloaded after each attack.
+            UsingActionMethod usingActMethod = gamePlayCtrl.charaAct != null ? gamePlayCtrl.charaAct.usingActMethod : null;
+            if (this.usingEquipment != null && this.usingEquipment.card != null && usingActMethod != null && usingActMethod.isNeedReload)
+            {
+                this.usingEquipment.card.RemoveNeedReload();
+            }
+            else if (this.usingEquipment != null && this.usingEquipment.card != null && resultBundle.IsActiveAttack()
                 && this.usingEquipment.card.data.HasAnyCardFlag(CardFlagType.Reload))
             {
                 this.usingEquipment.card.AddCardFlagToTempInfo(CardTempInfoAddTo.Fight, CardFlagType.NeedReload, false);

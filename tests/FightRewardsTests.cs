@@ -1,0 +1,376 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Survivor.Tests
+{
+    /// <summary>
+    /// What a won fight gives (J28, J29): the fight as FightWorld (FightTests.cs) starts it, with a pool of six
+    /// reward cards and what the scene files hold for the reward screen's five card items, the equipment screen's
+    /// new card and pack slot, and the dialog's button.
+    /// </summary>
+    public class FightRewardsTests : FightWorld
+    {
+        private readonly List<CardData> pool = new List<CardData>();
+
+        private static CardData PoolCard(string name, CardType type)
+        {
+            var card = ScriptableObject.CreateInstance<CardData>();
+            card.name = name;
+            card.cardType = type;
+            card.cardRare = CardRare.Normal;
+            return card;
+        }
+
+        /// <summary>The fight with the reward data; the enemy falls to one attack.</summary>
+        private void StartRewardedFight(params ScriptableObject[] assets)
+        {
+            foreach (var name in new[] { "Slash", "Bash", "Jab", "Kick", "Feint", "Lunge" })
+            {
+                this.pool.Add(PoolCard(name, CardType.Action));
+            }
+            var cards = ScriptableObject.CreateInstance<CardDatabase>();
+            Set(cards, "datas", this.pool);
+            StandIn.SceneAsset(cards);
+            foreach (var asset in assets)
+            {
+                StandIn.SceneAsset(asset);
+            }
+            var rewardView = StandIn.SceneObject(nameof(UIRewardCardView), typeof(UIRewardCardView));
+            var items = new UICardItem[5];
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i] = StandIn.SceneObject("Reward" + i, typeof(UICardItem)).GetComponent<UICardItem>();
+            }
+            Set(rewardView.GetComponent<UIRewardCardView>(), "rewardCardItems", items);
+            var equip = StandIn.SceneObject(nameof(UIDeckEquipController), typeof(UIDeckEquipController)).GetComponent<UIDeckEquipController>();
+            Set(equip, "newCardItems", new[] { StandIn.SceneObject("New0", typeof(UICardItem)).GetComponent<UICardItem>() });
+            var pack = StandIn.SceneObject(nameof(UIItemPackView), typeof(UIItemPackView)).GetComponent<UIItemPackView>();
+            pack.smallItems = new[] { StandIn.SceneObject("Slot0", typeof(UISmallItem)).GetComponent<UISmallItem>() };
+            Set(equip, "itemPackView", pack);
+            var dialogButtons = new[] { StandIn.SceneObject("Yes", typeof(UIButton)).GetComponent<UIButton>() };
+            this.enemyHp = 6;
+            this.StartFight();
+            var ui = MainController.instance.uiRootCtrl;
+            Set(ui.uiRewardCardCtrl, "viewPrefab", rewardView);
+            var dialog = ((DrabeVan.ObjectPool)Get(ui.uiNotificationCtrl, "viewPool")).prefab;
+            Set(dialog.GetComponent<UINotificationView>(), "buttons", dialogButtons);
+        }
+
+        /// <summary>Kills the enemy and clicks through the banners until the reward screen takes input.</summary>
+        private UIRewardCardView WinUntilRewards()
+        {
+            this.Play(this.attack, this.theEnemy.locationTile);
+            var reward = MainController.instance.uiRootCtrl.uiRewardCardCtrl;
+            for (int i = 0; i < 900 && !this.RewardsShown(); i++)
+            {
+                if (i % 10 == 0) StandIn.ClickMouse(0);
+                this.AnswerDialog();
+                var unlock = (UIUnlockView)Get(MainController.instance.uiRootCtrl.uiUnlockCtrl, "view");
+                if (unlock != null && unlock.rootCanvasGroup.interactable)
+                {
+                    Click((UIButton)Get(unlock, "btnExit"));
+                }
+                StandIn.Step(1f / 30f);
+            }
+            Assert.True(this.RewardsShown(), "no reward screen");
+            return (UIRewardCardView)Get(reward, "view");
+        }
+
+        private bool RewardsShown()
+        {
+            var view = (UIRewardCardView)Get(MainController.instance.uiRootCtrl.uiRewardCardCtrl, "view");
+            return view != null && view.rootCanvasGroup.interactable;
+        }
+
+        private void AnswerDialog()
+        {
+            var pool = (DrabeVan.ObjectPool)Get(MainController.instance.uiRootCtrl.uiNotificationCtrl, "viewPool");
+            var open = pool.objPool.Find(o => o.activeSelf && o.GetComponent<UINotificationView>().isPlaying);
+            if (open != null)
+            {
+                Click(((UIButton[])Get(open.GetComponent<UINotificationView>(), "buttons"))[0]);
+            }
+        }
+
+        /// <summary>A saved run whose hero carries the flag and the coins; returns the flag database holding it.</summary>
+        private CharacterFlagDatabase SavedRunCarrying(CharacterFlagData flag, int coins)
+        {
+            var flags = ScriptableObject.CreateInstance<CharacterFlagDatabase>();
+            Set(flags, "datas", new List<CharacterFlagData> { flag });
+            var run = new GameProgress("20261213-1200-001", "1.0");
+            run.arenaKeepInfo.coinAmount = coins;
+            run.AddCharacterFlagKeepInfo(flag, 1);
+            this.WriteFile(Path.Combine("Save", "gameProgress.sav"), Newtonsoft.Json.JsonConvert.SerializeObject(run));
+            return flags;
+        }
+
+        private static void Click(UIButton button)
+        {
+            StandInPointer.Click(button.button.gameObject);
+        }
+
+        private static List<string> Names(List<Card> cards)
+        {
+            return cards.ConvertAll(o => o.data.name);
+        }
+
+        private GameProgress Saved()
+        {
+            var text = File.ReadAllText(Path.Combine(this.folder, "Save", "gameProgress.sav"));
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<GameProgress>(text);
+        }
+
+        [Fact]
+        public void AWonFightFirstUnlocksItsCardThenOffersThreePoolCardsAndTheConfirmedOneJoinsTheDeckAndTheSave()
+        {
+            this.StartRewardedFight();
+            var prize = PoolCard("Prize", CardType.Action);
+            prize._isLock = true;
+            this.game.fightCtrl.currentFightSetting.fightSetting.unlockCardData = prize;
+
+            var view = this.WinUntilRewards();
+            var shown = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
+            Assert.Equal(3, shown.Count);
+            Assert.Equal(3, new HashSet<CardData>(shown.ConvertAll(o => o.GetCard().data)).Count);
+            Assert.All(shown, o => Assert.Contains(o.GetCard().data, this.pool));
+            var picked = shown[1].GetCard().data.name;
+            StandInPointer.Click(shown[1].gameObject);
+            Click((UIButton)Get(view, "confirmBtn"));
+            this.ClickUntil("SelectGameProgressEvent");
+
+            Assert.Contains(picked, Names(this.game.cardCtrl.GetDeckCards()));
+            var saved = this.Saved();
+            Assert.Contains(picked, saved.deck.ConvertAll(c => c.key));
+            var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();
+            Assert.Equal(3, record.selectableCards.Count);
+            Assert.Equal(new[] { picked }, record.selectedCards);
+            var unlocked = Newtonsoft.Json.JsonConvert.DeserializeObject<UnlockedInfo>(File.ReadAllText(Path.Combine(this.folder, "Save", "unlocked.sav")));
+            Assert.Equal(new[] { "Prize" }, unlocked.unlockedCards);
+        }
+
+        /// <summary>The crowd pays the fight type's bonus plus the atmosphere times the stage's rate of the difficulty.</summary>
+        [Theory]
+        [InlineData(0, 18)]
+        [InlineData(-1, 14)]
+        public void SkippingTheRewardAddsNoCardButTheCrowdsCoinsForTheAtmosphereAtTheDifficultyCome(int difficulty, int coinsPerTenAtmosphere)
+        {
+            this.difficulty = difficulty;
+            this.StartRewardedFight();
+            var arena = this.game.arenaInfo.arenaData;
+            arena.bonusDatas.Add(new AtmosphereBonusData { fightType = FightType.General, bonusCoin = 10 });
+            arena.bonusDatas.Add(new AtmosphereBonusData { fightType = FightType.Elite, bonusCoin = 50 });
+            Set(arena, "coinCntPerAtmosList", new List<float> { 1.8f });
+            Set(arena, "coinCntPerAtmosListForRookie", new List<float> { 1.4f });
+            this.game.effectCtrl.throwCoinEffCtrl.throwCoinEffectInfos.Add(new ThrowCoinEffectInfo());
+            var deck = Names(this.game.cardCtrl.GetDeckCards());
+
+            var view = this.WinUntilRewards();
+            int atmosphere = this.game.arenaInfo.atmosphere;
+            Assert.True(atmosphere > 0);
+            Assert.Equal(0, this.game.arenaInfo.coinAmount);
+            Click((UIButton)Get(view, "skipBtn"));
+            this.ClickUntil("SelectGameProgressEvent");
+
+            int coins = Mathf.RoundToInt(atmosphere * coinsPerTenAtmosphere / 10f) + 10;
+            Assert.Equal(deck, Names(this.game.cardCtrl.GetDeckCards()));
+            var saved = this.Saved();
+            Assert.Equal(coins, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(coins, saved.arenaKeepInfo.totalGotCoinAmount);
+            Assert.Empty(saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().selectedCards);
+        }
+
+        /// <summary>
+        /// A mission the hero carries into the fight from the saved run: win within the first round for 15
+        /// coins, else lose every coin. It is settled after the win, dropped from the run, and the run saved.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 45)]
+        [InlineData(true, 0)]
+        public void AMissionCarriedIntoTheFightPaysWhenMetAndTakesTheCoinsWhenFailed(bool isLate, int coinsAfter)
+        {
+            var mission = ScriptableObject.CreateInstance<CharacterFlagData>();
+            mission.name = "WinFast";
+            Set(mission, "_buffStatus", CharacterFlagBuffStatus.Mission);
+            mission.parameters = new[] { nameof(CharacterFlagParams.RemoveOnEndFight) };
+            mission.functions.Add(new CharacterFlagFunction { _type = "MissionPass", _missionPassType = "WinInRounds", value = 1 });
+            mission.functions.Add(new CharacterFlagFunction { _type = "MissionReward", _missionResultType = "AddMoney", value = 15 });
+            mission.functions.Add(new CharacterFlagFunction { _type = "MissionFail", _missionResultType = "LostAllCoin" });
+            this.StartRewardedFight(this.SavedRunCarrying(mission, 30));
+            Assert.True(this.theHero.usingCharaFlags.HasFlag(mission));
+            if (isLate)
+            {
+                this.EndTurn();
+                this.RunUntil("PlayerRound");
+            }
+
+            var view = this.WinUntilRewards();
+            Assert.Equal(coinsAfter, this.game.arenaInfo.coinAmount);
+            Click((UIButton)Get(view, "skipBtn"));
+            this.ClickUntil("SelectGameProgressEvent");
+
+            var saved = this.Saved();
+            Assert.Equal(coinsAfter, saved.arenaKeepInfo.coinAmount);
+            Assert.Empty(saved.characterFlagKeepInfos);
+        }
+
+        /// <summary>
+        /// A boss offers five cards, then trinkets: one super rare and two others, none the hero holds. The picked
+        /// trinket takes a free slot, not a place in the deck; the hero heals to full for the next stage's intro.
+        /// </summary>
+        [Fact]
+        public void ABossOffersFiveCardsThenTrinketsNotHeldAndThePickedOneIsWornIntoTheNextStageAtFullHp()
+        {
+            var held = PoolCard("Ring", CardType.Trinket);
+            var crown = PoolCard("Crown", CardType.Trinket);
+            crown.cardRare = CardRare.SuperRare;
+            var items = ScriptableObject.CreateInstance<ItemDatabase>();
+            Set(items, "datas", new List<CardData> { held, crown, PoolCard("Amulet", CardType.Trinket), PoolCard("Bead", CardType.Trinket) });
+            this.StartRewardedFight(items);
+            this.game.fightCtrl.currentFightSetting.fightSetting.fightType = FightType.Boss;
+            this.game.gameProgressCtrl.SetCurrentEvent(new GameProgressEvent(16, GameProgressEventType.Boss));
+            this.game.arenaInfo.trinketCardDatas = new CardData[] { null, held, null };
+            this.theHero.SetHp(30);
+
+            var view = this.WinUntilRewards();
+            var cards = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
+            Assert.Equal(5, new HashSet<CardData>(cards.ConvertAll(o => o.GetCard().data)).Count);
+            Click((UIButton)Get(view, "skipBtn"));
+            StandIn.Step(1f / 30f);
+            for (int i = 0; i < 120 && !this.RewardsShown(); i++)
+            {
+                StandIn.Step(1f / 30f);
+            }
+            var trinkets = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
+            var offered = Names(trinkets.ConvertAll(o => o.GetCard()));
+            offered.Sort();
+            Assert.Equal(new[] { "Amulet", "Bead", "Crown" }, offered);
+            var picked = trinkets.Find(o => o.GetCard().data.name == "Crown");
+            StandInPointer.Click(picked.gameObject);
+            Click((UIButton)Get(view, "confirmBtn"));
+            this.ClickUntil("IntroduceTheArena");
+
+            var saved = this.Saved();
+            Assert.Equal(1, saved.indexOfStage);
+            Assert.Equal(new[] { "", "Ring", "Crown" }, saved.trinketCardDataStrs);
+            Assert.Equal(new[] { "Attack", "Defend" }, saved.deck.ConvertAll(o => o.key));
+            Assert.Equal(70, saved.hp);
+        }
+
+        /// <summary>
+        /// The shipped build ends on the eve of the final boss: beating the last stage's boss pays the crowd,
+        /// saves the run at the final stage and goes to the early-access ending, with no reward screen.
+        /// </summary>
+        [Fact]
+        public void OnTheSteamBuildBeatingTheLastStagesBossPaysTheCrowdThenEndsTheRunInsteadOfTheFinalBoss()
+        {
+            this.StartRewardedFight();
+            this.game.arenaInfo.arenaData.bonusDatas.Add(new AtmosphereBonusData { fightType = FightType.Boss, bonusCoin = 25 });
+            this.game.effectCtrl.throwCoinEffCtrl.throwCoinEffectInfos.Add(new ThrowCoinEffectInfo());
+            this.game.fightCtrl.currentFightSetting.fightSetting.fightType = FightType.Boss;
+            this.game.gameProgressCtrl.SetCurrentEvent(new GameProgressEvent(16, GameProgressEventType.Boss));
+            this.game.gameProgressCtrl.currentGameProgress.indexOfStage = ConstValue.FINAL_ARENA_IDX;
+
+            this.Play(this.attack, this.theEnemy.locationTile);
+            this.ClickUntil("EarlyAccessEndTheGame");
+
+            Assert.Equal(BuildVersion.Steam, MainController.instance.buildVersion);
+            Assert.Null(Get(MainController.instance.uiRootCtrl.uiRewardCardCtrl, "view"));
+            var saved = this.Saved();
+            Assert.Equal(ConstValue.MAX_ARENA_CNT, saved.indexOfStage);
+            Assert.Equal(GameProgressStatus.Normal, saved.status);
+            Assert.Equal(25, saved.arenaKeepInfo.coinAmount);
+        }
+
+        /// <summary>An item the crowd threw and nobody used is offered after the win: put in the pack, or sold.</summary>
+        [Theory]
+        [InlineData(true, 0)]
+        [InlineData(false, 10)]
+        public void AnItemLeftOnTheArenaIsOfferedAfterTheWinToPackOrElseSoldForHalfItsPrice(bool isPacked, int coins)
+        {
+            var potion = PoolCard("Potion", CardType.Item);
+            potion.price = 20;
+            this.StartRewardedFight();
+            this.game.itemCtrl.PutDownItemForce(this.FreeTileAwayFromEnemy(), new Card(potion));
+
+            Click((UIButton)Get(this.WinUntilRewards(), "skipBtn"));
+            var equip = MainController.instance.uiRootCtrl.uiDeckEquipCtrl;
+            for (int i = 0; i < 300 && !(bool)Get(equip, "isPlaying"); i++)
+            {
+                StandIn.Step(1f / 30f);
+            }
+            var offered = ((UICardItem[])Get(equip, "newCardItems"))[0];
+            Assert.Same(potion, offered.GetCard().data);
+            if (isPacked)
+            {
+                StandInPointer.Click(offered.gameObject);
+                StandInPointer.Click(((UIItemPackView)Get(equip, "itemPackView")).smallItems[0].gameObject);
+            }
+            Click((UIButton)Get(equip, "confirmBtn"));
+            this.ClickUntil("SelectGameProgressEvent");
+
+            var saved = this.Saved();
+            Assert.Equal(isPacked ? new[] { "Potion" } : new string[0], saved.itemPack.FindAll(o => o != null && !string.IsNullOrEmpty(o.key)).ConvertAll(o => o.key));
+            Assert.Equal(coins, saved.arenaKeepInfo.coinAmount);
+            Assert.Empty(this.game.itemCtrl.GetItemOfRewardsOnEndFight());
+        }
+
+        /// <summary>What the hero carries trims the offer (never below one card) or levels every offered card up.</summary>
+        [Theory]
+        [InlineData("SubRewardCardCnt", 1, 2, false)]
+        [InlineData("SubRewardCardCnt", 5, 1, false)]
+        [InlineData("FeatureIsLvupCard", 1, 3, true)]
+        public void TheHerosFlagsTrimTheOfferedCardsOrLevelThemUp(string flagType, int value, int offeredCount, bool isLevelled)
+        {
+            var flag = ScriptableObject.CreateInstance<CharacterFlagData>();
+            flag.name = flagType;
+            flag.parameters = new string[0];
+            flag.functions.Add(new CharacterFlagFunction { _type = flagType, value = value });
+            this.StartRewardedFight(this.SavedRunCarrying(flag, 0));
+            foreach (var card in this.pool)
+            {
+                card.levelupCard = PoolCard(card.name + "+", CardType.Action);
+                card.levelupCard.isLevelupCard = true;
+            }
+
+            var view = this.WinUntilRewards();
+            var shown = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
+            Assert.Equal(offeredCount, new HashSet<CardData>(shown.ConvertAll(o => o.GetCard().data)).Count);
+            Assert.All(shown, o => Assert.Equal(isLevelled, o.GetCard().data.isLevelupCard));
+        }
+
+        /// <summary>
+        /// A second click on the chosen card opens its level-up preview over the screen, which takes no input until
+        /// the preview is dismissed; the card taken is still the one offered, not its levelled form.
+        /// </summary>
+        [Fact]
+        public void ASecondClickOnTheChosenCardPreviewsItsLevelUpAndTheOfferedCardIsStillTheOneTaken()
+        {
+            this.StartRewardedFight();
+            foreach (var card in this.pool)
+            {
+                card.levelupCard = PoolCard(card.name + "+", CardType.Action);
+            }
+
+            var view = this.WinUntilRewards();
+            var chosen = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).Find(o => o.gameObject.activeSelf);
+            var picked = chosen.GetCard().data.name;
+            StandInPointer.Click(chosen.gameObject);
+            Assert.True(((CanvasGroup)Get(view, "hintLvupCanvasGroup")).alpha > 0f);
+            StandInPointer.Click(chosen.gameObject);
+            var preview = MainController.instance.uiRootCtrl.uiLvupCardCtrl;
+            StandIn.Frames(30, 1f / 30f);
+            Assert.True((bool)Get(preview, "isPlaying"));
+            Assert.False(view.rootCanvasGroup.interactable);
+            StandInPointer.Click(((Component)Get(preview, "view")).gameObject);
+            StandIn.Frames(30, 1f / 30f);
+            Assert.True(view.rootCanvasGroup.interactable);
+            Click((UIButton)Get(view, "confirmBtn"));
+            this.ClickUntil("SelectGameProgressEvent");
+
+            Assert.Equal(new[] { "Attack", "Defend", picked }, Names(this.game.cardCtrl.GetDeckCards()));
+        }
+    }
+}
