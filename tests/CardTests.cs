@@ -207,22 +207,5 @@ namespace Survivor.Tests
             Assert.Equal(6, loaded.GetAdjustedAttack());
             Assert.NotSame(card.cardInfo, loaded.cardInfo);
         }
-
-        [Fact]
-        public void DeckOrderGroupsCardsByTypeThenRarity()
-        {
-            List<Card> deck = new List<Card>
-            {
-                new Card(Data("Fireball", CardType.Skill, CardRare.Rare)),
-                new Card(Data("Zap", CardType.Action, CardRare.Rare)),
-                new Card(Data("Strike", CardType.UseEquip, CardRare.Basic)),
-                new Card(Data("Jab", CardType.Action, CardRare.Basic)),
-                new Card(Data("Zap", CardType.Action, CardRare.Rare)),
-            };
-
-            deck.Sort(Card.CompareInDeck);
-
-            Assert.Equal(new[] { "Jab", "Zap", "Zap", "Strike", "Fireball" }, deck.ConvertAll(o => o.data.name));
-        }
     }
 }

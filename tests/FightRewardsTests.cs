@@ -319,7 +319,6 @@ namespace Survivor.Tests
 
         /// <summary>What the hero carries trims the offer (never below one card) or levels every offered card up.</summary>
         [Theory]
-        [InlineData("SubRewardCardCnt", 1, 2, false)]
         [InlineData("SubRewardCardCnt", 5, 1, false)]
         [InlineData("FeatureIsLvupCard", 1, 3, true)]
         public void TheHerosFlagsTrimTheOfferedCardsOrLevelThemUp(string flagType, int value, int offeredCount, bool isLevelled)

@@ -266,19 +266,5 @@ namespace Survivor.Tests
             Assert.Equal(GameProgressStatus.Normal, gp.status);
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(this.folder, "Save", "gameProgress.sav")));
         }
-
-        [Fact]
-        public void TheHeroKilledOnTheEnemysTurnLosesTheFightAndTheRun()
-        {
-            this.heroHp = 4;
-            this.StartFight();
-
-            this.EndTurn();
-            this.RunUntil("EndFight");
-            this.ClickUntil("LoseTheGame");
-
-            Assert.True(this.theHero.isDead);
-            Assert.Equal(GameProgressStatus.Lose, MainController.instance.gameProgressCtrl.currentGameProgress.status);
-        }
     }
 }

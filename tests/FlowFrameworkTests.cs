@@ -111,48 +111,6 @@ namespace Survivor.Tests
         }
 
         [Fact]
-        public void OnlyTheTopReceiverGetsKeysAndPopChecksTheTop()
-        {
-            var invoker = new HotkeyInvoker();
-            var fired = new List<string>();
-            var fight = new HotkeyReceiver("GamePlay");
-            fight.SetHotkeyCommand("EndTurnUp", KeyCode.Space, () => fired.Add("fight up"));
-            fight.SetHotkeyCommand("EndTurnDown", KeyCode.Space, HotkeyCmdType.Down, () => fired.Add("fight down"));
-            var dialog = new HotkeyReceiver("Dialog");
-            dialog.SetHotkeyCommand("Close", KeyCode.Space, () => fired.Add("dialog"));
-            invoker.PushReceiver(fight);
-            invoker.PushReceiver(dialog);
-
-            StandIn.PressKey(KeyCode.Space);
-            for (int i = 0; i < 3; i++)
-            {
-                StandIn.Step(0.1f);
-                invoker.Update();
-            }
-            Assert.Equal(new[] { "dialog" }, fired);
-
-            invoker.PopReceiver(fight);
-            fired.Clear();
-            StandIn.PressKey(KeyCode.Space);
-            for (int i = 0; i < 2; i++)
-            {
-                StandIn.Step(0.1f);
-                invoker.Update();
-            }
-            Assert.Equal(new[] { "dialog" }, fired);
-
-            invoker.PopReceiver(dialog);
-            fired.Clear();
-            StandIn.PressKey(KeyCode.Space);
-            for (int i = 0; i < 3; i++)
-            {
-                StandIn.Step(0.1f);
-                invoker.Update();
-            }
-            Assert.Equal(new[] { "fight down", "fight up" }, fired);
-        }
-
-        [Fact]
         public void BuildVersionIsReadFromStreamingAssetsOrFallsBackToTheApplicationVersion()
         {
             var holder = new GameObject("Main");

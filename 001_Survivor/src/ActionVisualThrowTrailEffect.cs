@@ -7,8 +7,5 @@ namespace Survivor
         /// index matches the value; None shows no trail.
         /// </summary>
         None,
-        Normal,
-        Fire,
-        Magic,
     }
 }
