@@ -26,13 +26,6 @@ namespace UnityEngine
             get { return scaledTotal; }
         }
 
-
-
-        public static int frameCount
-        {
-            get { return (int)StandIn.frame; }
-        }
-
         public static float timeScale
         {
             get { return scale; }
