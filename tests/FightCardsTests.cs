@@ -340,8 +340,8 @@ namespace Survivor.Tests
             });
             var strings = StringDB_CardFlag.instance;
             var texts = (List<StringData>)Get(strings, "localization") ?? strings.datas;
-            texts.Add(new StringData { key = "Push", value = "Push" });
-            texts.Add(new StringData { key = "PushDesc", value = "Push the target {0} tile." });
+            texts.Insert(0, new StringData { key = "Push", value = "Push" });
+            texts.Insert(1, new StringData { key = "PushDesc", value = "Push the target {0} tile." });
 
             StandInPointer.Enter(this.Ui.uiCardView.usingCardItems.Find(item => item.GetCard().data == bash).gameObject);
 

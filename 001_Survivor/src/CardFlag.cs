@@ -57,7 +57,7 @@ namespace Survivor
             }
 
             string key = this.flag.ToString();
-            return db.datas.Exists(o => o.key == key);
+            return db.GetStringGroup(key).Count > 0;
         }
 
         public string GetKeyword()
