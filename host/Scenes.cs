@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using DrabeVan;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Serialization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,8 +10,8 @@ namespace Survivor.Host
     /// <summary>
     /// What the game's two scenes hold, in place of Unity's scene files: the root components and the
     /// assets that carry data. Every other serialized field gets a blank placeholder from the engine
-    /// stand-in when the scene wakes. Asset field values come from the data files beside the main code
-    /// (001_Survivor/Data/Assets/NAME.json), never from this code.
+    /// stand-in when the scene wakes. Field values come from the data files beside the main code
+    /// (001_Survivor/Data: Scenes/, Prefabs/, Assets/; see DataLoader), never from this code.
     /// </summary>
     public static class Scenes
     {
@@ -47,6 +44,7 @@ namespace Survivor.Host
             Application.dataPath = data;
             Application.streamingAssetsPath = Path.Combine(data, "StreamingAssets");
             StandIn.SceneBuilder = Build;
+            DataLoader.Clear();
         }
 
         public static void Build(string scene, LoadSceneMode mode)
@@ -64,11 +62,11 @@ namespace Survivor.Host
                     Asset<StringDB_CardType>("StringDB_CardType"),
                     Asset<StringDB_CharacterMurmur>("StringDB_CharacterMurmur"),
                 };
-                StandIn.SceneObject("MainController", typeof(MainController));
+                DataLoader.SceneObjects(scene, StandIn.SceneObject("MainController", typeof(MainController)));
             }
             else if (scene == GameScenes.GamePlay)
             {
-                StandIn.SceneObject("GamePlayController", typeof(GamePlayController));
+                DataLoader.SceneObjects(scene, StandIn.SceneObject("GamePlayController", typeof(GamePlayController)));
             }
             else
             {
@@ -90,54 +88,12 @@ namespace Survivor.Host
             return (bool)playing.GetValue(main.uiRootCtrl.uiMainMenuCtrl);
         }
 
-        /// <summary>
-        /// An asset the scene holds, named NAME: a new instance with its serialized fields read from
-        /// Assets/NAME.json in the data folder when that file exists.
-        /// </summary>
+        /// <summary>An asset the scene holds, named NAME (see DataLoader): the one that a field of its type gets.</summary>
         public static T Asset<T>(string name) where T : ScriptableObject
         {
-            T asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            string path = Path.Combine(DataFolder, "Assets", name + ".json");
-            if (File.Exists(path))
-            {
-                JsonSerializerSettings settings = new JsonSerializerSettings
-                {
-                    ContractResolver = new SerializedFields(),
-                    ObjectCreationHandling = ObjectCreationHandling.Replace
-                };
-                JsonConvert.PopulateObject(File.ReadAllText(path), asset, settings);
-            }
+            T asset = (T)DataLoader.Asset(typeof(T), name);
             StandIn.SceneAsset(asset);
             return asset;
-        }
-
-        /// <summary>Reads the fields Unity serializes (public or [SerializeField], not static or [NonSerialized]).</summary>
-        private sealed class SerializedFields : DefaultContractResolver
-        {
-            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
-            {
-                List<MemberInfo> members = new List<MemberInfo>();
-                for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
-                {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-                        {
-                            members.Add(f);
-                        }
-                    }
-                }
-                return members;
-            }
-
-            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
-            {
-                JsonProperty property = base.CreateProperty(member, memberSerialization);
-                property.Readable = true;
-                property.Writable = true;
-                return property;
-            }
         }
     }
 }

@@ -45,11 +45,6 @@ namespace Survivor.Tests
                 items[i] = StandIn.SceneObject("Reward" + i, typeof(UICardItem)).GetComponent<UICardItem>();
             }
             Set(rewardView.GetComponent<UIRewardCardView>(), "rewardCardItems", items);
-            var equip = StandIn.SceneObject(nameof(UIDeckEquipController), typeof(UIDeckEquipController)).GetComponent<UIDeckEquipController>();
-            Set(equip, "newCardItems", new[] { StandIn.SceneObject("New0", typeof(UICardItem)).GetComponent<UICardItem>() });
-            var pack = StandIn.SceneObject(nameof(UIItemPackView), typeof(UIItemPackView)).GetComponent<UIItemPackView>();
-            pack.smallItems = new[] { StandIn.SceneObject("Slot0", typeof(UISmallItem)).GetComponent<UISmallItem>() };
-            Set(equip, "itemPackView", pack);
             var dialogButtons = new[] { StandIn.SceneObject("Yes", typeof(UIButton)).GetComponent<UIButton>() };
             this.enemyHp = 6;
             this.StartFight();

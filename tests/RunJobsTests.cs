@@ -174,10 +174,6 @@ namespace Survivor.Tests
             var store = View(typeof(UIStoreView), ("sellCardItems", typeof(UIStoreSellItem), 6),
                 ("functionBtns", typeof(UIStoreFunBtn), 3), ("trinketItems", typeof(UIStoreTrinketItem), 3));
             store.GetComponent<UIStoreView>().itemPackView = View(typeof(UIItemPackView), ("smallItems", typeof(UISmallItem), 2)).GetComponent<UIItemPackView>();
-            View(typeof(UIDeckEquipController), ("newCardItems", typeof(UICardItem), 3));
-            var playerInfo = StandIn.SceneObject(nameof(UIPlayerInfoView), typeof(UIPlayerInfoView));
-            playerInfo.GetComponent<UIPlayerInfoView>().itemPackView = View(typeof(UIItemPackView), ("smallItems", typeof(UISmallItem), 2)).GetComponent<UIItemPackView>();
-            Set(StandIn.SceneObject(nameof(UIPlayerInfoController), typeof(UIPlayerInfoController)).GetComponent<UIPlayerInfoController>(), "viewPrefab", playerInfo);
             return new (string, GameObject)[]
             {
                 ("uiGameProgressCtrl", MapView()),

@@ -26,5 +26,16 @@ namespace Survivor.Tests
             Assert.Equal("English", main.localizationCtrl.GetCurrentLanguageValue());
             Assert.Equal("New Game", StringDB_UI.instance.GetLocString("UIMainMenu_StartGame"));
         }
+
+        [Fact]
+        public void TheExampleInputPlayedThroughTheHostTurnsTheMusicDownInTheSavedOptionsAndQuits()
+        {
+            var example = Path.Combine(Scenes.DataFolder, "..", "..", "host", "example.input");
+
+            Assert.Equal(0, Program.Main(new[] { "--save", this.folder, "--input", example }));
+
+            Assert.True(StandIn.QuitRequested);
+            Assert.Contains("\"bgmValue\": 0.3", File.ReadAllText(Path.Combine(this.folder, "Save", "option.sav")));
+        }
     }
 }

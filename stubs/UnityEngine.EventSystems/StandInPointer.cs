@@ -26,11 +26,36 @@ namespace UnityEngine.EventSystems
             Send<IPointerExitHandler>(target, (h, e) => h.OnPointerExit(e));
         }
 
+        public static void Down(GameObject target)
+        {
+            Send<IPointerDownHandler>(target, (h, e) => h.OnPointerDown(e));
+        }
+
+        public static void Up(GameObject target)
+        {
+            Send<IPointerUpHandler>(target, (h, e) => h.OnPointerUp(e));
+        }
+
+        /// <summary>A drag of the item, held over the point at, dropped there on the object onto: begin drag, drag, drop, end drag.</summary>
+        public static void DragAndDrop(GameObject item, GameObject onto, Vector2 at)
+        {
+            Send<IBeginDragHandler>(item, (h, e) => h.OnBeginDrag(e), at, item);
+            Send<IDragHandler>(item, (h, e) => h.OnDrag(e), at, item);
+            Send<IDropHandler>(onto, (h, e) => h.OnDrop(e), at, item);
+            Send<IEndDragHandler>(item, (h, e) => h.OnEndDrag(e), at, item);
+        }
+
         private static void Send<T>(GameObject target, Action<T, PointerEventData> call)
+        {
+            Send(target, call, Input.mousePosition, null);
+        }
+
+        private static void Send<T>(GameObject target, Action<T, PointerEventData> call, Vector2 at, GameObject dragged)
         {
             PointerEventData eventData = new PointerEventData(EventSystem.current);
             eventData.button = PointerEventData.InputButton.Left;
-            eventData.position = Input.mousePosition;
+            eventData.position = at;
+            eventData.pointerDrag = dragged;
             for (Transform t = target.transform; t != null; t = t.parent)
             {
                 List<T> handlers = new List<T>();

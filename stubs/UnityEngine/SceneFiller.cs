@@ -9,8 +9,9 @@ namespace UnityEngine
 {
     /// <summary>Fills unset serialized fields as a scene file would hold them, with blanks that are never data: a
     /// component gets the scene's one object of that type, else a new one on its own GameObject (engine components,
-    /// game widgets that the code holds several of, and the parts of such widgets always get a new one); a GameObject a blank
-    /// prefab whose instances get the component the code asks them for; a ScriptableObject the scene's one asset of
+    /// game widgets that the code holds several of, and the parts of such widgets always get a new one); a GameObject a live
+    /// part of the scene or of its holder's prefab (a panel, a backdrop), but a field named as a prefab, and any GameObject
+    /// of an asset, a blank prefab; either gets the component the code asks it for; a ScriptableObject the scene's one asset of
     /// that type, else a new one; sprites, clips and the like blank ones; strings ""; lists and arrays empty, but the
     /// empty slots of an array of engine components that the code sized (digit views) each a new one; a
     /// [Serializable] class a new instance, filled the same way. An abstract engine component (e.g. a Graphic) gets its
@@ -30,15 +31,15 @@ namespace UnityEngine
 
         private static readonly Dictionary<Assembly, HashSet<Type>> plural = new Dictionary<Assembly, HashSet<Type>>();
 
-        /// <summary>Where a placeholder component goes: a root of the loading scene (parent null, inScene), a child of a
-        /// placeholder prefab or its instance (parent), or a prefab of its own (neither, for assets).</summary>
+        /// <summary>Where a placeholder component goes: a child of the part it belongs to, of a placeholder prefab or of its
+        /// instance (parent), else a root of the loading scene (inScene), or a prefab of its own (neither, for assets).</summary>
         private sealed class Where
         {
             internal bool inScene;
             /// <summary>Filling a data asset the host or a test loaded: its links to other assets are data, and an unset one stays None.</summary>
             internal bool inData;
             internal GameObject parent;
-            internal readonly List<Component> holders = new List<Component>();
+            internal List<Component> holders = new List<Component>();
         }
 
         internal static GameObject NewSceneObject(string name, Type[] components)
@@ -57,13 +58,35 @@ namespace UnityEngine
             loadingAssets.Add(asset);
         }
 
+        internal static void AddDataAsset(ScriptableObject asset)
+        {
+            loadingAssets.Add(asset);
+        }
+
+        internal static GameObject Part(GameObject parent, string name)
+        {
+            GameObject go = Holder(name, new Where { parent = parent });
+            go.isPrefab = parent == null;
+            return go;
+        }
+
+        internal static void FillPrefab(GameObject prefab)
+        {
+            foreach (Component c in Components(prefab))
+            {
+                Where where = new Where { parent = c.gameObject };
+                where.holders.Add(c);
+                FillFields(c, where, 0);
+            }
+        }
+
         internal static void WakeScene()
         {
             foreach (GameObject root in loading.ToArray())
             {
                 foreach (Component c in Components(root))
                 {
-                    Where where = new Where { inScene = true };
+                    Where where = new Where { inScene = true, parent = c.gameObject };
                     where.holders.Add(c);
                     FillFields(c, where, 0);
                 }
@@ -160,6 +183,7 @@ namespace UnityEngine
         /// <summary>Fills the fields of the game's own classes; the engine stand-in's classes keep their own defaults.</summary>
         private static void FillFields(object target, Where where, int depth)
         {
+            where = UnderRootGroup(target, where, depth);
             for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -176,6 +200,31 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        /// <summary>A screen's root canvas group (a field named so) holds the screen's other parts, so that hiding or fading
+        /// the group hides them: it is filled first, and the other parts go under its object.</summary>
+        private static Where UnderRootGroup(object target, Where where, int depth)
+        {
+            FieldInfo root = target is Component ? target.GetType().GetField("rootCanvasGroup", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
+            if (root == null || root.FieldType != typeof(CanvasGroup) || !IsSerialized(root))
+            {
+                return where;
+            }
+            CanvasGroup group = (CanvasGroup)root.GetValue(target);
+            if (group == null)
+            {
+                // Parts that a data file gave the screen before it was filled move under the group too.
+                Transform[] parts = ((Component)target).transform.children.ToArray();
+                group = (CanvasGroup)Placeholder(root.FieldType, null, root.Name, where, depth);
+                root.SetValue(target, group);
+                foreach (Transform part in parts)
+                {
+                    part.parent.children.Remove(part);
+                    part.AttachSilently(group.transform);
+                }
+            }
+            return new Where { inScene = where.inScene, inData = where.inData, parent = group.gameObject, holders = where.holders };
         }
 
         private static object Placeholder(Type type, object value, string name, Where where, int depth)
@@ -221,6 +270,10 @@ namespace UnityEngine
             if (type == null || type.IsAbstract || type.IsInterface || IsEngineBase(type))
             {
                 return null;
+            }
+            if (type == typeof(GameObject) && name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+            {
+                return Holder(name, where);
             }
             if (type == typeof(GameObject))
             {
@@ -284,9 +337,10 @@ namespace UnityEngine
             {
                 return Holder(name, where).transform;
             }
+            bool shared = false;
             if (type.Assembly != typeof(Object).Assembly)
             {
-                bool shared = where.inScene && !IsPlural(type);
+                shared = where.inScene && !IsPlural(type);
                 foreach (Component holder in where.holders)
                 {
                     shared = shared && !IsPlural(holder.GetType());
@@ -304,14 +358,24 @@ namespace UnityEngine
                     return found;
                 }
             }
-            Component c = Holder(name, where).AddComponent(type);
+            // The scene's one component of a type is an object of the scene's own; a widget is a part of its holder.
+            Component c = Holder(name, shared && IsManager(type) ? new Where { inScene = true } : where).AddComponent(type);
             if (type.Assembly != typeof(Object).Assembly)
             {
+                // The parts of a part are its children, as a widget's button and label are.
+                Where inside = new Where { inScene = where.inScene, inData = where.inData, parent = c.gameObject, holders = where.holders };
                 where.holders.Add(c);
-                FillFields(c, where, 0);
+                FillFields(c, inside, 0);
                 where.holders.Remove(c);
             }
             return c;
+        }
+
+        /// <summary>The game names its scene-wide parts controllers (and helpers): each an object of the scene of its own,
+        /// which every holder reaches; any other shared component is a part of its first holder's object.</summary>
+        private static bool IsManager(Type type)
+        {
+            return type.Name.EndsWith("Controller") || type.Name.EndsWith("Helper");
         }
 
         /// <summary>A component type the game's code holds several of somewhere (two serialized fields of it in one class, or
@@ -378,14 +442,14 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(name, true);
             go.isPlaceholder = true;
-            if (where.inScene)
+            if (where.parent != null)
+            {
+                go.transform.AttachSilently(where.parent.transform);
+            }
+            else if (where.inScene)
             {
                 go.isPrefab = true;
                 loading.Add(go);
-            }
-            else if (where.parent != null)
-            {
-                go.transform.AttachSilently(where.parent.transform);
             }
             else
             {

@@ -98,6 +98,26 @@ namespace UnityEngine
             SceneFiller.AddAsset(asset);
         }
 
+        /// <summary>An asset that a data file links to: filled with the scene's assets (its own unset links stay empty),
+        /// but not the asset that a field of its type gets.</summary>
+        public static void DataAsset(ScriptableObject asset)
+        {
+            SceneFiller.AddDataAsset(asset);
+        }
+
+        /// <summary>A blank object that gets the components the code asks it for, as the scene filler's are: a child of
+        /// the parent (a part of a scene object or prefab), or with no parent a prefab.</summary>
+        public static GameObject Part(GameObject parent, string name)
+        {
+            return SceneFiller.Part(parent, name);
+        }
+
+        /// <summary>Fills the serialized fields that a prefab's components leave unset, as a prefab file would hold them.</summary>
+        public static void FillPrefab(GameObject prefab)
+        {
+            SceneFiller.FillPrefab(prefab);
+        }
+
         /// <summary>Ends loading: fills every serialized field left unset with a blank placeholder (see SceneFiller),
         /// then wakes the scene's objects in creation order.</summary>
         public static void WakeScene()
@@ -216,6 +236,29 @@ namespace UnityEngine
         internal static void Unregister(GameObject go)
         {
             objects.Remove(go);
+        }
+
+        /// <summary>The live objects of the scenes in hierarchy order: each root in creation order, its children depth first.</summary>
+        public static List<GameObject> SceneObjects()
+        {
+            List<GameObject> list = new List<GameObject>();
+            foreach (GameObject go in objects)
+            {
+                if (!go.isDestroyed && go.transform.parent == null && !go.isPrefab)
+                {
+                    AddWithChildren(go, list);
+                }
+            }
+            return list;
+        }
+
+        private static void AddWithChildren(GameObject go, List<GameObject> list)
+        {
+            list.Add(go);
+            foreach (Transform child in go.transform.children)
+            {
+                AddWithChildren(child.gameObject, list);
+            }
         }
 
         /// <summary>The live GameObjects in creation order.</summary>

@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Survivor.Host
+{
+    /// <summary>
+    /// The player's mouse and keyboard, as Unity's input and event system deliver them: actions read from a file,
+    /// one a line (see README.md), each played through the event system and printed before the game's own log of it.
+    /// </summary>
+    public sealed class PlayerInput
+    {
+        private const float FrameTime = 1f / 30f;
+
+        private static readonly string[] Verbs = { "wait", "click", "press", "hover", "leave", "drag", "key", "type", "set", "look" };
+
+        private readonly List<string> lines = new List<string>();
+
+        /// <summary>The frames the actions have played.</summary>
+        public int Frames { get; private set; }
+
+        /// <summary>Reads the actions from the file, or from standard input for "-"; an unknown line is an error.</summary>
+        public PlayerInput(string file)
+        {
+            string text = file == "-" ? Console.In.ReadToEnd() : File.ReadAllText(file);
+            foreach (string raw in text.Split('\n'))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                string verb = line.Split(' ')[0];
+                if (Array.IndexOf(Verbs, verb) < 0)
+                {
+                    throw new FormatException("unknown input line: " + line);
+                }
+                this.lines.Add(line);
+            }
+        }
+
+        /// <summary>Plays every action in order, stepping a frame after each so that the game answers it.</summary>
+        public void Play()
+        {
+            foreach (string line in this.lines)
+            {
+                Console.WriteLine("[Input] " + line);
+                List<string> words = Words(line);
+                string verb = words[0];
+                if (verb == "wait")
+                {
+                    this.Step(Seconds(words, 1));
+                    continue;
+                }
+                if (verb == "look")
+                {
+                    Look();
+                }
+                else if (verb == "key")
+                {
+                    StandIn.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1)));
+                }
+                else if (verb == "click" && words.Count == 1)
+                {
+                    StandIn.ClickMouse(0);
+                }
+                else
+                {
+                    GameObject target = Find(Arg(words, 1));
+                    if (target == null)
+                    {
+                        Console.WriteLine("[Input] found no active object " + Arg(words, 1));
+                    }
+                    else
+                    {
+                        this.Act(verb, target, words);
+                    }
+                }
+                this.Step(FrameTime);
+            }
+        }
+
+        private void Act(string verb, GameObject target, List<string> words)
+        {
+            switch (verb)
+            {
+                case "click":
+                    StandInPointer.Click(target);
+                    break;
+                case "press":
+                    StandInPointer.Down(target);
+                    this.Step(Seconds(words, 2));
+                    StandInPointer.Up(target);
+                    break;
+                case "hover":
+                    StandInPointer.Enter(target);
+                    break;
+                case "leave":
+                    StandInPointer.Exit(target);
+                    break;
+                case "drag":
+                    GameObject onto = Find(Arg(words, 2));
+                    if (onto == null)
+                    {
+                        Console.WriteLine("[Input] found no active object " + Arg(words, 2));
+                        break;
+                    }
+                    StandInPointer.DragAndDrop(target, onto, ScreenPoint(onto));
+                    break;
+                case "type":
+                    TMP_InputField field = target.GetComponentInChildren<TMP_InputField>();
+                    field.text = Arg(words, 2);
+                    field.onEndEdit.Invoke(field.text);
+                    break;
+                case "set":
+                    target.GetComponentInChildren<Slider>().value = float.Parse(Arg(words, 2), CultureInfo.InvariantCulture);
+                    break;
+            }
+        }
+
+        private void Step(float seconds)
+        {
+            for (float t = 0f; t < seconds - 0.0001f && !StandIn.QuitRequested; t += FrameTime)
+            {
+                StandIn.Step(FrameTime);
+                this.Frames++;
+            }
+        }
+
+        /// <summary>A line's words: a word in double quotes may hold spaces; the last word of a line takes the rest of it.</summary>
+        private static List<string> Words(string line)
+        {
+            List<string> words = new List<string>();
+            int arity = line.StartsWith("drag ") || line.StartsWith("type ") || line.StartsWith("press ") || line.StartsWith("set ") ? 3 : 2;
+            int i = 0;
+            while (i < line.Length)
+            {
+                if (line[i] == ' ')
+                {
+                    i++;
+                    continue;
+                }
+                int end;
+                if (line[i] == '"')
+                {
+                    end = line.IndexOf('"', i + 1);
+                    end = end < 0 ? line.Length : end;
+                    words.Add(line.Substring(i + 1, end - i - 1));
+                    i = end + 1;
+                    continue;
+                }
+                end = words.Count == arity - 1 ? line.Length : line.IndexOf(' ', i);
+                end = end < 0 ? line.Length : end;
+                words.Add(line.Substring(i, end - i).Trim());
+                i = end;
+            }
+            return words;
+        }
+
+        private static string Arg(List<string> words, int index)
+        {
+            if (index >= words.Count)
+            {
+                throw new FormatException("input line lacks a word: " + string.Join(" ", words));
+            }
+            return words[index];
+        }
+
+        private static float Seconds(List<string> words, int index)
+        {
+            return float.Parse(Arg(words, index), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The object that WHAT (or WHAT#N, the N-th) names: an active object named so ("name" or "parent/name") or showing
+        /// the text (its own or a child's), taken to the part of it that takes the player's input.
+        /// </summary>
+        private static GameObject Find(string what)
+        {
+            int nth = 1;
+            int hash = what.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(what.Substring(hash + 1), out nth))
+            {
+                what = what.Substring(0, hash);
+            }
+            else
+            {
+                nth = 1;
+            }
+            List<GameObject> found = new List<GameObject>();
+            foreach (GameObject go in StandIn.SceneObjects())
+            {
+                if (!go.activeInHierarchy || (go.name != what && Path(go) != what && Text(go, false) != what))
+                {
+                    continue;
+                }
+                GameObject input = InputPart(go);
+                for (Transform up = go.transform.parent; input == null && up != null; up = up.parent)
+                {
+                    input = TakesInput(up.gameObject) ? up.gameObject : null;
+                }
+                if (input != null && !found.Contains(input))
+                {
+                    found.Add(input);
+                }
+            }
+            return nth >= 1 && nth <= found.Count ? found[nth - 1] : null;
+        }
+
+        /// <summary>The object itself if it takes input, else its first active descendant that does (else the caller asks its parents).</summary>
+        private static GameObject InputPart(GameObject go)
+        {
+            if (TakesInput(go))
+            {
+                return go;
+            }
+            foreach (Transform child in go.transform)
+            {
+                GameObject part = child.gameObject.activeInHierarchy ? InputPart(child.gameObject) : null;
+                if (part != null)
+                {
+                    return part;
+                }
+            }
+            return null;
+        }
+
+        private static bool TakesInput(GameObject go)
+        {
+            for (Transform up = go.transform; up != null; up = up.parent)
+            {
+                foreach (CanvasGroup group in up.gameObject.GetComponents<CanvasGroup>())
+                {
+                    if (group.isActiveAndEnabled && !group.blocksRaycasts)
+                    {
+                        return false;
+                    }
+                }
+            }
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                Behaviour b = c as Behaviour;
+                bool handles = c is IPointerClickHandler || c is IPointerDownHandler || c is IPointerEnterHandler || c is IBeginDragHandler
+                    || c is IDropHandler || c is Slider || c is TMP_InputField;
+                if (handles && (b == null || b.isActiveAndEnabled))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The text the object shows: its own, else a child's; with nearby, else its parent's (a button's label beside it).</summary>
+        private static string Text(GameObject go, bool nearby)
+        {
+            TMP_Text own = go.GetComponents<TMP_Text>().Length > 0 ? go.GetComponents<TMP_Text>()[0] : null;
+            if (own != null && !string.IsNullOrEmpty(own.text))
+            {
+                return own.text;
+            }
+            foreach (Transform child in go.transform)
+            {
+                TMP_Text[] texts = child.gameObject.activeInHierarchy ? child.gameObject.GetComponents<TMP_Text>() : new TMP_Text[0];
+                if (texts.Length > 0 && !string.IsNullOrEmpty(texts[0].text))
+                {
+                    return texts[0].text;
+                }
+            }
+            Transform parent = go.transform.parent;
+            return nearby && parent != null ? Text(parent.gameObject, false) : null;
+        }
+
+        /// <summary>The object's name, behind its parent's: "parent/name", as Find takes it.</summary>
+        private static string Path(GameObject go)
+        {
+            Transform parent = go.transform.parent;
+            return parent == null ? go.name : parent.name + "/" + go.name;
+        }
+
+        /// <summary>Where the pointer is over the object: a UI object's own position, a world object's through the main camera.</summary>
+        private static Vector2 ScreenPoint(GameObject go)
+        {
+            Camera cam = Camera.main;
+            Vector3 at = go.transform.position;
+            return go.transform is RectTransform || cam == null ? (Vector2)at : (Vector2)cam.WorldToScreenPoint(at);
+        }
+
+        /// <summary>Prints each active object that takes the player's input, with its name and the text it shows.</summary>
+        public static void Look()
+        {
+            foreach (GameObject go in StandIn.SceneObjects())
+            {
+                if (go.activeInHierarchy && TakesInput(go))
+                {
+                    string text = Text(go, true);
+                    Console.WriteLine("[Look] " + Path(go) + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
+                }
+            }
+        }
+    }
+}
