@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -118,9 +119,22 @@ namespace Survivor.Host
 
         private static void Populate(JToken json, object target)
         {
+            KeepNone(json, target);
             using (JsonReader reader = json.CreateReader())
             {
                 serializer.Populate(reader, target);
+            }
+        }
+
+        /// <summary>A field that the file sets to null holds None: the stand-in leaves it empty.</summary>
+        private static void KeepNone(JToken json, object target)
+        {
+            foreach (JProperty property in ((JObject)json).Properties())
+            {
+                if (property.Value.Type == JTokenType.Null)
+                {
+                    StandIn.KeepNone(target, property.Name);
+                }
             }
         }
 
@@ -195,11 +209,13 @@ namespace Survivor.Host
                     throw new InvalidDataException("[DataLoader] a " + objectType.Name + " is not a part of an object: " + reader.Path);
                 }
                 GameObject part = StandIn.Part(owner, FieldName(reader.Path));
-                Component c = part.GetComponent(objectType) ?? part.AddComponent(objectType);
+                Component c = Array.Find(part.GetComponents<Component>(), objectType.IsInstanceOfType) ?? part.AddComponent(objectType);
                 owners.Push(part);
                 try
                 {
-                    serializer.Populate(reader, c);
+                    JObject json = JObject.Load(reader);
+                    KeepNone(json, c);
+                    serializer.Populate(json.CreateReader(), c);
                 }
                 finally
                 {
@@ -254,10 +270,18 @@ namespace Survivor.Host
                 return members;
             }
 
-            /// <summary>An engine object is read by its fields, even one that lists objects (an ObjectPool).</summary>
+            /// <summary>An engine object is read by its fields, even one that lists objects (an ObjectPool); a class with no
+            /// constructor that takes nothing is made without one, as the engine makes it.</summary>
             protected override JsonContract CreateContract(Type objectType)
             {
-                return typeof(Object).IsAssignableFrom(objectType) ? this.CreateObjectContract(objectType) : base.CreateContract(objectType);
+                JsonContract contract = typeof(Object).IsAssignableFrom(objectType) ? this.CreateObjectContract(objectType) : base.CreateContract(objectType);
+                JsonObjectContract plain = contract as JsonObjectContract;
+                if (plain != null && !objectType.IsValueType && objectType.GetConstructor(Type.EmptyTypes) == null && !objectType.IsAbstract)
+                {
+                    plain.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+                    plain.OverrideCreator = null;
+                }
+                return contract;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

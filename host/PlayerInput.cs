@@ -71,7 +71,7 @@ namespace Survivor.Host
                 }
                 else
                 {
-                    GameObject target = Find(Arg(words, 1));
+                    GameObject target = Find(Arg(words, 1), verb == "hover" || verb == "leave" ? Hover : verb == "drag" ? DragFrom : Click);
                     if (target == null)
                     {
                         Console.WriteLine("[Input] found no active object " + Arg(words, 1));
@@ -104,7 +104,7 @@ namespace Survivor.Host
                     StandInPointer.Exit(target);
                     break;
                 case "drag":
-                    GameObject onto = Find(Arg(words, 2));
+                    GameObject onto = Find(Arg(words, 2), DropOn);
                     if (onto == null)
                     {
                         Console.WriteLine("[Input] found no active object " + Arg(words, 2));
@@ -180,7 +180,7 @@ namespace Survivor.Host
         /// The object that WHAT (or WHAT#N, the N-th) names: an active object named so ("name" or "parent/name") or showing
         /// the text (its own or a child's), taken to the part of it that takes the player's input.
         /// </summary>
-        private static GameObject Find(string what)
+        private static GameObject Find(string what, Func<Component, bool> takes)
         {
             int nth = 1;
             int hash = what.LastIndexOf('#');
@@ -199,10 +199,10 @@ namespace Survivor.Host
                 {
                     continue;
                 }
-                GameObject input = InputPart(go);
+                GameObject input = InputPart(go, takes);
                 for (Transform up = go.transform.parent; input == null && up != null; up = up.parent)
                 {
-                    input = TakesInput(up.gameObject) ? up.gameObject : null;
+                    input = TakesInput(up.gameObject, takes) ? up.gameObject : null;
                 }
                 if (input != null && !found.Contains(input))
                 {
@@ -212,16 +212,41 @@ namespace Survivor.Host
             return nth >= 1 && nth <= found.Count ? found[nth - 1] : null;
         }
 
-        /// <summary>The object itself if it takes input, else its first active descendant that does (else the caller asks its parents).</summary>
-        private static GameObject InputPart(GameObject go)
+        private static bool Click(Component c)
         {
-            if (TakesInput(go))
+            return c is IPointerClickHandler || c is IPointerDownHandler || c is Slider || c is TMP_InputField;
+        }
+
+        private static bool Hover(Component c)
+        {
+            return c is IPointerEnterHandler || c is IPointerExitHandler;
+        }
+
+        private static bool DragFrom(Component c)
+        {
+            return c is IBeginDragHandler || c is IDragHandler;
+        }
+
+        private static bool DropOn(Component c)
+        {
+            return c is IDropHandler || c is IEndDragHandler || Click(c);
+        }
+
+        private static bool Any(Component c)
+        {
+            return Click(c) || Hover(c) || DragFrom(c) || DropOn(c);
+        }
+
+        /// <summary>The object itself if it takes input, else its first active descendant that does (else the caller asks its parents).</summary>
+        private static GameObject InputPart(GameObject go, Func<Component, bool> takes)
+        {
+            if (TakesInput(go, takes))
             {
                 return go;
             }
             foreach (Transform child in go.transform)
             {
-                GameObject part = child.gameObject.activeInHierarchy ? InputPart(child.gameObject) : null;
+                GameObject part = child.gameObject.activeInHierarchy ? InputPart(child.gameObject, takes) : null;
                 if (part != null)
                 {
                     return part;
@@ -230,7 +255,7 @@ namespace Survivor.Host
             return null;
         }
 
-        private static bool TakesInput(GameObject go)
+        private static bool TakesInput(GameObject go, Func<Component, bool> takes)
         {
             for (Transform up = go.transform; up != null; up = up.parent)
             {
@@ -245,9 +270,7 @@ namespace Survivor.Host
             foreach (Component c in go.GetComponents<Component>())
             {
                 Behaviour b = c as Behaviour;
-                bool handles = c is IPointerClickHandler || c is IPointerDownHandler || c is IPointerEnterHandler || c is IBeginDragHandler
-                    || c is IDropHandler || c is Slider || c is TMP_InputField;
-                if (handles && (b == null || b.isActiveAndEnabled))
+                if (takes(c) && (b == null || b.isActiveAndEnabled))
                 {
                     return true;
                 }
@@ -275,6 +298,26 @@ namespace Survivor.Host
             return nearby && parent != null ? Text(parent.gameObject, false) : null;
         }
 
+        /// <summary>What is seen on a tile of the arena: the character and the item on it.</summary>
+        private static string StandingOn(GameObject go)
+        {
+            TileUnit tile = Array.Find(go.GetComponents<TileUnit>(), t => t != null);
+            if (tile == null)
+            {
+                return "";
+            }
+            List<string> seen = new List<string>();
+            if (tile.charaBase != null)
+            {
+                seen.Add(tile.charaBase.name + " " + tile.charaBase.hp + " hp");
+            }
+            if (tile.itemBase != null)
+            {
+                seen.Add(tile.itemBase.name);
+            }
+            return seen.Count == 0 ? "" : " [" + string.Join(", ", seen) + "]";
+        }
+
         /// <summary>The object's name, behind its parent's: "parent/name", as Find takes it.</summary>
         private static string Path(GameObject go)
         {
@@ -295,10 +338,10 @@ namespace Survivor.Host
         {
             foreach (GameObject go in StandIn.SceneObjects())
             {
-                if (go.activeInHierarchy && TakesInput(go))
+                if (go.activeInHierarchy && TakesInput(go, Any))
                 {
                     string text = Text(go, true);
-                    Console.WriteLine("[Look] " + Path(go) + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
+                    Console.WriteLine("[Look] " + Path(go) + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + StandingOn(go));
                 }
             }
         }

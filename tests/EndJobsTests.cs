@@ -66,35 +66,11 @@ namespace Survivor.Tests
             StandIn.Frames((int)(seconds * 30f), 1f / 30f);
         }
 
-        /// <summary>
-        /// Launches the game on the saved run and continues it from the main menu. What the GamePlay scene's
-        /// files would hold and the host has no data for is set as the scene loads: the hero's side and
-        /// digits, a stage object, a music channel and the dialog's buttons.
-        /// </summary>
+        /// <summary>Launches the game on the saved run, with the shipped data, and continues it from the main menu.</summary>
         private void ContinueRun(GameProgress run)
         {
             this.SaveFile("gameProgress.sav", run);
             Scenes.Install();
-            var setting = ScriptableObject.CreateInstance<StartCharacterSetting>();
-            StandIn.SceneBuilder = (scene, mode) =>
-            {
-                if (scene == GameScenes.GamePlay)
-                {
-                    StandIn.SceneAsset(setting);
-                }
-                Scenes.Build(scene, mode);
-                if (scene == GameScenes.GamePlay)
-                {
-                    var hero = setting.prefab.GetComponent<CharacterBase>();
-                    Set(hero, "characterTag", GameTags.Hero);
-                    Set(hero.ui.hpNum, "views", new SpriteRenderer[0]);
-                    var bgm = Get<AudioBGMPlayer>(this.main.audioCtrl, "bgmPlayer");
-                    Set(bgm, "channels", new System.Collections.Generic.List<AudioSource> { bgm.gameObject.AddComponent<AudioSource>() });
-                    var dialog = Get<DrabeVan.ObjectPool>(this.main.uiRootCtrl.uiNotificationCtrl, "viewPool").prefab;
-                    Set(dialog.GetComponent<UINotificationView>(), "buttons", new[] { NewButton(dialog), NewButton(dialog) });
-                    Set(this.main.stageCtrl, "stageSetings", new[] { new GameStageSettingGroup { stagePrefab = this.main.gameAnalyticsObj } });
-                }
-            };
             SceneManager.LoadScene(GameScenes.Main);
             Frames(2f);
             this.main = MainController.instance;

@@ -30,6 +30,10 @@ namespace Survivor.Tests
         private readonly List<CardData> items = new List<CardData>();
         private readonly List<CardData> startPack = new List<CardData>();
         private Action<StartCharacterSetting> heroSetup;
+        private FightDatabase fights;
+        private ArenaData arena;
+        private CardDatabase cards;
+        private AudioBGMDatabase music;
 
         private static T Get<T>(object target, string field)
         {
@@ -150,9 +154,9 @@ namespace Survivor.Tests
             fight.fightType = FightType.General;
             var boss = Asset<FightSetting>("Boss_0");
             boss.fightType = FightType.Boss;
-            Set(Asset<FightDatabase>("FightDatabase"), "datas", new List<FightSetting> { fight, boss });
-            Set(Asset<ArenaData>("ArenaData"), "healValuePerLastEvent", 1);
-            Set(Asset<CardDatabase>("CardDatabase"), "datas", this.pool);
+            Set(this.fights = Asset<FightDatabase>("FightDatabase"), "datas", new List<FightSetting> { fight, boss });
+            Set(this.arena = Asset<ArenaData>("ArenaData"), "healValuePerLastEvent", 1);
+            Set(this.cards = Asset<CardDatabase>("CardDatabase"), "datas", this.pool);
             Set(Asset<GameEventDatabase>("GameEventDatabase"), "datas", this.gameEvents);
             Set(Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
             Set(Asset<HotkeyDatabase>("HotkeyDatabase"), "datas", new List<Hotkey> { Hotkey.UIGamePlay_ItemPack_1, Hotkey.UIGamePlay_ItemPack_2 }.ConvertAll(key =>
@@ -161,7 +165,7 @@ namespace Survivor.Tests
                 data.name = key.ToString();
                 return data;
             }));
-            Set(Asset<AudioBGMDatabase>("AudioBGMDatabase"), "datas", new List<AudioBGMData>
+            Set(this.music = Asset<AudioBGMDatabase>("AudioBGMDatabase"), "datas", new List<AudioBGMData>
             {
                 Asset<AudioBGMData>(nameof(GameBGM.FirstArenaFight01)), Asset<AudioBGMData>(nameof(GameBGM.FirstArenaFight02)),
                 Asset<AudioBGMData>(nameof(GameBGM.FirstArenaBossFight)),
@@ -223,6 +227,21 @@ namespace Survivor.Tests
             });
         }
 
+        /// <summary>This test's run data in place of the shipped, linked as the scene has just been built.</summary>
+        private void UseTestData(string scene)
+        {
+            if (scene == GameScenes.Main)
+            {
+                MainController.instance.cardDB = this.cards;
+                Set(MainController.instance.audioCtrl, "bgmDB", this.music);
+                return;
+            }
+            var game = GameObject.Find("GamePlayController").GetComponent<GamePlayController>();
+            Set(game, "startGameCharaSetting", this.setting);
+            Set(game.fightCtrl, "fightDB", this.fights);
+            game.arenaInfo.arenaData = this.arena;
+        }
+
         /// <summary>
         /// The program up to the stage map waiting for a click: the Main scene with this test's
         /// data, the menu's first button (New Game or Continue), the difficulty confirm for a new
@@ -231,6 +250,11 @@ namespace Survivor.Tests
         private UIGameProgressEventItem StartRun(Action<GameProgress> beforeRun = null)
         {
             Scenes.Install();
+            StandIn.SceneBuilder = (scene, mode) =>
+            {
+                Scenes.Build(scene, mode);
+                this.UseTestData(scene);
+            };
             var stage = StandIn.SceneObject("Stage", typeof(StageBase));
             var hero = this.HeroData();
             this.GameData();

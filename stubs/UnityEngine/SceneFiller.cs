@@ -58,6 +58,14 @@ namespace UnityEngine
             loadingAssets.Add(asset);
         }
 
+        /// <summary>Fields that a data file sets to None: the filler leaves them empty.</summary>
+        private static readonly ConditionalWeakTable<object, HashSet<string>> none = new ConditionalWeakTable<object, HashSet<string>>();
+
+        internal static void KeepNone(object target, string field)
+        {
+            none.GetOrCreateValue(target).Add(field);
+        }
+
         internal static void AddDataAsset(ScriptableObject asset)
         {
             loadingAssets.Add(asset);
@@ -188,7 +196,8 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (!IsSerialized(f))
+                    HashSet<string> keptNone;
+                    if (!IsSerialized(f) || (none.TryGetValue(target, out keptNone) && keptNone.Contains(f.Name)))
                     {
                         continue;
                     }
@@ -415,7 +424,8 @@ namespace UnityEngine
             return found.Contains(type);
         }
 
-        /// <summary>The loading scene's one component of the type, or null if it has none or several.</summary>
+        /// <summary>The loading scene's one component of the type, or null if it has none or several; for a controller that
+        /// it lacks, the one of a scene loaded before.</summary>
         private static Component OneInScene(Type type)
         {
             Component one = null;
@@ -430,6 +440,20 @@ namespace UnityEngine
                             return null;
                         }
                         one = c;
+                    }
+                }
+            }
+            if (one == null && IsManager(type))
+            {
+                // A controller of a scene loaded before: the code sets such a link itself, as a scene file cannot hold it.
+                foreach (GameObject go in StandIn.SceneObjects())
+                {
+                    foreach (Component c in go.components)
+                    {
+                        if (type.IsInstanceOfType(c) && !c.isDestroyed)
+                        {
+                            return c;
+                        }
                     }
                 }
             }

@@ -112,6 +112,12 @@ namespace UnityEngine
             return SceneFiller.Part(parent, name);
         }
 
+        /// <summary>A field of the object that its data sets to None: the scene filler leaves it empty.</summary>
+        public static void KeepNone(object target, string field)
+        {
+            SceneFiller.KeepNone(target, field);
+        }
+
         /// <summary>Fills the serialized fields that a prefab's components leave unset, as a prefab file would hold them.</summary>
         public static void FillPrefab(GameObject prefab)
         {
