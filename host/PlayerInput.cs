@@ -19,7 +19,10 @@ namespace Survivor.Host
 
         private static readonly string[] Verbs = { "wait", "click", "press", "hover", "leave", "drag", "key", "type", "set", "look" };
 
-        private readonly List<string> lines = new List<string>();
+        private readonly Queue<string> lines = new Queue<string>();
+
+        /// <summary>Standard input, read a line at a time as the game goes on, so that a player or a program can answer what it prints.</summary>
+        private readonly TextReader reader;
 
         /// <summary>The frames the actions have played.</summary>
         public int Frames { get; private set; }
@@ -27,27 +30,57 @@ namespace Survivor.Host
         /// <summary>Reads the actions from the file, or from standard input for "-"; an unknown line is an error.</summary>
         public PlayerInput(string file)
         {
-            string text = file == "-" ? Console.In.ReadToEnd() : File.ReadAllText(file);
-            foreach (string raw in text.Split('\n'))
+            if (file == "-")
             {
-                string line = raw.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
-                {
-                    continue;
-                }
-                string verb = line.Split(' ')[0];
-                if (Array.IndexOf(Verbs, verb) < 0)
-                {
-                    throw new FormatException("unknown input line: " + line);
-                }
-                this.lines.Add(line);
+                this.reader = Console.In;
+                return;
             }
+            foreach (string raw in File.ReadAllText(file).Split('\n'))
+            {
+                string line = Checked(raw);
+                if (line != null)
+                {
+                    this.lines.Enqueue(line);
+                }
+            }
+        }
+
+        /// <summary>The line without its spaces, or null for a blank line or a comment; an unknown line is an error.</summary>
+        private static string Checked(string raw)
+        {
+            string line = raw.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                return null;
+            }
+            if (Array.IndexOf(Verbs, line.Split(' ')[0]) < 0)
+            {
+                throw new FormatException("unknown input line: " + line);
+            }
+            return line;
+        }
+
+        private string NextLine()
+        {
+            if (this.reader == null)
+            {
+                return this.lines.Count > 0 ? this.lines.Dequeue() : null;
+            }
+            for (string raw = this.reader.ReadLine(); raw != null; raw = this.reader.ReadLine())
+            {
+                string line = Checked(raw);
+                if (line != null)
+                {
+                    return line;
+                }
+            }
+            return null;
         }
 
         /// <summary>Plays every action in order, stepping a frame after each so that the game answers it.</summary>
         public void Play()
         {
-            foreach (string line in this.lines)
+            for (string line = this.NextLine(); line != null && !StandIn.QuitRequested; line = this.NextLine())
             {
                 Console.WriteLine("[Input] " + line);
                 List<string> words = Words(line);

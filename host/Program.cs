@@ -9,7 +9,7 @@ namespace Survivor.Host
     /// The start: does Unity's part and no more. It loads the Main scene through SceneManager, steps
     /// frames at 30 per second of game time, prints the game's own log, and stops after the number of
     /// frames given, playing the player's actions from an input file once the menu is reached (see README.md).
-    /// Usage: dotnet run --project host -- [FRAMES] [--save DIR] [--input FILE] [--seed N]
+    /// Usage: dotnet run --project host -- [FRAMES] [--save DIR] [--input FILE]
     /// Exit code: 0 when the main menu was reached, 1 when a script threw, 2 when the menu never came.
     /// </summary>
     public static class Program
@@ -25,11 +25,6 @@ namespace Survivor.Host
                 {
                     save = Path.GetFullPath(args[++i]);
                 }
-                else if (args[i] == "--seed" && i + 1 < args.Length && int.TryParse(args[i + 1], out int seed))
-                {
-                    StandIn.Seed(seed);
-                    i++;
-                }
                 else if (args[i] == "--input" && i + 1 < args.Length)
                 {
                     try
@@ -44,7 +39,7 @@ namespace Survivor.Host
                 }
                 else if (!int.TryParse(args[i], out frames) || frames < 0)
                 {
-                    Console.Error.WriteLine("usage: Host [FRAMES] [--save DIR] [--input FILE] [--seed N]");
+                    Console.Error.WriteLine("usage: Host [FRAMES] [--save DIR] [--input FILE]");
                     return 64;
                 }
             }
@@ -72,6 +67,11 @@ namespace Survivor.Host
                         }
                     }
                 }
+            }
+            catch (FormatException e)
+            {
+                Console.Error.WriteLine("[Host] " + e.Message);
+                return 64;
             }
             catch (Exception e)
             {

@@ -296,9 +296,9 @@ namespace Survivor.Tests
             Assert.Equal(GameProgressStatus.Lose, history.status);
             var fight = Assert.Single(history.gameProgressEvents[0].saveds);
             Assert.Equal("Fight", fight.gameEvent);
-            Assert.Equal("OneEnemy", fight.selectGameEventKey);
+            Assert.Equal("Stage1_General", fight.selectGameEventKey);
             Assert.Equal(0, fight.hp);
-            Assert.Contains("EndFight:FightResult:OneEnemy-LOSE", this.log.ToString());
+            Assert.Contains("EndFight:FightResult:Stage1_General-LOSE", this.log.ToString());
             var unlocked = Newtonsoft.Json.JsonConvert.DeserializeObject<UnlockedInfo>(this.SaveText(Path.Combine("Save", "unlocked.sav")));
             Assert.Equal(new[] { "Slime" }, unlocked.seenEnemys);
             Assert.Empty(unlocked.defeatEnemys);

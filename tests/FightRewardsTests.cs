@@ -48,6 +48,12 @@ namespace Survivor.Tests
             var dialogButtons = new[] { StandIn.SceneObject("Yes", typeof(UIButton)).GetComponent<UIButton>() };
             this.enemyHp = 6;
             this.StartFight();
+            Set(this.game.cardCtrl, "cardDB", cards);
+            // The crowd pays only what each test gives it: the shipped arena's coin rules are cleared.
+            var arena = this.game.arenaInfo.arenaData;
+            arena.bonusDatas.Clear();
+            Set(arena, "coinCntPerAtmosList", new List<float>());
+            Set(arena, "coinCntPerAtmosListForRookie", new List<float>());
             var ui = MainController.instance.uiRootCtrl;
             Set(ui.uiRewardCardCtrl, "viewPrefab", rewardView);
             var dialog = ((DrabeVan.ObjectPool)Get(ui.uiNotificationCtrl, "viewPool")).prefab;
@@ -250,7 +256,7 @@ namespace Survivor.Tests
             var saved = this.Saved();
             Assert.Equal(1, saved.indexOfStage);
             Assert.Equal(new[] { "", "Ring", "Crown" }, saved.trinketCardDataStrs);
-            Assert.Equal(new[] { "Attack", "Defend" }, saved.deck.ConvertAll(o => o.key));
+            Assert.Equal(new[] { "Strike", "Defend" }, saved.deck.ConvertAll(o => o.key));
             Assert.Equal(70, saved.hp);
         }
 
@@ -364,7 +370,7 @@ namespace Survivor.Tests
             Click((UIButton)Get(view, "confirmBtn"));
             this.ClickUntil("SelectGameProgressEvent");
 
-            Assert.Equal(new[] { "Attack", "Defend", picked }, Names(this.game.cardCtrl.GetDeckCards()));
+            Assert.Equal(new[] { "Strike", "Defend", picked }, Names(this.game.cardCtrl.GetDeckCards()));
         }
     }
 }

@@ -9,9 +9,9 @@ using Xunit;
 namespace Survivor.Tests
 {
     /// <summary>
-    /// A one-enemy fight started as the challenge picker starts one: the Main scene from the host, then GamePlay
-    /// with the fight's data (FightDatabase, hero setting and cards, ArenaData), mainCtrl.quickChallengeData naming
-    /// the fight. The hero stands on the centre, the enemy on the ring around it.
+    /// A one-enemy fight started as the challenge picker starts one: the Main and GamePlay scenes with the shipped data,
+    /// mainCtrl.quickChallengeData naming the first stage's general fight. The hero holds the shipped Strike and Defend
+    /// and stands on the centre; the shipped Brawler (or a test's own enemy) stands on the ring around it.
     /// </summary>
     public abstract class FightWorld : TestWorld
     {
@@ -49,16 +49,17 @@ namespace Survivor.Tests
         }
 
         /// <summary>
-        /// Starts the fight and plays until the player's first round. The enemy is an AIGeneralMeleeBehaviour with
-        /// hp 20 and a melee attack of power 4 unless enemyParts adds other parts to its prefab first.
+        /// Starts the fight and plays until the player's first round. The enemy is the shipped Brawler (an
+        /// AIGeneralMeleeBehaviour with a melee attack of power 4) with enemyHp, unless enemyParts gives a blank
+        /// enemy prefab its parts.
         /// </summary>
         protected void StartFight(System.Action<GameObject> enemyParts = null)
         {
             Scenes.Install();
             StandIn.SceneBuilder = (scene, mode) =>
             {
-                if (scene == GameScenes.GamePlay) this.BuildGamePlay(enemyParts);
-                else Scenes.Build(scene, mode);
+                Scenes.Build(scene, mode);
+                if (scene == GameScenes.GamePlay) this.FitGamePlay(enemyParts);
             };
             SceneManager.LoadScene(GameScenes.Main);
             SceneManager.LoadScene(GameScenes.GamePlay, LoadSceneMode.Additive);
@@ -67,48 +68,29 @@ namespace Survivor.Tests
             this.theEnemy = this.game.charaCtrl.enemyCamp.characters[0];
         }
 
-        private void BuildGamePlay(System.Action<GameObject> enemyParts)
+        /// <summary>This test's fight on the shipped GamePlay scene, set before the scene starts.</summary>
+        private void FitGamePlay(System.Action<GameObject> enemyParts)
         {
-            var enemy = ScriptableObject.CreateInstance<EnemyData>();
-            var fight = ScriptableObject.CreateInstance<FightSetting>();
-            fight.name = "OneEnemy";
-            fight.fightType = FightType.General;
-            fight.charactersSetting.Add(new FightSpawnData { enemyData = enemy, cnt = this.enemyCount, distanceBorder = 3 - this.enemyRing });
-            var fights = ScriptableObject.CreateInstance<FightDatabase>();
-            Set(fights, "datas", new List<FightSetting> { fight });
-            this.visual = ScriptableObject.CreateInstance<ActionVisual>();
-            this.attack = this.Card("Attack", CardActionMap.Attack);
-            this.attack.attack = 6;
-            this.defend = this.Card("Defend", CardActionMap.Defend);
-            this.defend.defend = 5;
-            this.move = this.Card("Move", CardActionMap.Move);
-            this.hero = ScriptableObject.CreateInstance<StartCharacterSetting>();
+            this.game = GameObject.Find("GamePlayController").GetComponent<GamePlayController>();
+            this.hero = (StartCharacterSetting)Get(this.game, "startGameCharaSetting");
+            this.attack = this.hero.cardsOfStartAct.Find(card => card.name == "Strike");
+            this.defend = this.hero.cardsOfStartAct.Find(card => card.name == "Defend");
+            this.move = (CardData)Get(this.game, "moveCardData");
+            this.visual = this.attack.actionMethod.actionVisual;
             this.hero.hp = this.heroHp;
+            this.hero.cardsOfStartAct.Clear();
             this.hero.cardsOfStartAct.Add(this.attack);
             this.hero.cardsOfStartAct.Add(this.defend);
-            var tracks = new List<AudioBGMData>();
-            foreach (var key in new[] { "FirstArenaFight01", "FirstArenaFight02" })
-            {
-                var track = ScriptableObject.CreateInstance<AudioBGMData>();
-                track.name = key;
-                StandIn.SceneAsset(track);
-                tracks.Add(track);
-            }
-            StandIn.SceneAsset(this.visual);
-            StandIn.SceneAsset(enemy);
-            StandIn.SceneAsset(fights);
-            StandIn.SceneAsset(this.hero);
-            var arena = ScriptableObject.CreateInstance<ArenaData>();
-            arena.throwInFight.Add(new AtmosphereThrowInFight { fightType = FightType.General });
-            StandIn.SceneAsset(arena);
-            this.game = StandIn.SceneObject("GamePlayController", typeof(GamePlayController)).GetComponent<GamePlayController>();
-            StandIn.WakeScene();
 
-            // What the scene's prefabs hold: sides, hp, the enemy's AI; what stays empty in a prefab stays empty.
-            Set(this.game, "moveCardData", this.move);
-            var stage = Object.Instantiate(enemy.prefab);   // a blank placeholder prefab, before the enemy gets its parts
-            Set(this.hero.prefab.GetComponent<CharacterBase>(), "characterTag", GameTags.Hero);
-            this.enemyPrefab = enemy.prefab;
+            var fight = this.game.fightCtrl.fightDB.GetData("Stage1_General");
+            var spawn = fight.charactersSetting[0];
+            spawn.cnt = this.enemyCount;
+            spawn.distanceBorder = 3 - this.enemyRing;
+            if (enemyParts != null)
+            {
+                spawn.enemyData.prefab = StandIn.Part(null, "Enemy");
+            }
+            this.enemyPrefab = spawn.enemyData.prefab;
             var enemyBase = this.enemyPrefab.GetComponent<CharacterBase>();
             Set(enemyBase, "characterTag", GameTags.Enemy);
             Set(enemyBase, "_minHpRange", this.enemyHp);
@@ -117,19 +99,7 @@ namespace Survivor.Tests
             {
                 enemyParts(this.enemyPrefab);
             }
-            else
-            {
-                var melee = this.enemyPrefab.GetComponent<AIActionMeleeAttack>();
-                Set(melee, "attackPower", 4);
-                this.enemyPrefab.GetComponent<AIGeneralMeleeBehaviour>().meleeAction = melee;
-            }
-            var tile = ((GameObject)Get(this.game.tileCtrl, "tilePrefab")).GetComponent<TileUnit>();
-            tile.itemBase = null;
-            tile.deadBody = null;
             var main = MainController.instance;
-            Set(main.stageCtrl, "stageSetings", new[] { new GameStageSettingGroup { stagePrefab = stage } });
-            Set(Get(main.audioCtrl, "bgmDB"), "datas", tracks);
-            Set(Get(main.audioCtrl, "bgmPlayer"), "channels", new List<AudioSource> { new GameObject("Music").AddComponent<AudioSource>() });
             main.optionInfo.isDisableHoldEndTurn = true;
             main.gameProgressCtrl.currentGameProgress.arenaKeepInfo.difficultyLevel = this.difficulty;
             main.quickChallengeData = fight.name;
@@ -208,7 +178,7 @@ namespace Survivor.Tests
 
             var hand = MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiCardView.usingCardItems.ConvertAll(item => item.GetCard().data.name);
             hand.Sort();
-            Assert.Equal(new[] { "Attack", "Defend", "Move" }, hand);
+            Assert.Equal(new[] { "Defend", "Move", "Strike" }, hand);
             Assert.Equal(3, this.game.arenaInfo.energyCnt);
             Assert.Equal(70, this.theHero.hp);
             Assert.Equal(20, this.theEnemy.hp);
@@ -258,6 +228,14 @@ namespace Survivor.Tests
 
             this.Play(this.attack, this.theEnemy.locationTile);
             this.RunUntil("EndFight");
+            var reward = MainController.instance.uiRootCtrl.uiRewardCardCtrl;
+            for (int i = 0; i < 900 && Get(reward, "view") == null; i++)
+            {
+                if (i % 10 == 0) StandIn.ClickMouse(0);
+                StandIn.Step(1f / 30f);
+            }
+            StandIn.Frames(30, 1f / 30f);
+            StandInPointer.Click(((UIButton)Get(Get(reward, "view"), "skipBtn")).button.gameObject);
             this.ClickUntil("SelectGameProgressEvent");
 
             Assert.True(this.theEnemy.isDead);

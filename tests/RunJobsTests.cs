@@ -239,6 +239,7 @@ namespace Survivor.Tests
             var game = GameObject.Find("GamePlayController").GetComponent<GamePlayController>();
             Set(game, "startGameCharaSetting", this.setting);
             Set(game.fightCtrl, "fightDB", this.fights);
+            Set(game.cardCtrl, "cardDB", this.cards);
             game.arenaInfo.arenaData = this.arena;
         }
 

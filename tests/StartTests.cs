@@ -8,6 +8,16 @@ namespace Survivor.Tests
 {
     public class StartTests : TestWorld
     {
+        private static object Get(object target, string field)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (info != null) return info.GetValue(target);
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
         [Fact]
         public void FreshStartWritesOptionsAndANewRunLoadsEnglishAndReachesTheMainMenu()
         {
@@ -25,6 +35,25 @@ namespace Survivor.Tests
             Assert.Equal(3, run.gameProgressEvents.Count);
             Assert.Equal("English", main.localizationCtrl.GetCurrentLanguageValue());
             Assert.Equal("New Game", StringDB_UI.instance.GetLocString("UIMainMenu_StartGame"));
+        }
+
+        [Fact]
+        public void NewGamePlayedByInputReachesTheFirstFightsPlayerRoundWithTheShippedHerosStartingHand()
+        {
+            this.WriteFile("new-game.input", "click New Game\nwait 2\nclick Rookie\nclick Confirm\nwait 20\nclick firstItem\nwait 15\n");
+
+            Assert.Equal(0, Program.Main(new[] { "--save", this.folder, "--input", Path.Combine(this.folder, "new-game.input") }));
+
+            var game = GameObject.Find("GamePlayController").GetComponent<GamePlayController>();
+            var fsm = Get(game, "fsm");
+            Assert.Equal("PlayerRound", fsm.GetType().GetProperty("State").GetValue(fsm).ToString());
+            var hero = (StartCharacterSetting)Get(game, "startGameCharaSetting");
+            Assert.Equal("Hero", hero.name);
+            var hand = MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiCardView.usingCardItems.ConvertAll(item => item.GetCard().data);
+            Assert.Contains((CardData)Get(game, "moveCardData"), hand);
+            Assert.Equal(6, hand.Count);
+            Assert.All(hand, card => Assert.True(hero.cardsOfStartAct.Contains(card) || card.name == "Move"));
+            Assert.Contains("Stage1_General", File.ReadAllText(Path.Combine(this.folder, "Save", "gameProgress.sav")));
         }
 
         [Fact]
