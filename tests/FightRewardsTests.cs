@@ -96,16 +96,16 @@ namespace Survivor.Tests
             }
         }
 
-        /// <summary>A saved run whose hero carries the flag and the coins; returns the flag database holding it.</summary>
-        private CharacterFlagDatabase SavedRunCarrying(CharacterFlagData flag, int coins)
+        /// <summary>A saved run whose hero carries the flag and the coins; the scene's flag database holds the flag.</summary>
+        private void SavedRunCarrying(CharacterFlagData flag, int coins)
         {
             var flags = ScriptableObject.CreateInstance<CharacterFlagDatabase>();
             Set(flags, "datas", new List<CharacterFlagData> { flag });
+            this.beforeFight = main => main.charaFlagDataLinker.database = flags;
             var run = new GameProgress("20261213-1200-001", "1.0");
             run.arenaKeepInfo.coinAmount = coins;
             run.AddCharacterFlagKeepInfo(flag, 1);
             this.WriteFile(Path.Combine("Save", "gameProgress.sav"), Newtonsoft.Json.JsonConvert.SerializeObject(run));
-            return flags;
         }
 
         private static void Click(UIButton button)
@@ -199,7 +199,8 @@ namespace Survivor.Tests
             mission.functions.Add(new CharacterFlagFunction { _type = "MissionPass", _missionPassType = "WinInRounds", value = 1 });
             mission.functions.Add(new CharacterFlagFunction { _type = "MissionReward", _missionResultType = "AddMoney", value = 15 });
             mission.functions.Add(new CharacterFlagFunction { _type = "MissionFail", _missionResultType = "LostAllCoin" });
-            this.StartRewardedFight(this.SavedRunCarrying(mission, 30));
+            this.SavedRunCarrying(mission, 30);
+            this.StartRewardedFight();
             Assert.True(this.theHero.usingCharaFlags.HasFlag(mission));
             if (isLate)
             {
@@ -328,7 +329,8 @@ namespace Survivor.Tests
             flag.name = flagType;
             flag.parameters = new string[0];
             flag.functions.Add(new CharacterFlagFunction { _type = flagType, value = value });
-            this.StartRewardedFight(this.SavedRunCarrying(flag, 0));
+            this.SavedRunCarrying(flag, 0);
+            this.StartRewardedFight();
             foreach (var card in this.pool)
             {
                 card.levelupCard = PoolCard(card.name + "+", CardType.Action);

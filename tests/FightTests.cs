@@ -21,6 +21,8 @@ namespace Survivor.Tests
         protected CharacterBase theHero, theEnemy;
         protected CardData attack, defend, move;
         protected int heroHp = 70, enemyHp = 20, enemyRing = 1, enemyCount = 1, difficulty;
+        /// <summary>What a test changes in the built Main scene before the fight starts.</summary>
+        protected System.Action<MainController> beforeFight;
         private ActionVisual visual;
 
         protected static object Get(object target, string field)
@@ -103,6 +105,9 @@ namespace Survivor.Tests
             main.optionInfo.isDisableHoldEndTurn = true;
             main.gameProgressCtrl.currentGameProgress.arenaKeepInfo.difficultyLevel = this.difficulty;
             main.quickChallengeData = fight.name;
+            // A player who has seen the tutorials, so none stops the fight (StartTests plays them).
+            main.tutorialCtrl.CompleteAllTutes();
+            this.beforeFight?.Invoke(main);
         }
 
         protected string State()

@@ -414,19 +414,21 @@ namespace Survivor.Tests
         public void CollectionShowsTheUnlockedCardsAndTheSeenEnemiesOfEachDatabase()
         {
             this.StartMenu();
-            var free = Data<CardData>("Slash");
-            var locked = Data<CardData>("Bash");
+            // The shipped cards, two of them locked and one of those unlocked.
+            var cards = this.main.cardDB.GetAllDatas();
+            var locked = cards.Find(card => card.name == "Swing");
             locked._isLock = true;
-            var unlocked = Data<CardData>("Cleave");
+            var unlocked = cards.Find(card => card.name == "Dash");
             unlocked._isLock = true;
             this.main.unlockedInfo.UnlockCard(unlocked);
-            Set(this.main.cardDB, "datas", new List<CardData> { free, locked, unlocked });
-            var seen = Data<EnemyData>("Slime");
-            var unseen = Data<EnemyData>("Ghost");
+            var free = cards.ConvertAll(card => card.name).FindAll(name => name != "Swing");
+            free.Sort();
+            // The shipped enemies, one seen, and one more hidden until seen.
+            var enemyDB = Get<EnemyDatabase>(this.main.uiRootCtrl.uiEnemyCtrl, "enemyDB");
+            this.main.unlockedInfo.DoSeeEnemy(enemyDB.GetData("Brawler"));
             var hidden = Data<EnemyData>("Boss");
             hidden.isHideBeforeUnlockedInUI = true;
-            this.main.unlockedInfo.DoSeeEnemy(seen);
-            Set(Get<EnemyDatabase>(this.main.uiRootCtrl.uiEnemyCtrl, "enemyDB"), "datas", new List<EnemyData> { seen, unseen, hidden });
+            Set(enemyDB, "datas", new List<EnemyData>(enemyDB.GetDatasForCollection()) { hidden });
 
             this.ClickMenu("Collection");
             Wait(0.6f);
@@ -435,7 +437,7 @@ namespace Survivor.Tests
             var deck = this.main.uiRootCtrl.uiDeckCtrl;
             var shown = Get<List<UICardItem>>(deck, "usingItems").ConvertAll(item => item.GetCard().data.name);
             shown.Sort();
-            Assert.Equal(new[] { "Cleave", "Slash" }, shown);
+            Assert.Equal(free, shown);
             Click(Get<UIButton>(deck, "exitBtn"));
             Wait(0.6f);
             this.Pick(4);
@@ -453,19 +455,19 @@ namespace Survivor.Tests
         public void OptionsReplayAReviewableTutorialWithoutSavingAnything()
         {
             this.StartMenu();
-            var energy = Data<TutorialData>("Tute_Energy");
-            Set(energy, "title", "Energy");
-            var block = Data<TutorialData>("Tute_Block");
-            block.isReviewable = false;
-            Set(Get<TutorialDatabase>(this.main.tutorialCtrl, "database"), "datas", new List<TutorialData> { energy, block });
+            // The shipped tutorials, one of them not for review.
+            var database = Get<TutorialDatabase>(this.main.tutorialCtrl, "database");
+            database.GetData(TutorialType.Tute_Block).isReviewable = false;
             Click(this.MenuView().optionBtn);
             Wait(0.6f);
             var options = Get<UIOptionView>(this.main.uiRootCtrl.uiOptionCtrl, "view");
 
             Click(options.tutorialReviewBtn);
             Wait(0.6f);
-            Assert.Equal(new[] { "Energy" }, Get<List<UISelectorItem>>(this.Selector(), "usingItems").ConvertAll(item => item.uiBtn.text.text));
-            this.Pick(0);
+            var titles = Get<List<UISelectorItem>>(this.Selector(), "usingItems").ConvertAll(item => item.uiBtn.text.text);
+            Assert.Equal(database.GetAllDatas().Count - 1, titles.Count);
+            Assert.DoesNotContain(database.GetData(TutorialType.Tute_Block).GetTitle(), titles);
+            this.Pick(titles.IndexOf("Energy"));
             var tutorial = Get<UITutorialView>(this.main.uiRootCtrl.uiTutorialCtrl, "view");
             Assert.Equal("Energy", tutorial.title.text);
             Click(tutorial.confirmBtn);

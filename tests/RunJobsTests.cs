@@ -33,6 +33,7 @@ namespace Survivor.Tests
         private FightDatabase fights;
         private ArenaData arena;
         private CardDatabase cards;
+        private GameEventDatabase events;
         private AudioBGMDatabase music;
 
         private static T Get<T>(object target, string field)
@@ -157,7 +158,7 @@ namespace Survivor.Tests
             Set(this.fights = Asset<FightDatabase>("FightDatabase"), "datas", new List<FightSetting> { fight, boss });
             Set(this.arena = Asset<ArenaData>("ArenaData"), "healValuePerLastEvent", 1);
             Set(this.cards = Asset<CardDatabase>("CardDatabase"), "datas", this.pool);
-            Set(Asset<GameEventDatabase>("GameEventDatabase"), "datas", this.gameEvents);
+            Set(this.events = Asset<GameEventDatabase>("GameEventDatabase"), "datas", this.gameEvents);
             Set(Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
             Set(Asset<HotkeyDatabase>("HotkeyDatabase"), "datas", new List<Hotkey> { Hotkey.UIGamePlay_ItemPack_1, Hotkey.UIGamePlay_ItemPack_2 }.ConvertAll(key =>
             {
@@ -234,6 +235,11 @@ namespace Survivor.Tests
             {
                 MainController.instance.cardDB = this.cards;
                 Set(MainController.instance.audioCtrl, "bgmDB", this.music);
+                // The test's game events when it has any, else the shipped ones.
+                if (this.gameEvents.Count > 0)
+                {
+                    MainController.instance.uiRootCtrl.uiGameProgressCtrl.gameEventDB = this.events;
+                }
                 return;
             }
             var game = GameObject.Find("GamePlayController").GetComponent<GamePlayController>();
@@ -263,6 +269,8 @@ namespace Survivor.Tests
             SceneManager.LoadScene(GameScenes.Main);
             Until(Scenes.AtMainMenu, "main menu");
             this.main = MainController.instance;
+            // A player who has seen the tutorials.
+            this.main.tutorialCtrl.CompleteAllTutes();
             this.FitMainScene(views, hero, stage);
             if (beforeRun != null)
             {
@@ -812,7 +820,7 @@ namespace Survivor.Tests
         [Fact]
         public void APlayedEventIsNotOfferedAgainAndAnEventNodeWithNoneLeftIsStillConsumed()
         {
-            this.gameEvents.Add(GameEvent("Gift", false, Step("Money", "Add", 10)));
+            // The shipped first stage's one event, the Shrine; its first option heals 10 hp.
             var first = this.StartRun(gp =>
             {
                 gp.gameProgressEvents[0].GetFirstEvent().eventType = GameProgressEventType.Event;
@@ -833,7 +841,8 @@ namespace Survivor.Tests
             Assert.False(played.isSelectable);
             Assert.True(map.rowItems[0].eventItems[1].isSelectable);
             Assert.True(map.rowItems[1].eventItems[0].isSelectable);
-            Assert.Equal(10, this.play.arenaInfo.coinAmount);
+            Assert.Equal(50, this.play.charaCtrl.GetHero().hp);
+            Assert.Equal(new[] { "Shrine" }, this.play.arenaInfo.playedGameEvents);
             var saved = this.Saved();
             Assert.Equal(2, saved.levelOfStage);
             var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();

@@ -40,7 +40,9 @@ namespace Survivor.Tests
         [Fact]
         public void NewGamePlayedByInputReachesTheFirstFightsPlayerRoundWithTheShippedHerosStartingHand()
         {
-            this.WriteFile("new-game.input", "click New Game\nwait 2\nclick Rookie\nclick Confirm\nwait 20\nclick firstItem\nwait 15\n");
+            // The first round opens with the energy and move tutorials, each closed by its button.
+            this.WriteFile("new-game.input", "click New Game\nwait 2\nclick Rookie\nclick Confirm\nwait 20\nclick firstItem\nwait 15\n" +
+                "click Got it\nwait 2\nclick Got it\nwait 2\n");
 
             Assert.Equal(0, Program.Main(new[] { "--save", this.folder, "--input", Path.Combine(this.folder, "new-game.input") }));
 
@@ -54,6 +56,7 @@ namespace Survivor.Tests
             Assert.Equal(6, hand.Count);
             Assert.All(hand, card => Assert.True(hero.cardsOfStartAct.Contains(card) || card.name == "Move"));
             Assert.Contains("Stage1_General", File.ReadAllText(Path.Combine(this.folder, "Save", "gameProgress.sav")));
+            Assert.Contains("Tute_GeneralMove", File.ReadAllText(Path.Combine(this.folder, "Save", "tutorial.sav")));
         }
 
         [Fact]
