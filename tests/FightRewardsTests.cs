@@ -25,7 +25,7 @@ namespace Survivor.Tests
         }
 
         /// <summary>The fight with the reward data; the enemy falls to one attack.</summary>
-        private void StartRewardedFight(params ScriptableObject[] assets)
+        private void StartRewardedFight()
         {
             foreach (var name in new[] { "Slash", "Bash", "Jab", "Kick", "Feint", "Lunge" })
             {
@@ -34,10 +34,6 @@ namespace Survivor.Tests
             var cards = ScriptableObject.CreateInstance<CardDatabase>();
             Set(cards, "datas", this.pool);
             StandIn.SceneAsset(cards);
-            foreach (var asset in assets)
-            {
-                StandIn.SceneAsset(asset);
-            }
             var rewardView = StandIn.SceneObject(nameof(UIRewardCardView), typeof(UIRewardCardView));
             var items = new UICardItem[5];
             for (int i = 0; i < items.Length; i++)
@@ -230,7 +226,8 @@ namespace Survivor.Tests
             crown.cardRare = CardRare.SuperRare;
             var items = ScriptableObject.CreateInstance<ItemDatabase>();
             Set(items, "datas", new List<CardData> { held, crown, PoolCard("Amulet", CardType.Trinket), PoolCard("Bead", CardType.Trinket) });
-            this.StartRewardedFight(items);
+            this.StartRewardedFight();
+            Set(this.game.itemCtrl, "itemDB", items);
             this.game.fightCtrl.currentFightSetting.fightSetting.fightType = FightType.Boss;
             this.game.gameProgressCtrl.SetCurrentEvent(new GameProgressEvent(16, GameProgressEventType.Boss));
             this.game.arenaInfo.trinketCardDatas = new CardData[] { null, held, null };

@@ -33,6 +33,7 @@ namespace Survivor.Tests
         private FightDatabase fights;
         private ArenaData arena;
         private CardDatabase cards;
+        private ItemDatabase itemDB;
         private GameEventDatabase events;
         private AudioBGMDatabase music;
 
@@ -159,7 +160,7 @@ namespace Survivor.Tests
             Set(this.arena = Asset<ArenaData>("ArenaData"), "healValuePerLastEvent", 1);
             Set(this.cards = Asset<CardDatabase>("CardDatabase"), "datas", this.pool);
             Set(this.events = Asset<GameEventDatabase>("GameEventDatabase"), "datas", this.gameEvents);
-            Set(Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
+            Set(this.itemDB = Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
             Set(Asset<HotkeyDatabase>("HotkeyDatabase"), "datas", new List<Hotkey> { Hotkey.UIGamePlay_ItemPack_1, Hotkey.UIGamePlay_ItemPack_2 }.ConvertAll(key =>
             {
                 var data = ScriptableObject.CreateInstance<HotkeyData>();
@@ -234,6 +235,7 @@ namespace Survivor.Tests
             if (scene == GameScenes.Main)
             {
                 MainController.instance.cardDB = this.cards;
+                MainController.instance.itemDB = this.itemDB;
                 Set(MainController.instance.audioCtrl, "bgmDB", this.music);
                 // The test's game events when it has any, else the shipped ones.
                 if (this.gameEvents.Count > 0)
@@ -246,6 +248,8 @@ namespace Survivor.Tests
             Set(game, "startGameCharaSetting", this.setting);
             Set(game.fightCtrl, "fightDB", this.fights);
             Set(game.cardCtrl, "cardDB", this.cards);
+            game.cardCtrl.itemDB = this.itemDB;
+            Set(game.itemCtrl, "itemDB", this.itemDB);
             game.arenaInfo.arenaData = this.arena;
         }
 
