@@ -12,8 +12,8 @@ namespace Survivor.Tests
     /// <summary>
     /// Run and stage-map jobs (J14-J22), each from a run started as the program starts it: the Main
     /// scene, "New Game" (or "Continue"), the difficulty confirm, then the GamePlay scene's state
-    /// machine up to the stage map, where the test clicks nodes, menus and buttons. The data is the
-    /// test's own, in its plainest form.
+    /// machine up to the stage map, where the test clicks nodes, menus and buttons. The run data is
+    /// the test's own, in its plainest form; the store's view and the heal potion are the shipped ones.
     /// </summary>
     public class RunJobsTests : TestWorld
     {
@@ -33,6 +33,7 @@ namespace Survivor.Tests
         private FightDatabase fights;
         private ArenaData arena;
         private CardDatabase cards;
+        private ItemDatabase itemDatabase;
         private AudioBGMDatabase music;
 
         private static T Get<T>(object target, string field)
@@ -158,7 +159,7 @@ namespace Survivor.Tests
             Set(this.arena = Asset<ArenaData>("ArenaData"), "healValuePerLastEvent", 1);
             Set(this.cards = Asset<CardDatabase>("CardDatabase"), "datas", this.pool);
             Set(Asset<GameEventDatabase>("GameEventDatabase"), "datas", this.gameEvents);
-            Set(Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
+            Set(this.itemDatabase = Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
             Set(Asset<HotkeyDatabase>("HotkeyDatabase"), "datas", new List<Hotkey> { Hotkey.UIGamePlay_ItemPack_1, Hotkey.UIGamePlay_ItemPack_2 }.ConvertAll(key =>
             {
                 var data = ScriptableObject.CreateInstance<HotkeyData>();
@@ -172,16 +173,12 @@ namespace Survivor.Tests
             });
         }
 
-        /// <summary>The view prefabs of the UI root's controllers, by field, with the widgets the jobs click.</summary>
+        /// <summary>The view prefabs of the UI root's controllers, by field, with the widgets the jobs click (the store's is the shipped one).</summary>
         private static (string, GameObject)[] Views()
         {
-            var store = View(typeof(UIStoreView), ("sellCardItems", typeof(UIStoreSellItem), 6),
-                ("functionBtns", typeof(UIStoreFunBtn), 3), ("trinketItems", typeof(UIStoreTrinketItem), 3));
-            store.GetComponent<UIStoreView>().itemPackView = View(typeof(UIItemPackView), ("smallItems", typeof(UISmallItem), 2)).GetComponent<UIItemPackView>();
             return new (string, GameObject)[]
             {
                 ("uiGameProgressCtrl", MapView()),
-                ("uiStorCtrl", store),
                 ("uiSelectGPECtrl", View(typeof(UISelectGPEView), ("selectEvents", typeof(UISelectGPEItem), 3))),
                 ("uiRewardCardCtrl", View(typeof(UIRewardCardView), ("rewardCardItems", typeof(UICardItem), 4))),
                 ("uiSelectGEventCtrl", View(typeof(UISelectGameEventView), ("selections", typeof(UISelectGameEventItem), 3))),
@@ -190,8 +187,8 @@ namespace Survivor.Tests
         }
 
         /// <summary>
-        /// What a scene file sets beside the views: the view prefabs, the buy buttons' looks, the
-        /// stage list, the hero's hp digits and the music channels.
+        /// What a scene file sets beside the views: the view prefabs, the stage list, the hero's hp
+        /// digits and the music channels.
         /// </summary>
         private void FitMainScene((string, GameObject)[] views, GameObject hero, GameObject stage)
         {
@@ -203,17 +200,6 @@ namespace Survivor.Tests
                     continue;
                 }
                 Set(Get<Component>(this.main.uiRootCtrl, controller), "viewPrefab", view);
-            }
-            var store = views[1].Item2.GetComponent<UIStoreView>();
-            var buyBtns = new List<UIStoreBuyBtn> { store.refreshBuyBtn };
-            Array.ForEach(Get<UIStoreSellItem[]>(store, "sellCardItems"), o => buyBtns.Add(o.buyBtn));
-            Array.ForEach(Get<UIStoreFunBtn[]>(store, "functionBtns"), o => buyBtns.Add(o.buyBtn));
-            Array.ForEach(Get<UIStoreTrinketItem[]>(store, "trinketItems"), o => buyBtns.Add(o.item.buyBtn));
-            Array.ForEach(store.itemPackView.smallItems, o => buyBtns.Add(o.unlockBtn));
-            foreach (var buyBtn in buyBtns)
-            {
-                Set(buyBtn, "matPair", new List<UIStoreBuyBtnType> { UIStoreBuyBtnType.Coin, UIStoreBuyBtnType.KillCoin, UIStoreBuyBtnType.SoldOut }
-                    .ConvertAll(type => new UIStoreBtnColorPair { btnType = type }));
             }
             Set(this.main.stageCtrl, "stageSetings", new[] { new GameStageSettingGroup { stagePrefab = stage } });
             var ui = hero.GetComponent<CharacterBase>().ui;
@@ -233,6 +219,7 @@ namespace Survivor.Tests
             if (scene == GameScenes.Main)
             {
                 MainController.instance.cardDB = this.cards;
+                MainController.instance.itemDB = this.itemDatabase;
                 Set(MainController.instance.audioCtrl, "bgmDB", this.music);
                 return;
             }
@@ -240,6 +227,8 @@ namespace Survivor.Tests
             Set(game, "startGameCharaSetting", this.setting);
             Set(game.fightCtrl, "fightDB", this.fights);
             Set(game.cardCtrl, "cardDB", this.cards);
+            Set(game.cardCtrl, "itemDB", this.itemDatabase);
+            Set(game.itemCtrl, "itemDB", this.itemDatabase);
             game.arenaInfo.arenaData = this.arena;
         }
 
@@ -845,8 +834,7 @@ namespace Survivor.Tests
         [Fact]
         public void OnTheMapAHealPotionIsUsedFromTheItemPackAndTheEquipScreenSwapsTheHands()
         {
-            var potion = Card("Potion", CardType.Item);
-            potion.cardFlags.Add(new CardFlag(CardFlagType.HealSelf, 15));
+            var potion = (CardData)DataLoader.Asset(typeof(CardData), "Potion");
             this.startPack.Add(potion);
             this.StartRun();
             var playerInfo = Get<UIPlayerInfoView>(this.main.uiRootCtrl.uiPlayerInfoCtrl, "view");
