@@ -45,10 +45,6 @@ namespace Survivor.Tests
             this.enemyHp = 6;
             this.StartFight();
             Set(this.game.cardCtrl, "cardDB", cards);
-            foreach (var itemDB in System.Array.FindAll(assets, o => o is ItemDatabase))
-            {
-                Set(this.game.itemCtrl, "itemDB", itemDB);
-            }
             // The crowd pays only what each test gives it: the shipped arena's coin rules are cleared.
             var arena = this.game.arenaInfo.arenaData;
             arena.bonusDatas.Clear();
