@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -358,6 +359,32 @@ namespace Survivor.Host
             return parent == null ? go.name : parent.name + "/" + go.name;
         }
 
+        /// <summary>Whether no canvas group over the object is faded out: its own, its parents', or the one a widget holds as
+        /// its `canvasGroup` (in a scene file a widget's own group; the stand-in gives it a part of its own).</summary>
+        private static bool Seen(GameObject go)
+        {
+            for (Transform up = go.transform; up != null; up = up.parent)
+            {
+                List<CanvasGroup> groups = new List<CanvasGroup>(up.gameObject.GetComponents<CanvasGroup>());
+                foreach (Component c in up.gameObject.GetComponents<Component>())
+                {
+                    FieldInfo own = c.GetType().GetField("canvasGroup", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (own != null && own.GetValue(c) is CanvasGroup held)
+                    {
+                        groups.Add(held);
+                    }
+                }
+                foreach (CanvasGroup group in groups)
+                {
+                    if (group.isActiveAndEnabled && group.alpha <= 0f)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
         /// <summary>Where the pointer is over the object: a UI object's own position, a world object's through the main camera.</summary>
         private static Vector2 ScreenPoint(GameObject go)
         {
@@ -366,12 +393,13 @@ namespace Survivor.Host
             return go.transform is RectTransform || cam == null ? (Vector2)at : (Vector2)cam.WorldToScreenPoint(at);
         }
 
-        /// <summary>Prints each active object that takes the player's input, with its name and the text it shows.</summary>
+        /// <summary>Prints each active object that takes the player's input and is seen (no canvas group over it faded out), with
+        /// its name and the text it shows.</summary>
         public static void Look()
         {
             foreach (GameObject go in StandIn.SceneObjects())
             {
-                if (go.activeInHierarchy && TakesInput(go, Any))
+                if (go.activeInHierarchy && TakesInput(go, Any) && Seen(go))
                 {
                     string text = Text(go, true);
                     Console.WriteLine("[Look] " + Path(go) + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + StandingOn(go));
