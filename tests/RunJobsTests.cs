@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Survivor.Host;
 using UnityEngine;
@@ -10,32 +11,20 @@ using Xunit;
 namespace Survivor.Tests
 {
     /// <summary>
-    /// Run and stage-map jobs (J14-J22), each from a run started as the program starts it: the Main
-    /// scene, "New Game" (or "Continue"), the difficulty confirm, then the GamePlay scene's state
+    /// Run and stage-map jobs (J14-J22), each from a run started as the program starts it: the shipped
+    /// Main scene, "New Game" (or "Continue"), the difficulty confirm, then the GamePlay scene's state
     /// machine up to the stage map, where the test clicks nodes, menus and buttons. The run data is
-    /// the test's own, in its plainest form; the store's view and the heal potion are the shipped ones.
+    /// the shipped one (hero of 70 hp with four Strikes and four Defends, cards, items, fights,
+    /// arena numbers, events, views); what a test needs beyond the shipped start it sets on the run.
     /// </summary>
     public class RunJobsTests : TestWorld
     {
         private const float Dt = 0.1f;
 
+        private static readonly string[] HeroDeck = { "Strike", "Strike", "Strike", "Strike", "Defend", "Defend", "Defend", "Defend" };
+
         private MainController main;
         private GamePlayController play;
-        private StartCharacterSetting setting;
-        private readonly CardData strike = Card("Strike", CardType.Action, CardRare.Basic);
-        private readonly CardData sword = Card("Sword", CardType.Equipment, CardRare.Basic);
-        private readonly CardData shield = Card("Shield", CardType.Equipment, CardRare.Basic);
-        private readonly List<CardData> pool = new List<CardData>();
-        private readonly List<GameEventData> gameEvents = new List<GameEventData>();
-        private readonly List<CardData> items = new List<CardData>();
-        private readonly List<CardData> startPack = new List<CardData>();
-        private Action<StartCharacterSetting> heroSetup;
-        private FightDatabase fights;
-        private ArenaData arena;
-        private CardDatabase cards;
-        private ItemDatabase itemDB;
-        private GameEventDatabase events;
-        private AudioBGMDatabase music;
 
         private static T Get<T>(object target, string field)
         {
@@ -70,197 +59,32 @@ namespace Survivor.Tests
             Assert.True(done(), "never reached: " + what);
         }
 
-        /// <summary>An asset the scene holds; the scene's wake fills the references left unset.</summary>
-        private static T Asset<T>(string name) where T : ScriptableObject
+        /// <summary>A shipped card, item or equipment asset (the one the game's databases hold).</summary>
+        private static CardData Data(string name)
         {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            StandIn.SceneAsset(asset);
-            return asset;
+            return (CardData)DataLoader.Asset(typeof(CardData), name);
         }
 
-        /// <summary>A card as its asset holds it, reached only through the databases and settings (so none of its references is filled).</summary>
-        private static CardData Card(string name, CardType type, CardRare rare = CardRare.Normal, int price = 0)
+        private static List<string> DeckWith(params string[] more)
         {
-            var card = ScriptableObject.CreateInstance<CardData>();
-            card.name = name;
-            card.cardType = type;
-            card.cardRare = rare;
-            card.price = price;
-            card.killCoinPrice = price;
-            return card;
+            var deck = new List<string>(HeroDeck);
+            deck.AddRange(more);
+            return deck;
         }
 
         /// <summary>
-        /// A view prefab as the scene file holds it: the view with count widgets in each named
-        /// array (the scene filler leaves arrays empty); the scene's wake fills the rest.
-        /// </summary>
-        private static GameObject View(Type view, params (string field, Type widget, int count)[] arrays)
-        {
-            var root = StandIn.SceneObject(view.Name, view);
-            foreach (var array in arrays)
-            {
-                var widgets = Array.CreateInstance(array.widget, array.count);
-                for (int i = 0; i < array.count; i++)
-                {
-                    widgets.SetValue(StandIn.SceneObject(array.widget.Name + i, array.widget).GetComponent(array.widget), i);
-                }
-                Set(root.GetComponent(view), array.field, widgets);
-            }
-            return root;
-        }
-
-        /// <summary>The stage map's view with its grid: 3 rows of 5 nodes.</summary>
-        private static GameObject MapView()
-        {
-            var root = StandIn.SceneObject(nameof(UIGameProgressView), typeof(UIGameProgressView));
-            var rows = root.GetComponent<UIGameProgressView>().rowItems;
-            for (int r = 0; r < 3; r++)
-            {
-                var row = StandIn.SceneObject("Row" + r, typeof(UIGameProgressRowItem)).GetComponent<UIGameProgressRowItem>();
-                for (int c = 0; c < 5; c++)
-                {
-                    row.eventItems.Add(StandIn.SceneObject("Node" + r + c, typeof(UIGameProgressEventItem)).GetComponent<UIGameProgressEventItem>());
-                }
-                rows.Add(row);
-            }
-            return root;
-        }
-
-        /// <summary>
-        /// The hero prefab and its start setting: 40 of 70 hp, the Strike card, Sword and Shield in
-        /// hand, the start pack; heroSetup adds more.
-        /// </summary>
-        private GameObject HeroData()
-        {
-            var hero = StandIn.SceneObject("Hero", typeof(CharacterBase));
-            Set(hero.GetComponent<CharacterBase>(), "characterTag", GameTags.Hero);
-            this.setting = Asset<StartCharacterSetting>("Hero");
-            this.setting.prefab = hero;
-            this.setting.hp = 40;
-            this.setting.cardsOfStartAct.Add(this.strike);
-            this.setting.itemPack.AddRange(this.startPack);
-            if (this.heroSetup != null)
-            {
-                this.heroSetup(this.setting);
-            }
-            this.setting.leftEquipment = this.sword;
-            this.setting.rightEquipment = this.shield;
-            return hero;
-        }
-
-        /// <summary>A fight and a boss fight for stage 0 and their music, the databases, and 1 hp of boss heal per unplayed event.</summary>
-        private void GameData()
-        {
-            var fight = Asset<FightSetting>("Fight_0");
-            fight.fightType = FightType.General;
-            var boss = Asset<FightSetting>("Boss_0");
-            boss.fightType = FightType.Boss;
-            Set(this.fights = Asset<FightDatabase>("FightDatabase"), "datas", new List<FightSetting> { fight, boss });
-            Set(this.arena = Asset<ArenaData>("ArenaData"), "healValuePerLastEvent", 1);
-            Set(this.cards = Asset<CardDatabase>("CardDatabase"), "datas", this.pool);
-            Set(this.events = Asset<GameEventDatabase>("GameEventDatabase"), "datas", this.gameEvents);
-            Set(this.itemDB = Asset<ItemDatabase>("ItemDatabase"), "datas", this.items);
-            Set(Asset<HotkeyDatabase>("HotkeyDatabase"), "datas", new List<Hotkey> { Hotkey.UIGamePlay_ItemPack_1, Hotkey.UIGamePlay_ItemPack_2 }.ConvertAll(key =>
-            {
-                var data = ScriptableObject.CreateInstance<HotkeyData>();
-                data.name = key.ToString();
-                return data;
-            }));
-            Set(this.music = Asset<AudioBGMDatabase>("AudioBGMDatabase"), "datas", new List<AudioBGMData>
-            {
-                Asset<AudioBGMData>(nameof(GameBGM.FirstArenaFight01)), Asset<AudioBGMData>(nameof(GameBGM.FirstArenaFight02)),
-                Asset<AudioBGMData>(nameof(GameBGM.FirstArenaBossFight)),
-            });
-        }
-
-        /// <summary>The view prefabs of the UI root's controllers, by field, with the widgets the jobs click (the store's is the shipped one).</summary>
-        private static (string, GameObject)[] Views()
-        {
-            return new (string, GameObject)[]
-            {
-                ("uiGameProgressCtrl", MapView()),
-                ("uiSelectGPECtrl", View(typeof(UISelectGPEView), ("selectEvents", typeof(UISelectGPEItem), 3))),
-                ("uiRewardCardCtrl", View(typeof(UIRewardCardView), ("rewardCardItems", typeof(UICardItem), 4))),
-                ("uiSelectGEventCtrl", View(typeof(UISelectGameEventView), ("selections", typeof(UISelectGameEventItem), 3))),
-                ("uiNotificationCtrl", View(typeof(UINotificationView), ("buttons", typeof(UIButton), 2))),
-            };
-        }
-
-        /// <summary>
-        /// What a scene file sets beside the views: the view prefabs, the stage list, the hero's hp
-        /// digits and the music channels.
-        /// </summary>
-        private void FitMainScene((string, GameObject)[] views, GameObject hero, GameObject stage)
-        {
-            foreach (var (controller, view) in views)
-            {
-                if (controller == "uiNotificationCtrl")
-                {
-                    Get<DrabeVan.ObjectPool>(this.main.uiRootCtrl.uiNotificationCtrl, "viewPool").prefab = view;
-                    continue;
-                }
-                Set(Get<Component>(this.main.uiRootCtrl, controller), "viewPrefab", view);
-            }
-            Set(this.main.stageCtrl, "stageSetings", new[] { new GameStageSettingGroup { stagePrefab = stage } });
-            var ui = hero.GetComponent<CharacterBase>().ui;
-            foreach (var number in new[] { ui.hpNum, ui.defNum, ui.attNum, ui.attCnt })
-            {
-                Set(number, "views", new[] { new GameObject("Digit").AddComponent<SpriteRenderer>() });
-            }
-            Set(Get<AudioBGMPlayer>(this.main.audioCtrl, "bgmPlayer"), "channels", new List<AudioSource>
-            {
-                new GameObject("Channel0").AddComponent<AudioSource>(), new GameObject("Channel1").AddComponent<AudioSource>(),
-            });
-        }
-
-        /// <summary>This test's run data in place of the shipped, linked as the scene has just been built.</summary>
-        private void UseTestData(string scene)
-        {
-            if (scene == GameScenes.Main)
-            {
-                MainController.instance.cardDB = this.cards;
-                MainController.instance.itemDB = this.itemDB;
-                Set(MainController.instance.audioCtrl, "bgmDB", this.music);
-                // The test's game events when it has any, else the shipped ones.
-                if (this.gameEvents.Count > 0)
-                {
-                    MainController.instance.uiRootCtrl.uiGameProgressCtrl.gameEventDB = this.events;
-                }
-                return;
-            }
-            var game = GameObject.Find("GamePlayController").GetComponent<GamePlayController>();
-            Set(game, "startGameCharaSetting", this.setting);
-            Set(game.fightCtrl, "fightDB", this.fights);
-            Set(game.cardCtrl, "cardDB", this.cards);
-            game.cardCtrl.itemDB = this.itemDB;
-            Set(game.itemCtrl, "itemDB", this.itemDB);
-            game.arenaInfo.arenaData = this.arena;
-        }
-
-        /// <summary>
-        /// The program up to the stage map waiting for a click: the Main scene with this test's
-        /// data, the menu's first button (New Game or Continue), the difficulty confirm for a new
-        /// run, then the GamePlay scene. beforeRun changes the run's progress before the click.
+        /// The program up to the stage map waiting for a click: the shipped Main scene, the menu's
+        /// first button (New Game or Continue), the difficulty confirm for a new run, then the
+        /// GamePlay scene. beforeRun changes the run's progress before the click.
         /// </summary>
         private UIGameProgressEventItem StartRun(Action<GameProgress> beforeRun = null)
         {
             Scenes.Install();
-            StandIn.SceneBuilder = (scene, mode) =>
-            {
-                Scenes.Build(scene, mode);
-                this.UseTestData(scene);
-            };
-            var stage = StandIn.SceneObject("Stage", typeof(StageBase));
-            var hero = this.HeroData();
-            this.GameData();
-            var views = Views();
             SceneManager.LoadScene(GameScenes.Main);
             Until(Scenes.AtMainMenu, "main menu");
             this.main = MainController.instance;
             // A player who has seen the tutorials.
             this.main.tutorialCtrl.CompleteAllTutes();
-            this.FitMainScene(views, hero, stage);
             if (beforeRun != null)
             {
                 beforeRun(this.main.gameProgressCtrl.currentGameProgress);
@@ -287,6 +111,33 @@ namespace Survivor.Tests
                 gp.gameProgressEvents[0].GetFirstEvent().eventType = firstEvent;
                 gp.arenaKeepInfo.coinAmount = coins;
             });
+        }
+
+        /// <summary>
+        /// The hero on the map with hp and what the shipped start lacks, set through the game's own
+        /// calls: equipment in its hands (left, right) and the item pack's first item.
+        /// </summary>
+        private CharacterBase Hero(int hp, string left = null, string right = null, string item = null)
+        {
+            var hero = this.play.charaCtrl.GetHero();
+            hero.SetHp(hp);
+            if (left != null)
+            {
+                hero.GetEquipment(CardAttackColor.Left).SetCard(new Card(Data(left)));
+            }
+            if (right != null)
+            {
+                hero.GetEquipment(CardAttackColor.Right).SetCard(new Card(Data(right)));
+            }
+            if (item != null)
+            {
+                this.play.cardCtrl.itemPack[0].card = new Card(Data(item));
+            }
+            var playerInfo = this.main.uiRootCtrl.uiPlayerInfoCtrl;
+            playerInfo.UpdateHpBar(hero);
+            playerInfo.UpdateEquipments(hero);
+            playerInfo.UpdateItemPack(this.play.cardCtrl.itemPack);
+            return hero;
         }
 
         /// <summary>Clicks the sub-menu option (rest, meditation or store) once the menu takes clicks.</summary>
@@ -320,21 +171,6 @@ namespace Survivor.Tests
             StandIn.Step(Dt);
         }
 
-        private static GameEventData GameEvent(string name, bool isLoop, params GameEventContentData[] options)
-        {
-            var data = ScriptableObject.CreateInstance<GameEventData>();
-            data.name = name;
-            data.isLoop = isLoop;
-            data.usingStage = GameEventUsingStage.All;
-            data.selections = Array.ConvertAll(options, o => new GameEventSelectionData { desc = o._gameEvent + " <V>", contentDatas = new[] { o } });
-            return data;
-        }
-
-        private static GameEventContentData Step(string content, string function = "", float value = 0)
-        {
-            return new GameEventContentData { _gameEvent = content, _function = function, value = value };
-        }
-
         /// <summary>Clicks an option of the open game event once it takes clicks.</summary>
         private void Choose(int option)
         {
@@ -344,17 +180,13 @@ namespace Survivor.Tests
             StandIn.Step(Dt);
         }
 
-        private static void Buy(UIStoreView store, CardData card)
+        /// <summary>Clicks the buy button of the store's first card on sale (a deck card when asked) and gives its card.</summary>
+        private static CardData Buy(UIStoreView store, bool deckCard = false)
         {
-            foreach (var item in Get<UIStoreSellItem[]>(store, "sellCardItems"))
-            {
-                if (item.cardItem.GetCard() != null && item.cardItem.GetCard().data == card)
-                {
-                    Click(item.buyBtn.btn);
-                    return;
-                }
-            }
-            Assert.Fail("not on sale: " + card.name);
+            var item = Array.Find(Get<UIStoreSellItem[]>(store, "sellCardItems"), o => o.cardItem.GetCard() != null
+                && !(deckCard && o.cardItem.GetCard().data.cardType >= CardType.Equipment));
+            Click(item.buyBtn.btn);
+            return item.cardItem.GetCard().data;
         }
 
         /// <summary>The map view once it takes clicks again (its canvas group turns interactable).</summary>
@@ -388,8 +220,8 @@ namespace Survivor.Tests
             Until(() => this.State() != "SelectGameProgressEvent", "a state after the map");
 
             Assert.Equal("StartFight", this.State());
-            Assert.Equal("Fight_0", this.Saved().gameProgressEvents[0].GetFirstEvent().fightKey);
-            Assert.Equal("Fight_0", this.play.fightCtrl.currentFightSetting.fightSettingKey);
+            Assert.Equal("Stage1_General", this.Saved().gameProgressEvents[0].GetFirstEvent().fightKey);
+            Assert.Equal("Stage1_General", this.play.fightCtrl.currentFightSetting.fightSettingKey);
         }
 
         [Fact]
@@ -429,7 +261,7 @@ namespace Survivor.Tests
                 stage.GetEvent(0, 3).eventType = GameProgressEventType.Fight;
                 for (int i = 0; i < stage.requiredCntToChallengeBoss; i++)
                 {
-                    stage.AddNewSavedGameProgressEvent(new SavedGameProgressEvent(i, GameProgressEventType.Fight, default, i, 3, 0, 0, 0, 0) { hp = 40 });
+                    stage.AddNewSavedGameProgressEvent(new SavedGameProgressEvent(i, GameProgressEventType.Fight, default, i, 3, 0, 0, 0, 0) { hp = 70 });
                 }
                 gp.levelOfStage = stage.requiredCntToChallengeBoss;
             });
@@ -449,22 +281,22 @@ namespace Survivor.Tests
             this.StartRun(gp => gp.gameProgressEvents[0].requiredCntToChallengeBoss = 0);
             var map = this.MapWaitingForClick();
             Assert.True(map.bossItem.isSelectable);
+            var hero = this.Hero(1);
 
             ClickNode(map.bossItem);
             Until(() => this.State() != "SelectGameProgressEvent", "a state after the map");
 
+            // The arena heals 4 hp for each of the 16 unplayed events.
             Assert.Equal("StartFight", this.State());
-            Assert.Equal(40 + 16, this.play.charaCtrl.GetHero().hp);
-            Assert.Equal("Boss_0", this.play.fightCtrl.currentFightSetting.fightSettingKey);
-            Assert.Equal("Boss_0", this.Saved().gameProgressEvents[0].GetBossEvent().fightKey);
+            Assert.Equal(1 + 4 * 16, hero.hp);
+            Assert.Equal("Stage1_Boss", this.play.fightCtrl.currentFightSetting.fightSettingKey);
+            Assert.Equal("Stage1_Boss", this.Saved().gameProgressEvents[0].GetBossEvent().fightKey);
         }
 
         [Fact]
         public void KillCoinsLeftFromTheLastRunOpenTheLaunchStoreWhereTheyBuyACardAndAnItemPackSlot()
         {
             this.WriteFile("Save/statistic.sav", "{\"lastKillCoinCnt\": 6}");
-            var slash = Card("Slash", CardType.Action, CardRare.Normal, 3);
-            this.pool.Add(slash);
             var first = this.StartRun();
             Assert.Equal(GameProgressEventType.LaunchStore, first.gpe.eventType);
             Assert.Equal(6, this.play.arenaInfo.killCoin);
@@ -472,56 +304,54 @@ namespace Survivor.Tests
 
             ClickNode(first);
             var store = this.StoreWaitingForClick();
-            Buy(store, slash);
+            var bought = Buy(store, true);
             Click(store.itemPackView.smallItems[1].unlockBtn.btn);
+            // The first slot costs 3 kill coins; leaving with some left is asked first.
             Click(Get<UIButton>(store, "exitBtn"));
+            this.Answer(true);
             this.MapWaitingForClick();
 
             var saved = this.Saved();
             Assert.Equal(1, saved.levelOfStage);
-            Assert.Equal(0, saved.arenaKeepInfo.killCoin);
+            Assert.Equal(6 - bought.killCoinPrice - 3, saved.arenaKeepInfo.killCoin);
             Assert.Equal(2, saved.itemPackLimit);
             Assert.Equal(2, this.main.saveGameCtrl.LoadUnlockedInfo().itemPackLimit);
-            Assert.Equal(new[] { "Strike", "Slash" }, saved.deck.ConvertAll(c => c.key));
+            Assert.Equal(DeckWith(bought.name), saved.deck.ConvertAll(c => c.key));
             var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();
             Assert.Equal("LaunchStore", record.gameEvent);
-            Assert.Equal(new[] { "Slash" }, record.selectedCards);
+            Assert.Equal(new[] { bought.name }, record.selectedCards);
         }
 
         [Fact]
         public void AStoreNodeSellsACardForCoinsAndIsConsumed()
         {
-            var slash = Card("Slash", CardType.Action, CardRare.Normal, 50);
-            this.pool.Add(slash);
             ClickNode(this.StartNewRunAt(GameProgressEventType.Store, 80));
 
             this.PickSubEvent(0);
             var store = this.StoreWaitingForClick();
-            Buy(store, slash);
+            var bought = Buy(store);
             Click(Get<UIButton>(store, "exitBtn"));
             this.MapWaitingForClick();
 
             var saved = this.Saved();
             Assert.Equal(1, saved.levelOfStage);
-            Assert.Equal(30, saved.arenaKeepInfo.coinAmount);
-            Assert.Equal(new[] { "Strike", "Slash" }, saved.deck.ConvertAll(c => c.key));
+            Assert.Equal(80 - bought.price, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(DeckWith(bought.name), saved.deck.ConvertAll(c => c.key));
             var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();
             Assert.Equal("Store_Card", record.subEvent);
-            Assert.Equal(new[] { "Slash" }, record.selectedCards);
+            Assert.Equal(new[] { bought.name }, record.selectedCards);
         }
 
         [Fact]
         public void TheStoreRefusesACardThePlayerCannotPayAndAsksBeforeLeavingWithNothingBought()
         {
-            var slash = Card("Slash", CardType.Action, CardRare.Normal, 50);
-            this.pool.Add(slash);
             ClickNode(this.StartNewRunAt(GameProgressEventType.Store, 30));
             this.PickSubEvent(0);
             var store = this.StoreWaitingForClick();
 
-            Buy(store, slash);
+            Assert.True(Buy(store).price > 30);
             Assert.Equal(30, this.play.arenaInfo.coinAmount);
-            Assert.Equal(1, this.play.cardCtrl.deckCardCount);
+            Assert.Equal(8, this.play.cardCtrl.deckCardCount);
             Click(Get<UIButton>(store, "exitBtn"));
             this.Answer(false);
             Assert.True(Get<bool>(this.main.uiRootCtrl.uiStorCtrl, "isPlaying"));
@@ -532,7 +362,7 @@ namespace Survivor.Tests
             var saved = this.Saved();
             Assert.Equal(1, saved.levelOfStage);
             Assert.Equal(30, saved.arenaKeepInfo.coinAmount);
-            Assert.Equal(new[] { "Strike" }, saved.deck.ConvertAll(c => c.key));
+            Assert.Equal(HeroDeck, saved.deck.ConvertAll(c => c.key));
             Assert.Empty(saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().selectedCards);
         }
 
@@ -547,10 +377,12 @@ namespace Survivor.Tests
 
             Click(remove);
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen");
-            StandInPointer.Click(Get<List<UICardItem>>(deck, "usingItems")[0].gameObject);
+            var removed = Get<List<UICardItem>>(deck, "usingItems")[0];
+            var name = removed.GetCard().data.name;
+            StandInPointer.Click(removed.gameObject);
             Click(Get<UIButton>(deck, "confirmBtn"));
             Until(() => Get<CanvasGroup>(store, "rootCanvasGroup").interactable, "store again");
-            Assert.Equal(0, this.play.cardCtrl.deckCardCount);
+            Assert.Equal(7, this.play.cardCtrl.deckCardCount);
             Assert.Equal(50, this.play.arenaInfo.coinAmount);
             Click(remove);
             StandIn.Step(Dt);
@@ -560,22 +392,24 @@ namespace Survivor.Tests
             this.MapWaitingForClick();
 
             var saved = this.Saved();
-            Assert.Empty(saved.deck);
+            var left = new List<string>(HeroDeck);
+            left.Remove(name);
+            Assert.Equal(left, saved.deck.ConvertAll(c => c.key));
             Assert.Equal(50, saved.arenaKeepInfo.coinAmount);
             Assert.Equal(1, saved.arenaKeepInfo.removeCardCntAtStore);
-            Assert.Equal(new[] { "Strike" }, saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().removedCards);
+            Assert.Equal(new[] { name }, saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().removedCards);
         }
 
         [Fact]
         public void TheItemStoreSellsEquipmentThatThePlayerPutsInAHandInPlaceOfTheOldOne()
         {
-            var axe = Card("Axe", CardType.Equipment, CardRare.Normal, 40);
-            this.items.Add(axe);
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Store, 50));
+            var first = this.StartNewRunAt(GameProgressEventType.Store, 150);
+            this.Hero(70, "Sword");
+            ClickNode(first);
             this.PickSubEvent(1);
             var store = this.StoreWaitingForClick();
 
-            Buy(store, axe);
+            var bought = Buy(store);
             var equip = this.main.uiRootCtrl.uiDeckEquipCtrl;
             Until(() => Get<bool>(equip, "isPlaying"), "equipment screen");
             StandInPointer.Click(Get<UICardItem[]>(equip, "newCardItems")[0].gameObject);
@@ -586,15 +420,18 @@ namespace Survivor.Tests
             this.MapWaitingForClick();
 
             var saved = this.Saved();
-            Assert.Equal(10, saved.arenaKeepInfo.coinAmount);
-            Assert.Equal(new[] { "Axe", "Shield" }, saved.equipments.ConvertAll(c => c == null ? null : c.key));
+            Assert.Equal(150 - bought.price, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(new[] { bought.name, null }, saved.equipments.ConvertAll(c => c == null ? null : c.key));
             Assert.Equal("Store_Equip", saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().subEvent);
         }
 
         [Fact]
         public void TheItemStoreUpgradesAHandForItsPriceAndRefusesTheDearerSecondUpgrade()
         {
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Store, 120));
+            var first = this.StartNewRunAt(GameProgressEventType.Store, 120);
+            var swordData = Data("Sword");
+            this.Hero(70, "Sword");
+            ClickNode(first);
             this.PickSubEvent(1);
             var store = this.StoreWaitingForClick();
             var deck = this.main.uiRootCtrl.uiDeckCtrl;
@@ -603,7 +440,7 @@ namespace Survivor.Tests
 
             Click(upgrade);
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen");
-            var sword = Get<List<UICardItem>>(deck, "usingItems").Find(o => o.GetCard().data == this.sword);
+            var sword = Get<List<UICardItem>>(deck, "usingItems").Find(o => o.GetCard().data == swordData);
             StandInPointer.Click(sword.gameObject);
             Click(Get<UIButton>(deck, "confirmBtn"));
             Until(() => Get<bool>(levelup, "isPlaying"), "upgrade preview");
@@ -613,7 +450,7 @@ namespace Survivor.Tests
 
             Click(upgrade);
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen");
-            sword = Get<List<UICardItem>>(deck, "usingItems").Find(o => o.GetCard().data == this.sword);
+            sword = Get<List<UICardItem>>(deck, "usingItems").Find(o => o.GetCard().data == swordData);
             StandInPointer.Click(sword.gameObject);
             Click(Get<UIButton>(deck, "confirmBtn"));
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen after the refusal");
@@ -634,20 +471,20 @@ namespace Survivor.Tests
         [Fact]
         public void ARestHealsByTheArenaRestValueAndTheContinuedRunResumesWithTheSavedHeroDeckAndMap()
         {
-            this.pool.Add(this.strike);
-            this.items.AddRange(new[] { this.sword, this.shield });
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Rest, 30));
+            var rest = this.StartNewRunAt(GameProgressEventType.Rest, 30);
+            this.Hero(40, "Sword");
+            ClickNode(rest);
             this.PickSubEvent(0);
             this.MapWaitingForClick();
 
             StandIn.Reset();
             var first = this.StartRun();
 
-            Assert.Equal(new[] { this.strike }, this.play.cardCtrl.GetDeckCards().ConvertAll(c => c.data));
+            Assert.Equal(HeroDeck, this.play.cardCtrl.GetDeckCards().ConvertAll(c => c.data.name));
             var hero = this.play.charaCtrl.GetHero();
-            Assert.Same(this.sword, hero.GetEquipment(CardAttackColor.Left).card.data);
-            Assert.Same(this.shield, hero.GetEquipment(CardAttackColor.Right).card.data);
-            Assert.Equal(60, hero.hp);
+            Assert.Same(Data("Sword"), hero.GetEquipment(CardAttackColor.Left).card.data);
+            Assert.Null(hero.GetEquipment(CardAttackColor.Right).card);
+            Assert.Equal(40 + 20, hero.hp);
             Assert.Equal(30, this.play.arenaInfo.coinAmount);
             Assert.False(first.isSelectable);
             Assert.True(this.MapWaitingForClick().rowItems[0].eventItems[0].isSelectable);
@@ -656,9 +493,9 @@ namespace Survivor.Tests
         [Fact]
         public void ARestWorkoutLeftWithoutAPickGoesBackToTheMenuAndAConfirmedOneLevelsUpTheCard()
         {
-            this.strike.levelupCard = Card("Strike+", CardType.Action, CardRare.Basic);
-            this.strike.levelupCard.isLevelupCard = true;
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Rest));
+            var rest = this.StartNewRunAt(GameProgressEventType.Rest);
+            this.Hero(40);
+            ClickNode(rest);
             var deck = this.main.uiRootCtrl.uiDeckCtrl;
 
             this.PickSubEvent(1);
@@ -667,7 +504,9 @@ namespace Survivor.Tests
             this.PickSubEvent(1);
             Assert.Equal(0, this.Saved().levelOfStage);
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen");
-            StandInPointer.Click(Get<List<UICardItem>>(deck, "usingItems")[0].gameObject);
+            var picked = Get<List<UICardItem>>(deck, "usingItems")[0];
+            var card = picked.GetCard().data;
+            StandInPointer.Click(picked.gameObject);
             Click(Get<UIButton>(deck, "confirmBtn"));
             var levelup = this.main.uiRootCtrl.uiLvupCardCtrl;
             Until(() => Get<bool>(levelup, "isPlaying"), "level-up screen");
@@ -675,8 +514,10 @@ namespace Survivor.Tests
             this.MapWaitingForClick();
 
             var saved = this.Saved();
+            var leveled = new List<string>(HeroDeck);
+            leveled[leveled.IndexOf(card.name)] = card.levelupCard.name;
             Assert.Equal(1, saved.levelOfStage);
-            Assert.Equal(new[] { "Strike+" }, saved.deck.ConvertAll(c => c.key));
+            Assert.Equal(leveled, saved.deck.ConvertAll(c => c.key));
             Assert.Equal("Rest_Workout", saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().subEvent);
             Assert.Equal(40, saved.hp);
         }
@@ -684,10 +525,6 @@ namespace Survivor.Tests
         [Fact]
         public void MeditationCreateOffersFourCardsAndThePickedOneJoinsTheDeck()
         {
-            foreach (var name in new[] { "Slash", "Bash", "Jab", "Kick" })
-            {
-                this.pool.Add(Card(name, CardType.Action));
-            }
             ClickNode(this.StartNewRunAt(GameProgressEventType.Meditation));
 
             this.PickSubEvent(0);
@@ -705,23 +542,19 @@ namespace Survivor.Tests
             Assert.Equal("Meditation_Create", record.subEvent);
             Assert.Equal(4, record.selectableCards.Count);
             Assert.Equal(new[] { picked }, record.selectedCards);
-            Assert.Equal(new[] { "Strike", picked }, saved.deck.ConvertAll(c => c.key));
+            Assert.Equal(DeckWith(picked), saved.deck.ConvertAll(c => c.key));
         }
 
         [Fact]
         public void MeditationRefusesRemovalWhileTheHeroCarriesTheVowAndSwapsTheHandOfAPickedCard()
         {
-            var jab = Card("Jab", CardType.Action);
+            // Nothing ships a flag that blocks removal: the test's own vow, carried by the hero.
             var vow = ScriptableObject.CreateInstance<CharacterFlagData>();
             vow.functions.Add(new CharacterFlagFunction { _type = nameof(CharacterFlagType.DisableRemoveCardByMeditation) });
-            var trinket = Card("Vow", CardType.Trinket);
-            trinket.addCharaFlagsToSrcChara.Add(new AddableCharacterFlagData(vow, 1));
-            this.heroSetup = hero =>
-            {
-                hero.cardsOfStartLeft.Add(jab);
-                hero.trinketCardDatas[0] = trinket;
-            };
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Meditation));
+            var first = this.StartNewRunAt(GameProgressEventType.Meditation);
+            this.play.charaCtrl.GetHero().usingCharaFlags.AddNewFlag(vow, 1);
+            this.play.cardCtrl.AddCardsToDeck(new Card(Data("Slash"), new CardInfo("Slash") { attColor = CardAttackColor.Left }));
+            ClickNode(first);
             var subMenu = this.main.uiRootCtrl.uiSelectGPECtrl;
             var deck = this.main.uiRootCtrl.uiDeckCtrl;
 
@@ -731,69 +564,84 @@ namespace Survivor.Tests
             Assert.False(Get<bool>(deck, "isPlaying"));
             this.PickSubEvent(2);
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen");
-            Assert.Equal(new[] { jab }, Get<List<UICardItem>>(deck, "usingItems").ConvertAll(o => o.GetCard().data));
+            Assert.Equal(new[] { "Slash" }, Get<List<UICardItem>>(deck, "usingItems").ConvertAll(o => o.GetCard().data.name));
             StandInPointer.Click(Get<List<UICardItem>>(deck, "usingItems")[0].gameObject);
             Click(Get<UIButton>(deck, "confirmBtn"));
             this.MapWaitingForClick();
 
             var saved = this.Saved();
-            Assert.Equal(new[] { "Strike", "Jab" }, saved.deck.ConvertAll(c => c.key));
-            Assert.Equal(CardAttackColor.Right, saved.deck[1].attColor);
+            Assert.Equal(DeckWith("Slash"), saved.deck.ConvertAll(c => c.key));
+            Assert.Equal(CardAttackColor.Right, saved.deck[8].attColor);
             var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();
             Assert.Equal("Meditation_Swap", record.subEvent);
-            Assert.Equal(new[] { "Jab" }, record.swappedCards);
+            Assert.Equal(new[] { "Slash" }, record.swappedCards);
         }
 
         [Fact]
         public void AGameEventRefusesAnOptionThePlayerCannotPayAndCarriesOutTheOneTaken()
         {
-            this.gameEvents.Add(GameEvent("Gamble", false, Step("Money", "Sub", 100), Step("Money", "Add", 25)));
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Event, 30));
+            // The first stage's Shrine: pray heals 10 hp, the offering costs 20 coins.
+            var first = this.StartNewRunAt(GameProgressEventType.Event, 10);
+            this.Hero(50);
+            ClickNode(first);
 
-            this.Choose(0);
+            this.Choose(1);
             var gameEvent = this.main.uiRootCtrl.uiSelectGEventCtrl;
             var options = Get<UISelectGameEventView>(gameEvent, "view").selections;
-            Assert.Equal("Money 100", options[0].btn.text.text);
-            Assert.False(options[2].gameObject.activeSelf);
+            Assert.Equal("Offer 20 coins: level up a card.", options[1].btn.text.text);
             Assert.True(Get<bool>(gameEvent, "isPlaying"));
-            this.Choose(1);
+            this.Choose(0);
             this.MapWaitingForClick();
 
-            Assert.Equal(55, this.play.arenaInfo.coinAmount);
-            Assert.Contains("Gamble", this.play.arenaInfo.playedGameEvents);
+            Assert.Equal(60, this.play.charaCtrl.GetHero().hp);
+            Assert.Contains("Shrine", this.play.arenaInfo.playedGameEvents);
             var saved = this.Saved();
-            Assert.Equal(55, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(10, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(60, saved.hp);
             var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();
-            Assert.Equal("Gamble", record.selectGameEventKey);
-            Assert.Equal(1, record.selectGameEventIdx);
-            Assert.Equal(25, record.deltaCoin);
+            Assert.Equal("Shrine", record.selectGameEventKey);
+            Assert.Equal(0, record.selectGameEventIdx);
         }
 
         [Fact]
-        public void AGameEventOptionRunsItsStepsInOrderHurtingTheHeroAndAddingTheOfferedCardTwice()
+        public void AGameEventOptionRunsItsStepsInOrderTakingTheCoinsAndAddingTheOfferedCard()
         {
-            var slash = Card("Slash", CardType.Action);
-            var shrine = GameEvent("Shrine", false, Step("Hp", "Sub", 5));
-            var addTwo = Step("AddCard", "Add");
-            addTwo.cardDataRef = new AddableCardData(slash, 2);
-            shrine.selections[0].contentDatas = new[] { shrine.selections[0].contentDatas[0], addTwo };
-            this.gameEvents.Add(shrine);
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Event));
+            // The second stage's Merchant sells a Swing for 30 coins.
+            ClickNode(this.StartRun(gp =>
+            {
+                gp.indexOfStage = 1;
+                gp.gameProgressEvents[1].GetFirstEvent().eventType = GameProgressEventType.Event;
+                gp.arenaKeepInfo.coinAmount = 50;
+                MainController.instance.gameProgressCtrl.SetCurrentEventsOfStage(gp);
+            }));
 
             this.Choose(0);
             this.MapWaitingForClick();
 
             var saved = this.Saved();
-            Assert.Equal(35, saved.hp);
-            Assert.Equal(new[] { "Strike", "Slash", "Slash" }, saved.deck.ConvertAll(c => c.key));
-            Assert.Equal("Shrine", saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().selectGameEventKey);
+            Assert.Equal(20, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(DeckWith("Swing"), saved.deck.ConvertAll(c => c.key));
+            Assert.Equal("Merchant", saved.gameProgressEvents[1].GetLastSavedGameProgressEvent().selectGameEventKey);
         }
 
         [Fact]
         public void ALoopingEventOffersItsOptionsAgainUntilTheExitOption()
         {
-            this.gameEvents.Add(GameEvent("Fountain", true, Step("Money", "Add", 10), Step("ExitLoop")));
-            ClickNode(this.StartNewRunAt(GameProgressEventType.Event));
+            // Nothing ships a looping event: the test's own, the one event of its database.
+            var fountain = ScriptableObject.CreateInstance<GameEventData>();
+            fountain.name = "Fountain";
+            fountain.isLoop = true;
+            fountain.usingStage = GameEventUsingStage.All;
+            fountain.selections = new[]
+            {
+                new GameEventSelectionData { desc = "Drink.", contentDatas = new[] { new GameEventContentData { _gameEvent = "Money", _function = "Add", value = 10 } } },
+                new GameEventSelectionData { desc = "Leave.", contentDatas = new[] { new GameEventContentData { _gameEvent = "ExitLoop" } } },
+            };
+            var events = ScriptableObject.CreateInstance<GameEventDatabase>();
+            Set(events, "datas", new List<GameEventData> { fountain });
+            var first = this.StartNewRunAt(GameProgressEventType.Event);
+            this.main.uiRootCtrl.uiGameProgressCtrl.gameEventDB = events;
+            ClickNode(first);
 
             this.Choose(0);
             this.Choose(0);
@@ -815,6 +663,7 @@ namespace Survivor.Tests
                 gp.gameProgressEvents[0].GetFirstEvent().eventType = GameProgressEventType.Event;
                 gp.gameProgressEvents[0].GetEvent(0, 0).eventType = GameProgressEventType.Event;
             });
+            this.Hero(40);
             ClickNode(first);
             this.Choose(0);
             var map = this.MapWaitingForClick();
@@ -843,13 +692,11 @@ namespace Survivor.Tests
         [Fact]
         public void OnTheMapAHealPotionIsUsedFromTheItemPackAndTheEquipScreenSwapsTheHands()
         {
-            var potion = (CardData)DataLoader.Asset(typeof(CardData), "Potion");
-            this.startPack.Add(potion);
             this.StartRun();
+            var hero = this.Hero(40, "Sword", null, "Potion");
             var playerInfo = Get<UIPlayerInfoView>(this.main.uiRootCtrl.uiPlayerInfoCtrl, "view");
-            var hero = this.play.charaCtrl.GetHero();
-            Assert.Same(potion, this.play.cardCtrl.itemPack[0].card.data);
 
+            // The shipped Potion heals 15 hp.
             StandInPointer.Click(playerInfo.itemPackView.smallItems[0].smallCard.gameObject);
             Click(playerInfo.useItemBtn.useBtn);
             Assert.Equal(55, hero.hp);
@@ -863,7 +710,7 @@ namespace Survivor.Tests
             Click(Get<UIButton>(equip, "confirmBtn"));
             this.MapWaitingForClick();
 
-            Assert.Equal("Shield", hero.GetEquipment(CardAttackColor.Left).card.data.name);
+            Assert.Null(hero.GetEquipment(CardAttackColor.Left).card);
             Assert.Equal("Sword", hero.GetEquipment(CardAttackColor.Right).card.data.name);
         }
 
@@ -876,12 +723,14 @@ namespace Survivor.Tests
 
             Click(playerInfo.ownCardBtn);
             Until(() => Get<bool>(deck, "isPlaying"), "deck screen");
-            Assert.Equal(new[] { this.strike }, Get<List<UICardItem>>(deck, "usingItems").ConvertAll(o => o.GetCard().data));
+            var shown = Get<List<UICardItem>>(deck, "usingItems").ConvertAll(o => o.GetCard().data.name);
+            shown.Sort();
+            Assert.Equal(HeroDeck.OrderBy(name => name), shown);
             Assert.False(Get<UIGameProgressView>(this.main.uiRootCtrl.uiGameProgressCtrl, "view").canvasGroup.interactable);
             Click(Get<UIButton>(deck, "exitBtn"));
             this.MapWaitingForClick();
 
-            Assert.Equal(1, this.play.cardCtrl.deckCardCount);
+            Assert.Equal(8, this.play.cardCtrl.deckCardCount);
         }
     }
 }
