@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Survivor.Tests
@@ -96,25 +95,6 @@ namespace Survivor.Tests
             panel.GetComponent<EventTriggerListener>().onPointerClick(panel, new PointerEventData(EventSystem.current));
         }
 
-        /// <summary>
-        /// The dialog prefab's two buttons, which a blank placeholder lacks: set as the prefab holds them.
-        /// </summary>
-        private void GiveDialogsButtons()
-        {
-            var prefab = Get<ObjectPool>(this.main.uiRootCtrl.uiNotificationCtrl, "viewPool").prefab;
-            var buttons = new UIButton[2];
-            for (var i = 0; i < buttons.Length; i++)
-            {
-                var go = StandIn.NewPrefab("Button" + i, typeof(RectTransform), typeof(Button), typeof(Image), typeof(TextMeshProUGUI), typeof(UIButton));
-                go.transform.SetParent(prefab.transform);
-                buttons[i] = go.GetComponent<UIButton>();
-                Set(buttons[i], "button", go.GetComponent<Button>());
-                Set(buttons[i], "icon", go.GetComponent<Image>());
-                Set(buttons[i], "text", go.GetComponent<TextMeshProUGUI>());
-            }
-            Set(prefab.GetComponent<UINotificationView>(), "buttons", buttons);
-        }
-
         private UISelectorView Selector()
         {
             return Get<UISelectorView>(this.main.uiRootCtrl.uiSelectorCtrl, "view");
@@ -124,13 +104,6 @@ namespace Survivor.Tests
         {
             Click(Get<List<UISelectorItem>>(this.Selector(), "usingItems")[index].uiBtn);
             Wait(0.6f);
-        }
-
-        private static T Data<T>(string name) where T : ScriptableObject
-        {
-            var data = ScriptableObject.CreateInstance<T>();
-            data.name = name;
-            return data;
         }
 
         /// <summary>What the game logs (Application.OpenURL logs the address it opens) while the action runs.</summary>
@@ -211,7 +184,6 @@ namespace Survivor.Tests
         public void ExitAsksFirstAndQuitsOnlyOnConfirm()
         {
             this.StartMenu();
-            this.GiveDialogsButtons();
 
             this.ClickMenu("Exit");
             Wait(0.1f);
@@ -320,7 +292,6 @@ namespace Survivor.Tests
             this.WriteFile("Save/unlocked.sav", "{\"difficultyLevel\":-1}");
             this.WriteFile("Save/tutorial.sav", "{\"completedTutes\":[\"Tute_Energy\"]}");
             this.StartMenu();
-            this.GiveDialogsButtons();
             Click(this.MenuView().optionBtn);
             Wait(0.6f);
             var options = Get<UIOptionView>(this.main.uiRootCtrl.uiOptionCtrl, "view");
@@ -380,7 +351,6 @@ namespace Survivor.Tests
         public void HistoryTellsWhenThereIsNoRunThenShowsTheNewestRunFirstAndOpensTheFolder()
         {
             this.StartMenu();
-            this.GiveDialogsButtons();
             this.ClickMenu("History");
             Wait(0.1f);
             this.Answer(true);
@@ -423,12 +393,10 @@ namespace Survivor.Tests
             this.main.unlockedInfo.UnlockCard(unlocked);
             var free = cards.ConvertAll(card => card.name).FindAll(name => name != "Swing");
             free.Sort();
-            // The shipped enemies, one seen, and one more hidden until seen.
+            // The shipped enemies: the Brawler seen, the Champion hidden until seen.
             var enemyDB = Get<EnemyDatabase>(this.main.uiRootCtrl.uiEnemyCtrl, "enemyDB");
             this.main.unlockedInfo.DoSeeEnemy(enemyDB.GetData("Brawler"));
-            var hidden = Data<EnemyData>("Boss");
-            hidden.isHideBeforeUnlockedInUI = true;
-            Set(enemyDB, "datas", new List<EnemyData>(enemyDB.GetDatasForCollection()) { hidden });
+            enemyDB.GetData("Champion").isHideBeforeUnlockedInUI = true;
 
             this.ClickMenu("Collection");
             Wait(0.6f);
@@ -442,7 +410,7 @@ namespace Survivor.Tests
             Wait(0.6f);
             this.Pick(4);
             var enemies = Get<UIEnemyView>(this.main.uiRootCtrl.uiEnemyCtrl, "view");
-            Assert.EndsWith(" 1/2", Get<TextMeshProUGUI>(enemies, "subtitleText").text);
+            Assert.EndsWith(" 1/1", Get<TextMeshProUGUI>(enemies, "subtitleText").text);
             ClickPanel(Get<GameObject>(enemies, "exitPanel"));
             Wait(0.6f);
             ClickPanel(Get<GameObject>(this.Selector(), "closePanel"));
