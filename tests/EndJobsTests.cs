@@ -37,17 +37,6 @@ namespace Survivor.Tests
             this.WriteFile(Path.Combine("Save", file), Newtonsoft.Json.JsonConvert.SerializeObject(info));
         }
 
-        internal static UIButton NewButton(GameObject parent)
-        {
-            var go = new GameObject("Button");
-            go.transform.SetParent(parent.transform);
-            var button = go.AddComponent<UIButton>();
-            button.button = go.AddComponent<UnityEngine.UI.Button>();
-            button.icon = go.AddComponent<UnityEngine.UI.Image>();
-            button.text = go.AddComponent<TMPro.TextMeshProUGUI>();
-            return button;
-        }
-
         /// <summary>Answers the dialog on top: 0 the first button (cancel), 1 the second (confirm).</summary>
         private void AnswerDialog(int index)
         {
@@ -262,23 +251,10 @@ namespace Survivor.Tests
             return File.ReadAllText(Path.Combine(this.folder, relativePath));
         }
 
-        /// <summary>The fight as FightWorld starts it, with what the scene's dialog and damage-number prefabs hold.</summary>
-        private void StartTheFight()
-        {
-            this.StartFight();
-            var ui = MainController.instance.uiRootCtrl;
-            var dialog = ((DrabeVan.ObjectPool)Get(ui.uiNotificationCtrl, "viewPool")).prefab;
-            Set(dialog.GetComponent<UINotificationView>(), "buttons", new[] { EndJobsTests.NewButton(dialog), EndJobsTests.NewButton(dialog) });
-            var number = ((DrabeVan.ObjectPool)Get(this.game.effectCtrl, "damageNumberPool")).prefab.GetComponent<DamageNumber>();
-            Set(Get(number, "spriteNumber"), "views", new SpriteRenderer[0]);
-        }
-
         [Fact]
         public void AHeroKilledInAFightRecordsTheFightAndTheSeenEnemyThenEndsTheRunAsLost()
         {
-            this.StartTheFight();
-            var enemy = this.game.fightCtrl.currentFightSetting.fightSetting.charactersSetting[0].enemyData;
-            enemy.name = "Slime";
+            this.StartFight();
             var fileName = this.game.gameProgressCtrl.currentGameProgress.fileName;
             Console.SetOut(this.log);
             this.theHero.SetHp(3);
@@ -300,7 +276,7 @@ namespace Survivor.Tests
             Assert.Equal(0, fight.hp);
             Assert.Contains("EndFight:FightResult:Stage1_General-LOSE", this.log.ToString());
             var unlocked = Newtonsoft.Json.JsonConvert.DeserializeObject<UnlockedInfo>(this.SaveText(Path.Combine("Save", "unlocked.sav")));
-            Assert.Equal(new[] { "Slime" }, unlocked.seenEnemys);
+            Assert.Equal(new[] { "Brawler" }, unlocked.seenEnemys);
             Assert.Empty(unlocked.defeatEnemys);
 
             Click(Get(Get(totals, "view"), "btnExit"));
@@ -312,8 +288,7 @@ namespace Survivor.Tests
         [Fact]
         public void BeatingABossUnlocksItsEnemyAsSeenAndDefeatedAndItsStageForTheNextRunsKillCoins()
         {
-            this.StartTheFight();
-            this.game.fightCtrl.currentFightSetting.fightSetting.charactersSetting[0].enemyData.name = "Slime";
+            this.StartFight();
             this.game.gameProgressCtrl.SetCurrentEvent(new GameProgressEvent(16, GameProgressEventType.Boss));
             this.theEnemy.SetHp(1);
 
@@ -321,19 +296,10 @@ namespace Survivor.Tests
 
             Assert.Equal("EndFight", this.State());
             var unlocked = Newtonsoft.Json.JsonConvert.DeserializeObject<UnlockedInfo>(this.SaveText(Path.Combine("Save", "unlocked.sav")));
-            Assert.Equal(new[] { "Slime" }, unlocked.seenEnemys);
-            Assert.Equal(new[] { "Slime" }, unlocked.defeatEnemys);
+            Assert.Equal(new[] { "Brawler" }, unlocked.seenEnemys);
+            Assert.Equal(new[] { "Brawler" }, unlocked.defeatEnemys);
             Assert.Equal(0, unlocked.defeatIndexOfStage);
             Assert.Equal(1, unlocked.GetKillCoinByDefeatStages());
-        }
-
-        private static HotkeyData Binding(Hotkey hotkey, KeyCode key, DrabeVan.HotkeyCmdType type)
-        {
-            var data = ScriptableObject.CreateInstance<HotkeyData>();
-            data.name = hotkey.ToString();
-            data.keyCode = key;
-            data.cmdType = type;
-            return data;
         }
 
         /// <summary>The label's text, or null while it is hidden.</summary>
@@ -346,21 +312,8 @@ namespace Survivor.Tests
         [Fact]
         public void InAFightAHotkeyReachesOnlyTheTopReceiverAndTheEndTurnKeyEndsTheTurn()
         {
-            var keys = ScriptableObject.CreateInstance<HotkeyDatabase>();
-            Set(keys, "datas", new System.Collections.Generic.List<HotkeyData>
-            {
-                Binding(Hotkey.UIGamePlay_EndTurnBtnDown, KeyCode.Space, DrabeVan.HotkeyCmdType.Down),
-                Binding(Hotkey.UIGamePlay_EndTurnBtnUp, KeyCode.Space, DrabeVan.HotkeyCmdType.Up),
-                Binding(Hotkey.UIGamePlay_Hand_1, KeyCode.Alpha1, DrabeVan.HotkeyCmdType.Down),
-                Binding(Hotkey.UIGamePlay_CardOfTile, KeyCode.Q, DrabeVan.HotkeyCmdType.Down),
-                Binding(Hotkey.UIGamePlay_EquipmentSlotLeft, KeyCode.A, DrabeVan.HotkeyCmdType.Down),
-                Binding(Hotkey.UIGamePlay_EquipmentSlotRight, KeyCode.D, DrabeVan.HotkeyCmdType.Down),
-                Binding(Hotkey.UIGamePlay_EquipmentIncreaseLeft, KeyCode.Z, DrabeVan.HotkeyCmdType.Down),
-                Binding(Hotkey.UIGamePlay_EquipmentIncreaseRight, KeyCode.C, DrabeVan.HotkeyCmdType.Down),
-            });
-            StandIn.SceneAsset(keys);
             this.WriteFile(Path.Combine("Save", "option.sav"), "{ \"localization\": \"eng\", \"isShowHotkey\": true }");
-            this.StartTheFight();
+            this.StartFight();
             var ui = MainController.instance.uiRootCtrl.uiGamePlayCtrl;
             Assert.Equal("[Space]", Label(ui.uiEndTurnView.hotkeyText));
             Assert.Equal("[1]", Label((UIHotkeyText)Get(ui.uiCardView.usingCardItems[0], "hotkeyText")));
@@ -399,7 +352,7 @@ namespace Survivor.Tests
         [Fact]
         public void LeavingAFightForTheMenuCountsTheExitInTheSavedRun()
         {
-            this.StartTheFight();
+            this.StartFight();
             var ui = MainController.instance.uiRootCtrl;
             var fileName = this.game.gameProgressCtrl.currentGameProgress.fileName;
 
