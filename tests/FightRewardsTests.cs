@@ -7,13 +7,12 @@ using Xunit;
 namespace Survivor.Tests
 {
     /// <summary>
-    /// What a won fight gives (J28, J29): the fight as FightWorld (FightTests.cs) starts it, with a pool of six
-    /// reward cards and what the scene files hold for the reward screen's five card items, the equipment screen's
-    /// new card and pack slot, and the dialog's button.
+    /// What a won fight gives (J28, J29): the fight as FightWorld (FightTests.cs) starts it, on the shipped cards,
+    /// items, arena and reward, equipment and dialog screens. The cards a reward may offer are the shipped pool.
     /// </summary>
     public class FightRewardsTests : FightWorld
     {
-        private readonly List<CardData> pool = new List<CardData>();
+        private static readonly string[] pool = { "HeavyStrike", "Guard", "Dash", "Slash", "Swing" };
 
         private static CardData PoolCard(string name, CardType type)
         {
@@ -24,36 +23,11 @@ namespace Survivor.Tests
             return card;
         }
 
-        /// <summary>The fight with the reward data; the enemy falls to one attack.</summary>
+        /// <summary>The fight on the shipped data; the enemy falls to one attack.</summary>
         private void StartRewardedFight()
         {
-            foreach (var name in new[] { "Slash", "Bash", "Jab", "Kick", "Feint", "Lunge" })
-            {
-                this.pool.Add(PoolCard(name, CardType.Action));
-            }
-            var cards = ScriptableObject.CreateInstance<CardDatabase>();
-            Set(cards, "datas", this.pool);
-            StandIn.SceneAsset(cards);
-            var rewardView = StandIn.SceneObject(nameof(UIRewardCardView), typeof(UIRewardCardView));
-            var items = new UICardItem[5];
-            for (int i = 0; i < items.Length; i++)
-            {
-                items[i] = StandIn.SceneObject("Reward" + i, typeof(UICardItem)).GetComponent<UICardItem>();
-            }
-            Set(rewardView.GetComponent<UIRewardCardView>(), "rewardCardItems", items);
-            var dialogButtons = new[] { StandIn.SceneObject("Yes", typeof(UIButton)).GetComponent<UIButton>() };
             this.enemyHp = 6;
             this.StartFight();
-            Set(this.game.cardCtrl, "cardDB", cards);
-            // The crowd pays only what each test gives it: the shipped arena's coin rules are cleared.
-            var arena = this.game.arenaInfo.arenaData;
-            arena.bonusDatas.Clear();
-            Set(arena, "coinCntPerAtmosList", new List<float>());
-            Set(arena, "coinCntPerAtmosListForRookie", new List<float>());
-            var ui = MainController.instance.uiRootCtrl;
-            Set(ui.uiRewardCardCtrl, "viewPrefab", rewardView);
-            var dialog = ((DrabeVan.ObjectPool)Get(ui.uiNotificationCtrl, "viewPool")).prefab;
-            Set(dialog.GetComponent<UINotificationView>(), "buttons", dialogButtons);
         }
 
         /// <summary>Kills the enemy and clicks through the banners until the reward screen takes input.</summary>
@@ -92,12 +66,10 @@ namespace Survivor.Tests
             }
         }
 
-        /// <summary>A saved run whose hero carries the flag and the coins; the scene's flag database holds the flag.</summary>
+        /// <summary>A saved run whose hero carries the flag and the coins; the shipped flag database holds the flag.</summary>
         private void SavedRunCarrying(CharacterFlagData flag, int coins)
         {
-            var flags = ScriptableObject.CreateInstance<CharacterFlagDatabase>();
-            Set(flags, "datas", new List<CharacterFlagData> { flag });
-            this.beforeFight = main => main.charaFlagDataLinker.database = flags;
+            this.beforeFight = main => ((List<CharacterFlagData>)Get(main.charaFlagDataLinker.database, "datas")).Add(flag);
             var run = new GameProgress("20261213-1200-001", "1.0");
             run.arenaKeepInfo.coinAmount = coins;
             run.AddCharacterFlagKeepInfo(flag, 1);
@@ -124,7 +96,7 @@ namespace Survivor.Tests
         public void AWonFightFirstUnlocksItsCardThenOffersThreePoolCardsAndTheConfirmedOneJoinsTheDeckAndTheSave()
         {
             this.StartRewardedFight();
-            var prize = PoolCard("Prize", CardType.Action);
+            var prize = MainController.instance.cardDB.GetData("Guard");
             prize._isLock = true;
             this.game.fightCtrl.currentFightSetting.fightSetting.unlockCardData = prize;
 
@@ -132,7 +104,7 @@ namespace Survivor.Tests
             var shown = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
             Assert.Equal(3, shown.Count);
             Assert.Equal(3, new HashSet<CardData>(shown.ConvertAll(o => o.GetCard().data)).Count);
-            Assert.All(shown, o => Assert.Contains(o.GetCard().data, this.pool));
+            Assert.All(shown, o => Assert.Contains(o.GetCard().data.name, pool));
             var picked = shown[1].GetCard().data.name;
             StandInPointer.Click(shown[1].gameObject);
             Click((UIButton)Get(view, "confirmBtn"));
@@ -145,23 +117,17 @@ namespace Survivor.Tests
             Assert.Equal(3, record.selectableCards.Count);
             Assert.Equal(new[] { picked }, record.selectedCards);
             var unlocked = Newtonsoft.Json.JsonConvert.DeserializeObject<UnlockedInfo>(File.ReadAllText(Path.Combine(this.folder, "Save", "unlocked.sav")));
-            Assert.Equal(new[] { "Prize" }, unlocked.unlockedCards);
+            Assert.Equal(new[] { "Guard" }, unlocked.unlockedCards);
         }
 
         /// <summary>The crowd pays the fight type's bonus plus the atmosphere times the stage's rate of the difficulty.</summary>
         [Theory]
-        [InlineData(0, 18)]
-        [InlineData(-1, 14)]
+        [InlineData(0, 10)]
+        [InlineData(-1, 15)]
         public void SkippingTheRewardAddsNoCardButTheCrowdsCoinsForTheAtmosphereAtTheDifficultyCome(int difficulty, int coinsPerTenAtmosphere)
         {
             this.difficulty = difficulty;
             this.StartRewardedFight();
-            var arena = this.game.arenaInfo.arenaData;
-            arena.bonusDatas.Add(new AtmosphereBonusData { fightType = FightType.General, bonusCoin = 10 });
-            arena.bonusDatas.Add(new AtmosphereBonusData { fightType = FightType.Elite, bonusCoin = 50 });
-            Set(arena, "coinCntPerAtmosList", new List<float> { 1.8f });
-            Set(arena, "coinCntPerAtmosListForRookie", new List<float> { 1.4f });
-            this.game.effectCtrl.throwCoinEffCtrl.throwCoinEffectInfos.Add(new ThrowCoinEffectInfo());
             var deck = Names(this.game.cardCtrl.GetDeckCards());
 
             var view = this.WinUntilRewards();
@@ -209,8 +175,9 @@ namespace Survivor.Tests
             Click((UIButton)Get(view, "skipBtn"));
             this.ClickUntil("SelectGameProgressEvent");
 
+            // Saved with the crowd's coins, which come after the rewards.
             var saved = this.Saved();
-            Assert.Equal(coinsAfter, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(this.game.arenaInfo.coinAmount, saved.arenaKeepInfo.coinAmount);
             Assert.Empty(saved.characterFlagKeepInfos);
         }
 
@@ -266,13 +233,13 @@ namespace Survivor.Tests
         public void OnTheSteamBuildBeatingTheLastStagesBossPaysTheCrowdThenEndsTheRunInsteadOfTheFinalBoss()
         {
             this.StartRewardedFight();
-            this.game.arenaInfo.arenaData.bonusDatas.Add(new AtmosphereBonusData { fightType = FightType.Boss, bonusCoin = 25 });
-            this.game.effectCtrl.throwCoinEffCtrl.throwCoinEffectInfos.Add(new ThrowCoinEffectInfo());
             this.game.fightCtrl.currentFightSetting.fightSetting.fightType = FightType.Boss;
             this.game.gameProgressCtrl.SetCurrentEvent(new GameProgressEvent(16, GameProgressEventType.Boss));
             this.game.gameProgressCtrl.currentGameProgress.indexOfStage = ConstValue.FINAL_ARENA_IDX;
 
             this.Play(this.attack, this.theEnemy.locationTile);
+            // The boss's bonus of 50 and 2 coins an atmosphere in the third stage.
+            int coins = Mathf.RoundToInt(this.game.arenaInfo.atmosphere * 2f) + 50;
             this.ClickUntil("EarlyAccessEndTheGame");
 
             Assert.Equal(BuildVersion.Steam, MainController.instance.buildVersion);
@@ -280,21 +247,23 @@ namespace Survivor.Tests
             var saved = this.Saved();
             Assert.Equal(ConstValue.MAX_ARENA_CNT, saved.indexOfStage);
             Assert.Equal(GameProgressStatus.Normal, saved.status);
-            Assert.Equal(25, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(coins, saved.arenaKeepInfo.coinAmount);
         }
 
         /// <summary>An item the crowd threw and nobody used is offered after the win: put in the pack, or sold.</summary>
         [Theory]
         [InlineData(true, 0)]
-        [InlineData(false, 10)]
+        [InlineData(false, 15)]
         public void AnItemLeftOnTheArenaIsOfferedAfterTheWinToPackOrElseSoldForHalfItsPrice(bool isPacked, int coins)
         {
-            var potion = PoolCard("Potion", CardType.Item);
-            potion.price = 20;
             this.StartRewardedFight();
+            var potion = MainController.instance.itemDB.GetData("Potion");
             this.game.itemCtrl.PutDownItemForce(this.FreeTileAwayFromEnemy(), new Card(potion));
 
-            Click((UIButton)Get(this.WinUntilRewards(), "skipBtn"));
+            var view = this.WinUntilRewards();
+            // The crowd's coins, as above: a bonus of 10 and 1 coin an atmosphere.
+            coins += Mathf.RoundToInt(this.game.arenaInfo.atmosphere * 1f) + 10;
+            Click((UIButton)Get(view, "skipBtn"));
             var equip = MainController.instance.uiRootCtrl.uiDeckEquipCtrl;
             for (int i = 0; i < 300 && !(bool)Get(equip, "isPlaying"); i++)
             {
@@ -328,11 +297,9 @@ namespace Survivor.Tests
             flag.functions.Add(new CharacterFlagFunction { _type = flagType, value = value });
             this.SavedRunCarrying(flag, 0);
             this.StartRewardedFight();
-            foreach (var card in this.pool)
-            {
-                card.levelupCard = PoolCard(card.name + "+", CardType.Action);
-                card.levelupCard.isLevelupCard = true;
-            }
+            // Only the shipped cards with a level-up form are offered.
+            MainController.instance.cardDB.GetData("Slash")._isLock = true;
+            MainController.instance.cardDB.GetData("Swing")._isLock = true;
 
             var view = this.WinUntilRewards();
             var shown = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
@@ -348,13 +315,9 @@ namespace Survivor.Tests
         public void ASecondClickOnTheChosenCardPreviewsItsLevelUpAndTheOfferedCardIsStillTheOneTaken()
         {
             this.StartRewardedFight();
-            foreach (var card in this.pool)
-            {
-                card.levelupCard = PoolCard(card.name + "+", CardType.Action);
-            }
 
             var view = this.WinUntilRewards();
-            var chosen = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).Find(o => o.gameObject.activeSelf);
+            var chosen = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).Find(o => o.gameObject.activeSelf && o.GetCard().data.HasLevelup());
             var picked = chosen.GetCard().data.name;
             StandInPointer.Click(chosen.gameObject);
             Assert.True(((CanvasGroup)Get(view, "hintLvupCanvasGroup")).alpha > 0f);
