@@ -312,7 +312,8 @@ namespace Survivor.Host
             return false;
         }
 
-        /// <summary>The text the object shows: its own, else a child's; with nearby, else its parent's (a button's label beside it).</summary>
+        /// <summary>The text the object shows: its own, else a child's; with nearby, else the label beside it: the sibling
+        /// named as it is (drawPileBtn's drawPileNumber), else its parent's (a button's label).</summary>
         private static string Text(GameObject go, bool nearby)
         {
             TMP_Text own = go.GetComponents<TMP_Text>().Length > 0 ? go.GetComponents<TMP_Text>()[0] : null;
@@ -329,7 +330,20 @@ namespace Survivor.Host
                 }
             }
             Transform parent = go.transform.parent;
-            return nearby && parent != null ? Text(parent.gameObject, false) : null;
+            if (!nearby || parent == null)
+            {
+                return null;
+            }
+            string name = go.name.Substring(0, Math.Min(go.name.Length, 5));
+            foreach (Transform sibling in parent)
+            {
+                string text = sibling != go.transform && sibling.name.StartsWith(name, StringComparison.Ordinal) ? Text(sibling.gameObject, false) : null;
+                if (!string.IsNullOrEmpty(text))
+                {
+                    return text;
+                }
+            }
+            return Text(parent.gameObject, false);
         }
 
         /// <summary>What is seen on a tile of the arena: the character and the item on it.</summary>
