@@ -211,8 +211,9 @@ namespace Survivor.Host
         }
 
         /// <summary>
-        /// The object that WHAT (or WHAT#N, the N-th) names: an active object named so ("name" or "parent/name") or showing
-        /// the text (its own or a child's), taken to the part of it that takes the player's input.
+        /// The object that WHAT (or WHAT#N, the N-th, as look lists them) names: an active object, not faded out, named so
+        /// ("name" or "parent/name") or showing the text (its own or a child's), taken to the part of it that takes the
+        /// player's input.
         /// </summary>
         private static GameObject Find(string what, Func<Component, bool> takes)
         {
@@ -229,7 +230,7 @@ namespace Survivor.Host
             List<GameObject> found = new List<GameObject>();
             foreach (GameObject go in StandIn.SceneObjects())
             {
-                if (!go.activeInHierarchy || (go.name != what && Path(go) != what && Text(go, false) != what))
+                if (!go.activeInHierarchy || !Seen(go) || (go.name != what && Path(go) != what && Text(go, false) != what))
                 {
                     continue;
                 }
