@@ -217,6 +217,12 @@ namespace Survivor.Tests
             this.EndTurn();
             this.RunUntil("PlayerRound");
             Assert.Equal(70, this.theHero.hp);
+            // the last turn's Move card went away with it: only this turn's is in the hand, none in a pile
+            Assert.Single((List<Card>)Get(this.game.cardCtrl, "handCards"), card => card.data == this.move);
+            foreach (var pile in new[] { "drawPile", "discardPile", "exhaustPile" })
+            {
+                Assert.DoesNotContain((List<Card>)Get(this.game.cardCtrl, pile), card => card.data == this.move);
+            }
             Assert.Equal(3, this.game.arenaInfo.energyCnt);
             Assert.Equal(4, this.theEnemy.aiBehaviour.GetPrepareDamageTo(this.theHero));
 
