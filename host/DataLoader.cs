@@ -16,7 +16,7 @@ namespace Survivor.Host
     /// (001_Survivor/Data): Assets/NAME.json holds an asset's serialized fields, Prefabs/NAME.json a prefab's
     /// components by type name with their fields, Scenes/NAME.json the scene's own objects the same way.
     /// In a field that holds an engine object, a string is a link: to the asset or prefab of that name, or, for a
-    /// component, to the component of that type on the same prefab or scene object; a JSON object is a new part
+    /// component, to the component of that type on the same prefab or scene object, for art, to a blank one of that name; a JSON object is a new part
     /// (a child object holding a component of the field's type) with those field values. What a file leaves unset
     /// the engine stand-in fills with blank placeholders.
     /// </summary>
@@ -202,7 +202,10 @@ namespace Survivor.Host
                     {
                         return SameObject(owner, TypeNamed(name));
                     }
-                    throw new InvalidDataException("[DataLoader] a " + objectType.Name + " is not linked by name: " + reader.Path);
+                    // art (a sound, a picture) is not shipped: a blank one of that name
+                    Object blank = (Object)Activator.CreateInstance(objectType);
+                    blank.name = name;
+                    return blank;
                 }
                 if (!typeof(Component).IsAssignableFrom(objectType) || owner == null)
                 {

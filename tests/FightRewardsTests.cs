@@ -14,15 +14,6 @@ namespace Survivor.Tests
     {
         private static readonly string[] pool = { "HeavyStrike", "Guard", "Dash", "Slash", "Swing" };
 
-        private static CardData PoolCard(string name, CardType type)
-        {
-            var card = ScriptableObject.CreateInstance<CardData>();
-            card.name = name;
-            card.cardType = type;
-            card.cardRare = CardRare.Normal;
-            return card;
-        }
-
         /// <summary>The fight on the shipped data; the enemy falls to one attack.</summary>
         private void StartRewardedFight()
         {
@@ -182,19 +173,15 @@ namespace Survivor.Tests
         }
 
         /// <summary>
-        /// A boss offers five cards, then trinkets: one super rare and two others, none the hero holds. The picked
-        /// trinket takes a free slot, not a place in the deck; the hero heals to full for the next stage's intro.
+        /// A boss offers five cards, then trinkets: one super rare and up to two others, none the hero holds. The picked
+        /// trinket takes a free slot, not a place in the deck, and acts; the hero heals to full for the next stage's intro.
         /// </summary>
         [Fact]
         public void ABossOffersFiveCardsThenTrinketsNotHeldAndThePickedOneIsWornIntoTheNextStageAtFullHp()
         {
-            var held = PoolCard("Ring", CardType.Trinket);
-            var crown = PoolCard("Crown", CardType.Trinket);
-            crown.cardRare = CardRare.SuperRare;
-            var items = ScriptableObject.CreateInstance<ItemDatabase>();
-            Set(items, "datas", new List<CardData> { held, crown, PoolCard("Amulet", CardType.Trinket), PoolCard("Bead", CardType.Trinket) });
+            // The shipped trinkets: the Charm (held), the Gloves and the super-rare Crown (one more energy a turn).
             this.StartRewardedFight();
-            Set(this.game.itemCtrl, "itemDB", items);
+            var held = MainController.instance.itemDB.GetData("Charm");
             this.game.fightCtrl.currentFightSetting.fightSetting.fightType = FightType.Boss;
             this.game.gameProgressCtrl.SetCurrentEvent(new GameProgressEvent(16, GameProgressEventType.Boss));
             this.game.arenaInfo.trinketCardDatas = new CardData[] { null, held, null };
@@ -212,15 +199,16 @@ namespace Survivor.Tests
             var trinkets = new List<UICardItem>((UICardItem[])Get(view, "rewardCardItems")).FindAll(o => o.gameObject.activeSelf);
             var offered = Names(trinkets.ConvertAll(o => o.GetCard()));
             offered.Sort();
-            Assert.Equal(new[] { "Amulet", "Bead", "Crown" }, offered);
+            Assert.Equal(new[] { "Crown", "Gloves" }, offered);
             var picked = trinkets.Find(o => o.GetCard().data.name == "Crown");
             StandInPointer.Click(picked.gameObject);
             Click((UIButton)Get(view, "confirmBtn"));
             this.ClickUntil("IntroduceTheArena");
 
+            Assert.Equal(4, this.game.arenaInfo.energyMax);
             var saved = this.Saved();
             Assert.Equal(1, saved.indexOfStage);
-            Assert.Equal(new[] { "", "Ring", "Crown" }, saved.trinketCardDataStrs);
+            Assert.Equal(new[] { "", "Charm", "Crown" }, saved.trinketCardDataStrs);
             Assert.Equal(new[] { "Strike", "Defend" }, saved.deck.ConvertAll(o => o.key));
             Assert.Equal(70, saved.hp);
         }

@@ -231,6 +231,32 @@ namespace Survivor.Tests
             Assert.Equal(66, this.theHero.hp);
         }
 
+        /// <summary>
+        /// The crowd throws the stage's Basic weapon (the Dagger) after the first action of a stage-1 fight, and
+        /// trash at a hero who keeps escaping: after four rounds with no hit landed or taken.
+        /// </summary>
+        [Fact]
+        public void TheCrowdThrowsADaggerAfterTheFirstActionAndTrashAtAHeroThatKeepsEscaping()
+        {
+            this.StartFight();
+            List<string> Thrown() => this.game.itemCtrl.usingItemBases.ConvertAll(item => item.card.data.name);
+            for (int round = 0; round < 6 && !Thrown().Contains("Trash"); round++)
+            {
+                TileUnit away = null;
+                foreach (var tile in this.theHero.locationTile.neighborTiles)
+                {
+                    if (tile != null && tile.charaBase == null && (away == null || tile.GetHexDistance(this.theEnemy.locationTile) > away.GetHexDistance(this.theEnemy.locationTile))) away = tile;
+                }
+                this.Play(this.move, away);
+                Assert.Contains("Dagger", Thrown());
+                this.EndTurn();
+                this.RunUntil("PlayerRound");
+            }
+
+            Assert.Equal(70, this.theHero.hp);
+            Assert.InRange(Thrown().FindAll(name => name == "Trash").Count, 1, 3);
+        }
+
         [Fact]
         public void KillingTheLastEnemyWinsTheFightSavesTheRunAndGoesBackToTheMap()
         {

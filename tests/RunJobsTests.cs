@@ -580,8 +580,9 @@ namespace Survivor.Tests
         [Fact]
         public void AGameEventRefusesAnOptionThePlayerCannotPayAndCarriesOutTheOneTaken()
         {
-            // The first stage's Shrine: pray heals 10 hp, the offering costs 20 coins.
+            // The first stage's Shrine (its other event, the Armory, played): pray heals 10 hp, the offering costs 20 coins.
             var first = this.StartNewRunAt(GameProgressEventType.Event, 10);
+            this.play.arenaInfo.playedGameEvents.Add("Armory");
             this.Hero(50);
             ClickNode(first);
 
@@ -606,10 +607,11 @@ namespace Survivor.Tests
         [Fact]
         public void AGameEventOptionRunsItsStepsInOrderTakingTheCoinsAndAddingTheOfferedCard()
         {
-            // The second stage's Merchant sells a Swing for 30 coins.
+            // The second stage's Merchant (its other event, the Healer, played) sells a Swing for 30 coins.
             ClickNode(this.StartRun(gp =>
             {
                 gp.indexOfStage = 1;
+                gp.arenaKeepInfo.playedGameEvents.Add("Healer");
                 gp.gameProgressEvents[1].GetFirstEvent().eventType = GameProgressEventType.Event;
                 gp.arenaKeepInfo.coinAmount = 50;
                 MainController.instance.gameProgressCtrl.SetCurrentEventsOfStage(gp);
@@ -657,9 +659,10 @@ namespace Survivor.Tests
         [Fact]
         public void APlayedEventIsNotOfferedAgainAndAnEventNodeWithNoneLeftIsStillConsumed()
         {
-            // The shipped first stage's one event, the Shrine; its first option heals 10 hp.
+            // The shipped first stage's events: the Armory, played, and the Shrine, whose first option heals 10 hp.
             var first = this.StartRun(gp =>
             {
+                gp.arenaKeepInfo.playedGameEvents.Add("Armory");
                 gp.gameProgressEvents[0].GetFirstEvent().eventType = GameProgressEventType.Event;
                 gp.gameProgressEvents[0].GetEvent(0, 0).eventType = GameProgressEventType.Event;
             });
@@ -680,7 +683,7 @@ namespace Survivor.Tests
             Assert.True(map.rowItems[0].eventItems[1].isSelectable);
             Assert.True(map.rowItems[1].eventItems[0].isSelectable);
             Assert.Equal(50, this.play.charaCtrl.GetHero().hp);
-            Assert.Equal(new[] { "Shrine" }, this.play.arenaInfo.playedGameEvents);
+            Assert.Equal(new[] { "Armory", "Shrine" }, this.play.arenaInfo.playedGameEvents);
             var saved = this.Saved();
             Assert.Equal(2, saved.levelOfStage);
             var record = saved.gameProgressEvents[0].GetLastSavedGameProgressEvent();

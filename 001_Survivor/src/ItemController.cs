@@ -360,7 +360,7 @@ namespace Survivor
             else
             {
                 // First kingdom at level 0 gives Normal and Rare a weight of zero, so only Basic
-                // can be drawn; Basic then finds nothing in the fallback and null is returned.
+                // can be drawn.
                 cardRareRate.Add(CardRare.Basic, 500);
                 cardRareRate.Add(CardRare.Normal, levelOfStage * 50);
                 cardRareRate.Add(CardRare.Rare, levelOfStage * 5);
@@ -428,8 +428,6 @@ namespace Survivor
                 switch (fightType)
                 {
                     case FightType.General:
-                        // A Basic draw here always ends with null, because the fallback stops at
-                        // Basic without searching it.
                         cardRareRate.Add(CardRare.Basic, 500);
                         cardRareRate.Add(CardRare.Normal, 500 + levelOfStage * 50);
                         cardRareRate.Add(CardRare.Rare, 50 + levelOfStage * 5);

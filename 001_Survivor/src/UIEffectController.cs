@@ -196,13 +196,13 @@ namespace Survivor
         }
 
         /// <summary>
-        /// The crowd grows impatient while the hero keeps escaping. Returns true when it boos
-        /// (the long streak), so the caller can play the boos and throw trash.
+        /// The crowd grows impatient while the hero keeps escaping and the arena loses atmosphere for
+        /// it (the caller passes what ArenaInfo.UpdateOnPlayerRoundEnter returns: the atmosphere lost).
+        /// Returns true when it boos (the long streak), so the caller can play the boos and throw trash.
         /// </summary>
-        public bool PlayMurmurEffectForKeepEscape(int keepEscapeRound, int deltaKillCnt)
+        public bool PlayMurmurEffectForKeepEscape(int keepEscapeRound, int lostAtmosphere)
         {
-            // A kill this round is no escape.
-            if (deltaKillCnt > 0 || keepEscapeRound < ConstValue.KEEP_ESCAPE_CNT_MIN)
+            if (lostAtmosphere <= 0 || keepEscapeRound < ConstValue.KEEP_ESCAPE_CNT_MIN)
             {
                 return false;
             }
