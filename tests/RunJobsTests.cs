@@ -627,6 +627,29 @@ namespace Survivor.Tests
         }
 
         [Fact]
+        public void AGameEventOptionTakesTheEquipmentOfTheLeftHandForCoins()
+        {
+            // The third stage's Smith (its other event, the Pit Fighter, played) buys the left hand's Sword for 40 coins.
+            var first = this.StartRun(gp =>
+            {
+                gp.indexOfStage = 2;
+                gp.gameProgressEvents[2].GetFirstEvent().eventType = GameProgressEventType.Event;
+                gp.arenaKeepInfo.playedGameEvents.Add("PitFighter");
+                MainController.instance.gameProgressCtrl.SetCurrentEventsOfStage(gp);
+            });
+            var hero = this.Hero(50, "Sword");
+            ClickNode(first);
+
+            this.Choose(1);
+            this.MapWaitingForClick();
+
+            Assert.True(hero.GetEquipment(CardAttackColor.Left).IsEmptyHand());
+            var saved = this.Saved();
+            Assert.Equal(40, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal("Smith", saved.gameProgressEvents[2].GetLastSavedGameProgressEvent().selectGameEventKey);
+        }
+
+        [Fact]
         public void ALoopingEventOffersItsOptionsAgainUntilTheExitOption()
         {
             // Nothing ships a looping event: the test's own, the one event of its database.
