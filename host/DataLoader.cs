@@ -17,7 +17,8 @@ namespace Survivor.Host
     /// components by type name with their fields, Scenes/NAME.json the scene's own objects the same way.
     /// In a field that holds an engine object, a string is a link: to the asset or prefab of that name, or, for a
     /// component, to the component of that type on the same prefab or scene object, for art, to a blank one of that name; a JSON object is a new part
-    /// (a child object holding a component of the field's type) with those field values. What a file leaves unset
+    /// (a child object holding a component of the field's type, or a blank child object) with those field values; its
+    /// "$in" names the part listed before it that it lies in. What a file leaves unset
     /// the engine stand-in fills with blank placeholders.
     /// </summary>
     public static class DataLoader
@@ -165,6 +166,9 @@ namespace Survivor.Host
         /// <summary>Links and parts in the fields that hold engine objects.</summary>
         private sealed class Links : JsonConverter
         {
+            /// <summary>The key of a part that names the part of the same object it lies in.</summary>
+            private const string In = "$in";
+
             public override bool CanConvert(Type objectType)
             {
                 return typeof(Object).IsAssignableFrom(objectType);
@@ -207,16 +211,34 @@ namespace Survivor.Host
                     blank.name = name;
                     return blank;
                 }
-                if (!typeof(Component).IsAssignableFrom(objectType) || owner == null)
+                if (!(typeof(Component).IsAssignableFrom(objectType) || objectType == typeof(GameObject)) || owner == null)
                 {
                     throw new InvalidDataException("[DataLoader] a " + objectType.Name + " is not a part of an object: " + reader.Path);
                 }
-                GameObject part = StandIn.Part(owner, FieldName(reader.Path));
+                string field = FieldName(reader.Path);
+                JObject json = JObject.Load(reader);
+                GameObject holder = owner;
+                JToken panel;
+                if (json.TryGetValue(In, out panel))
+                {
+                    // layout: the part lies in another part of the object (a panel that the code shows and hides)
+                    Transform found = owner.transform.Find((string)panel);
+                    if (found == null)
+                    {
+                        throw new InvalidDataException("[DataLoader] no part " + panel + " is listed before " + field);
+                    }
+                    holder = found.gameObject;
+                    json.Remove(In);
+                }
+                GameObject part = StandIn.Part(holder, field);
+                if (objectType == typeof(GameObject))
+                {
+                    return part;
+                }
                 Component c = Array.Find(part.GetComponents<Component>(), objectType.IsInstanceOfType) ?? part.AddComponent(objectType);
                 owners.Push(part);
                 try
                 {
-                    JObject json = JObject.Load(reader);
                     KeepNone(json, c);
                     serializer.Populate(json.CreateReader(), c);
                 }

@@ -232,6 +232,17 @@ namespace Survivor.Tests
         }
 
         [Fact]
+        public void TheMainMenusOptionsOpenedByInputThroughTheHostOfferNoGiveUp()
+        {
+            File.WriteAllText(Path.Combine(this.folder, "options.input"), "click optionBtn\nwait 1\nlook\n");
+
+            string log = LogOf(() => Assert.Equal(0, Program.Main(new[] { "--save", this.folder, "--input", Path.Combine(this.folder, "options.input") })));
+
+            Assert.Contains("closePanel \"Options\"", log);
+            Assert.DoesNotContain("Give Up", log);
+        }
+
+        [Fact]
         public void OptionsSaveAChangedVolumeOnClose()
         {
             this.StartMenu();
