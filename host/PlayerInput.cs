@@ -317,18 +317,36 @@ namespace Survivor.Host
         /// named as it is (drawPileBtn's drawPileNumber), else its parent's (a button's label).</summary>
         private static string Text(GameObject go, bool nearby)
         {
-            TMP_Text own = go.GetComponents<TMP_Text>().Length > 0 ? go.GetComponents<TMP_Text>()[0] : null;
-            if (own != null && !string.IsNullOrEmpty(own.text))
+            TMP_Text label = Label(go, nearby, false);
+            return label == null ? null : label.text;
+        }
+
+        /// <summary>The text component that Text reads; with deep, a deeper part's (nearest first) comes before the label beside
+        /// it, so that an object's own text is its label (an event's choice shows its button's text).</summary>
+        private static TMP_Text Label(GameObject go, bool nearby, bool deep)
+        {
+            TMP_Text own = Shown(go);
+            if (own != null)
             {
-                return own.text;
+                return own;
             }
-            foreach (Transform child in go.transform)
+            List<Transform> layer = Children(go.transform);
+            for (int depth = 0; layer.Count > 0 && (depth == 0 || deep); depth++)
             {
-                TMP_Text[] texts = child.gameObject.activeInHierarchy ? child.gameObject.GetComponents<TMP_Text>() : new TMP_Text[0];
-                if (texts.Length > 0 && !string.IsNullOrEmpty(texts[0].text))
+                List<Transform> next = new List<Transform>();
+                foreach (Transform child in layer)
                 {
-                    return texts[0].text;
+                    TMP_Text text = child.gameObject.activeInHierarchy ? Shown(child.gameObject) : null;
+                    if (text != null)
+                    {
+                        return text;
+                    }
+                    if (child.gameObject.activeInHierarchy)
+                    {
+                        next.AddRange(Children(child));
+                    }
                 }
+                layer = next;
             }
             Transform parent = go.transform.parent;
             if (!nearby || parent == null)
@@ -338,13 +356,30 @@ namespace Survivor.Host
             string name = go.name.Substring(0, Math.Min(go.name.Length, 5));
             foreach (Transform sibling in parent)
             {
-                string text = sibling != go.transform && sibling.name.StartsWith(name, StringComparison.Ordinal) ? Text(sibling.gameObject, false) : null;
-                if (!string.IsNullOrEmpty(text))
+                TMP_Text text = sibling != go.transform && sibling.name.StartsWith(name, StringComparison.Ordinal) ? Label(sibling.gameObject, false, false) : null;
+                if (text != null)
                 {
                     return text;
                 }
             }
-            return Text(parent.gameObject, false);
+            return Label(parent.gameObject, false, false);
+        }
+
+        private static List<Transform> Children(Transform t)
+        {
+            List<Transform> children = new List<Transform>();
+            foreach (Transform child in t)
+            {
+                children.Add(child);
+            }
+            return children;
+        }
+
+        /// <summary>The object's first text component, when it shows a text.</summary>
+        private static TMP_Text Shown(GameObject go)
+        {
+            TMP_Text[] texts = go.GetComponents<TMP_Text>();
+            return texts.Length > 0 && !string.IsNullOrEmpty(texts[0].text) ? texts[0] : null;
         }
 
         /// <summary>What is seen on a tile of the arena: the character and the item on it.</summary>
@@ -408,16 +443,28 @@ namespace Survivor.Host
             return go.transform is RectTransform || cam == null ? (Vector2)at : (Vector2)cam.WorldToScreenPoint(at);
         }
 
-        /// <summary>Prints each active object that takes the player's input and is seen (no canvas group over it faded out), with
-        /// its name and the text it shows.</summary>
+        /// <summary>Prints, in hierarchy order, each active object that takes the player's input and is seen (no canvas group
+        /// over it faded out), with its name and the text it shows, and each other text that is seen, as `text "..."`.</summary>
         public static void Look()
         {
-            foreach (GameObject go in StandIn.SceneObjects())
+            List<GameObject> all = StandIn.SceneObjects();
+            HashSet<GameObject> listed = new HashSet<GameObject>(all.FindAll(go => go.activeInHierarchy && TakesInput(go, Any) && Seen(go)));
+            Dictionary<GameObject, TMP_Text> labels = new Dictionary<GameObject, TMP_Text>();
+            foreach (GameObject go in listed)
             {
-                if (go.activeInHierarchy && TakesInput(go, Any) && Seen(go))
+                labels[go] = Label(go, true, true);
+            }
+            HashSet<TMP_Text> shownAsLabel = new HashSet<TMP_Text>(labels.Values);
+            foreach (GameObject go in all)
+            {
+                if (listed.Contains(go))
                 {
-                    string text = Text(go, true);
+                    string text = labels[go] == null ? null : labels[go].text;
                     Console.WriteLine("[Look] " + Path(go) + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + StandingOn(go));
+                }
+                else if (go.activeInHierarchy && Shown(go) != null && !shownAsLabel.Contains(Shown(go)) && Seen(go))
+                {
+                    Console.WriteLine("[Look] text \"" + Shown(go).text.Replace("\n", " ") + "\"");
                 }
             }
         }
