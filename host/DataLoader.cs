@@ -16,10 +16,10 @@ namespace Survivor.Host
     /// (001_Survivor/Data): Assets/NAME.json holds an asset's serialized fields, Prefabs/NAME.json a prefab's
     /// components by type name with their fields, Scenes/NAME.json the scene's own objects the same way.
     /// In a field that holds an engine object, a string is a link: to the asset or prefab of that name, or, for a
-    /// component, to the component of that type on the same prefab or scene object, for art, to a blank one of that name; a JSON object is a new part
-    /// (a child object holding a component of the field's type, or a blank child object) with those field values; its
-    /// "$in" names the part listed before it that it lies in. What a file leaves unset
-    /// the engine stand-in fills with blank placeholders.
+    /// component, to the component of that type on the same prefab or scene object, or, for art, to a blank one of that
+    /// name; a JSON object is a new part (a child object holding a component of the field's type, or a blank child
+    /// object) with those field values, and its "$in" names the part listed before it that it lies in. What a file
+    /// leaves unset the engine stand-in fills with blank placeholders.
     /// </summary>
     public static class DataLoader
     {

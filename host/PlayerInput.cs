@@ -230,7 +230,7 @@ namespace Survivor.Host
             List<GameObject> found = new List<GameObject>();
             foreach (GameObject go in StandIn.SceneObjects())
             {
-                if (!go.activeInHierarchy || !Seen(go) || (go.name != what && Path(go) != what && Text(go, false) != what))
+                if (!go.activeInHierarchy || !Seen(go) || (go.name != what && Path(go) != what && !Shows(go, what)))
                 {
                     continue;
                 }
@@ -313,16 +313,9 @@ namespace Survivor.Host
             return false;
         }
 
-        /// <summary>The text the object shows: its own, else a child's; with nearby, else the label beside it: the sibling
-        /// named as it is (drawPileBtn's drawPileNumber), else its parent's (a button's label).</summary>
-        private static string Text(GameObject go, bool nearby)
-        {
-            TMP_Text label = Label(go, nearby, false);
-            return label == null ? null : label.text;
-        }
-
-        /// <summary>The text component that Text reads; with deep, a deeper part's (nearest first) comes before the label beside
-        /// it, so that an object's own text is its label (an event's choice shows its button's text).</summary>
+        /// <summary>The text the object shows: its own, else a child's (with deep, else a deeper part's, nearest first, so that
+        /// an object's own text is its label: an event's choice shows its button's text); with nearby, else the label beside
+        /// it: the sibling named as it is (drawPileBtn's drawPileNumber), else its parent's (a button's label).</summary>
         private static TMP_Text Label(GameObject go, bool nearby, bool deep)
         {
             TMP_Text own = Shown(go);
@@ -373,6 +366,12 @@ namespace Survivor.Host
                 children.Add(child);
             }
             return children;
+        }
+
+        private static bool Shows(GameObject go, string what)
+        {
+            TMP_Text label = Label(go, false, false);
+            return label != null && label.text == what;
         }
 
         /// <summary>The object's first text component, when it shows a text.</summary>

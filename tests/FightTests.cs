@@ -242,12 +242,7 @@ namespace Survivor.Tests
             List<string> Thrown() => this.game.itemCtrl.usingItemBases.ConvertAll(item => item.card.data.name);
             for (int round = 0; round < 6 && !Thrown().Contains("Trash"); round++)
             {
-                TileUnit away = null;
-                foreach (var tile in this.theHero.locationTile.neighborTiles)
-                {
-                    if (tile != null && tile.charaBase == null && (away == null || tile.GetHexDistance(this.theEnemy.locationTile) > away.GetHexDistance(this.theEnemy.locationTile))) away = tile;
-                }
-                this.Play(this.move, away);
+                this.Play(this.move, this.FreeTileAwayFromEnemy());
                 Assert.Contains("Dagger", Thrown());
                 this.EndTurn();
                 this.RunUntil("PlayerRound");
