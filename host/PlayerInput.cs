@@ -152,7 +152,11 @@ namespace Survivor.Host
                     field.onEndEdit.Invoke(field.text);
                     break;
                 case "set":
-                    target.GetComponentInChildren<Slider>().value = float.Parse(Arg(words, 2), CultureInfo.InvariantCulture);
+                    Slider slider = target.GetComponentInChildren<Slider>();
+                    if (slider.IsInteractable())
+                    {
+                        slider.value = float.Parse(Arg(words, 2), CultureInfo.InvariantCulture);
+                    }
                     break;
             }
         }
@@ -292,15 +296,9 @@ namespace Survivor.Host
 
         private static bool TakesInput(GameObject go, Func<Component, bool> takes)
         {
-            for (Transform up = go.transform; up != null; up = up.parent)
+            if (Groups(go).Exists(group => group.isActiveAndEnabled && !group.blocksRaycasts))
             {
-                foreach (CanvasGroup group in up.gameObject.GetComponents<CanvasGroup>())
-                {
-                    if (group.isActiveAndEnabled && !group.blocksRaycasts)
-                    {
-                        return false;
-                    }
-                }
+                return false;
             }
             foreach (Component c in go.GetComponents<Component>())
             {
@@ -408,13 +406,20 @@ namespace Survivor.Host
             return parent == null ? go.name : parent.name + "/" + go.name;
         }
 
-        /// <summary>Whether no canvas group over the object is faded out: its own, its parents', or the one a widget holds as
-        /// its `canvasGroup` (in a scene file a widget's own group; the stand-in gives it a part of its own).</summary>
+        /// <summary>Whether no canvas group over the object is faded out.</summary>
         private static bool Seen(GameObject go)
         {
+            return !Groups(go).Exists(group => group.isActiveAndEnabled && group.alpha <= 0f);
+        }
+
+        /// <summary>The canvas groups over the object, as a pointer and the eye meet them: its own, its parents', and the one a
+        /// widget holds as its `canvasGroup` (in a scene file a widget's own group; the stand-in gives it a part of its own).</summary>
+        private static List<CanvasGroup> Groups(GameObject go)
+        {
+            List<CanvasGroup> groups = new List<CanvasGroup>();
             for (Transform up = go.transform; up != null; up = up.parent)
             {
-                List<CanvasGroup> groups = new List<CanvasGroup>(up.gameObject.GetComponents<CanvasGroup>());
+                groups.AddRange(up.gameObject.GetComponents<CanvasGroup>());
                 foreach (Component c in up.gameObject.GetComponents<Component>())
                 {
                     FieldInfo own = c.GetType().GetField("canvasGroup", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -423,15 +428,8 @@ namespace Survivor.Host
                         groups.Add(held);
                     }
                 }
-                foreach (CanvasGroup group in groups)
-                {
-                    if (group.isActiveAndEnabled && group.alpha <= 0f)
-                    {
-                        return false;
-                    }
-                }
             }
-            return true;
+            return groups;
         }
 
         /// <summary>Where the pointer is over the object: a UI object's own position, a world object's through the main camera.</summary>

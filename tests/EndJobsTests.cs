@@ -131,7 +131,7 @@ namespace Survivor.Tests
             var run = this.NewRun(GameProgressStatus.Normal);
             run.arenaKeepInfo.coinAmount = 30;
             this.ContinueRun(run);
-            Frames(8f);
+            Frames(12f);
 
             Click(Get<UIPlayerInfoView>(this.main.uiRootCtrl.uiPlayerInfoCtrl, "view").optionBtn);
             Frames(1f);
@@ -159,7 +159,7 @@ namespace Survivor.Tests
         {
             var run = this.NewRun(GameProgressStatus.Normal);
             this.ContinueRun(run);
-            Frames(8f);
+            Frames(12f);
 
             Click(Get<UIPlayerInfoView>(this.main.uiRootCtrl.uiPlayerInfoCtrl, "view").optionBtn);
             Frames(1f);

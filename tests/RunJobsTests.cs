@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Reflection;
 using Survivor.Host;
 using UnityEngine;
@@ -151,7 +152,7 @@ namespace Survivor.Tests
         private UIStoreView StoreWaitingForClick()
         {
             var store = this.main.uiRootCtrl.uiStorCtrl;
-            Until(() => Get<bool>(store, "isPlaying"), "store");
+            Until(() => Get<bool>(store, "isPlaying") && Get<CanvasGroup>(Get<UIStoreView>(store, "view"), "rootCanvasGroup").interactable, "store");
             return Get<UIStoreView>(store, "view");
         }
 
@@ -419,8 +420,9 @@ namespace Survivor.Tests
             Click(Get<UIButton>(store, "exitBtn"));
             this.MapWaitingForClick();
 
+            // The Sword taken out of the left hand is left over and recycled for its selling price.
             var saved = this.Saved();
-            Assert.Equal(150 - bought.price, saved.arenaKeepInfo.coinAmount);
+            Assert.Equal(150 - bought.price + Data("Sword").GetPrice(false), saved.arenaKeepInfo.coinAmount);
             Assert.Equal(new[] { bought.name, null }, saved.equipments.ConvertAll(c => c == null ? null : c.key));
             Assert.Equal("Store_Equip", saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().subEvent);
         }
@@ -543,6 +545,22 @@ namespace Survivor.Tests
             Assert.Equal(4, record.selectableCards.Count);
             Assert.Equal(new[] { picked }, record.selectedCards);
             Assert.Equal(DeckWith(picked), saved.deck.ConvertAll(c => c.key));
+        }
+
+        [Fact]
+        public void AMapNodeClickedThroughTheHostWhileAMeditationsDeckScreenIsOpenIsNotPlayed()
+        {
+            this.StartNewRunAt(GameProgressEventType.Meditation);
+            string input = Path.Combine(this.folder, "meditation.input");
+            File.WriteAllText(input, "click firstItem\nwait 3\nclick Remove\nwait 2\nclick firstItem\nwait 1\n"
+                + "click cardItemPool/Strike\nclick confirmBtn\nwait 8\n");
+
+            new PlayerInput(input).Play();
+
+            Assert.False(Get<bool>(this.main.uiRootCtrl.uiSelectGPECtrl, "isPlaying"));
+            var saved = this.Saved();
+            Assert.Equal(1, saved.levelOfStage);
+            Assert.Equal("Meditation_Remove", saved.gameProgressEvents[0].GetLastSavedGameProgressEvent().subEvent);
         }
 
         [Fact]

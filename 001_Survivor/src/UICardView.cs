@@ -157,7 +157,8 @@ namespace Survivor
 
         #region Layout
         /// <summary>
-        /// Lays the hand out again. New cards are put in place at once; the others slide.
+        /// Lays the hand out again. New cards are put in place at once and take input (a pooled item
+        /// was made non-interactive when its last card was played); the others slide.
         /// </summary>
         public void SortHandCards(List<UICardItem> newCards = null)
         {
@@ -168,6 +169,10 @@ namespace Survivor
 
                 Vector2 pos = GetHandPos(i, this.usingCardItems.Count);
                 bool isNew = newCards != null && newCards.Contains(item);
+                if (isNew)
+                {
+                    item.EnableInteractable();
+                }
                 MoveItem(item, pos, isNew ? 0f : this.sortDuration);
             }
         }

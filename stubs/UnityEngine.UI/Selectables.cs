@@ -28,7 +28,23 @@ namespace UnityEngine.UI
         protected bool Accepts(PointerEventData eventData)
         {
             return eventData.button == PointerEventData.InputButton.Left
-                && this.enabled && this.gameObject.activeInHierarchy && this.interactable;
+                && this.enabled && this.gameObject.activeInHierarchy && this.IsInteractable();
+        }
+
+        /// <summary>Interactable, and no enabled canvas group on the control or over it has interactable off.</summary>
+        public bool IsInteractable()
+        {
+            for (Transform t = this.transform; t != null; t = t.parent)
+            {
+                foreach (CanvasGroup group in t.gameObject.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled && !group.interactable)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return this.interactable;
         }
     }
 
