@@ -252,6 +252,23 @@ namespace Survivor.Tests
             Assert.InRange(Thrown().FindAll(name => name == "Trash").Count, 1, 3);
         }
 
+        /// <summary>What the fight shows through the effect controller (a played card's energy, "-1") floats up and goes.</summary>
+        [Fact]
+        public void ANumberTheFightShowsFloatsUpAndGoesWithinSeconds()
+        {
+            this.StartFight();
+            var numbers = ((DrabeVan.ObjectPool)Get(MainController.instance.uiRootCtrl.uiEffectCtrl, "subNumberPool")).objPool;
+            var hand = MainController.instance.uiRootCtrl.uiGamePlayCtrl.uiCardView.usingCardItems;
+
+            StandInPointer.Click(hand.Find(item => item.GetCard().data == this.attack).gameObject);
+            StandInPointer.Click(this.theEnemy.locationTile.gameObject);
+            StandIn.Frames(5, 1f / 30f);
+            Assert.Contains(numbers, item => item.activeInHierarchy && item.GetComponent<UITextEffectItem>().text.text == "-1");
+
+            StandIn.Frames(90, 1f / 30f);
+            Assert.DoesNotContain(numbers, item => item.activeInHierarchy);
+        }
+
         [Fact]
         public void KillingTheLastEnemyWinsTheFightSavesTheRunAndGoesBackToTheMap()
         {
