@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Survivor.Host;
 using UnityEngine;
@@ -267,6 +268,23 @@ namespace Survivor.Tests
 
             StandIn.Frames(90, 1f / 30f);
             Assert.DoesNotContain(numbers, item => item.activeInHierarchy);
+        }
+
+        /// <summary>A card drawn in a later round takes a click through the host: its pooled item was played before.</summary>
+        [Fact]
+        public void ACardDrawnInALaterRoundTakesTheClickThroughTheHost()
+        {
+            this.StartFight();
+            this.Play(this.attack, this.theEnemy.locationTile);
+            this.Play(this.defend, this.theHero.locationTile);
+            this.EndTurn();
+            this.RunUntil("PlayerRound");
+            string input = Path.Combine(this.folder, "strike.input");
+            File.WriteAllText(input, "click cardItemPool/Strike\nclick TileController/" + this.theEnemy.locationTile.name + "\nwait 2\n");
+
+            new PlayerInput(input).Play();
+
+            Assert.Equal(8, this.theEnemy.hp);
         }
 
         [Fact]
