@@ -195,6 +195,26 @@ namespace Survivor.Tests
         }
 
         [Fact]
+        public void ARoyalArcherFiresItsRocketWhenTheRocketChancePasses()
+        {
+            this.enemyRing = 3;
+            this.StartFight(prefab =>
+            {
+                var ai = prefab.GetComponent<AIArcherRoyalBehaviour>();
+                ai.shootAction = prefab.GetComponent<AIActionDirectShoot>();
+                ai.rocketAct = prefab.GetComponent<AIActionDirectRocket>();
+                ai.paraSplitAct = prefab.GetComponent<AIActionParabola>();
+                Set(ai.shootAction, "selectArea", new SelectArea(SelectAreaType.CircleLine, 3));
+                Set(ai.shootAction, "attackPower", 3);
+                Set(ai.rocketAct, "selectArea", new SelectArea(SelectAreaType.CircleLine, 3));
+                Set(ai.rocketAct, "attackPower", 5);
+                ((AIChance)Get(ai, "rocketChance")).chance = 100;
+            });
+
+            Assert.Equal(5, this.theEnemy.aiBehaviour.GetPrepareDamageTo(this.theHero));
+        }
+
+        [Fact]
         public void ACircleAttackHitsEveryoneAroundTheAttackerButItself()
         {
             this.StartFight(prefab =>

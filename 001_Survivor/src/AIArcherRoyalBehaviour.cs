@@ -90,7 +90,7 @@ namespace Survivor
         {
             // The chance is evaluated with the lost-HP percentage once per tree build, so the
             // outcome is fixed for that build.
-            if (this.rocketChance.IsPass(this.characterBase.GetLostHpPercent()))
+            if (!this.rocketChance.IsPass(this.characterBase.GetLostHpPercent()))
             {
                 return new AITaskFailer("DoRocketShoot is no Pass");
             }
