@@ -58,11 +58,6 @@ namespace Survivor
         {
             // Charging only makes sense when the target is nearer the center; otherwise this
             // branch fails and melee is tried.
-            if (IsTargetCloserCenterThenMe(tracingTarget) == false)
-            {
-                return new AITaskFailer("No need to Charge back center");
-            }
-
             if (chargeAction.IsCanPrepareCharge() == false)
             {
                 return new AITaskFailer("Can't Charge");
@@ -71,6 +66,7 @@ namespace Survivor
             var actM = chargeAction.CreateActionMethod();
             var actMap = new AIActionMap(characterBase, characterBase.locationTile, movePoint, actM);
             return new Sequence(
+                new Action("CheckTargetCloserCenter", () => IsTargetCloserCenterThenMe(tracingTarget)),
                 new AIFetchTargetFromMap(this, actMap, GameTags.Hero),
                 new AIMoveToChargeForCenter(this, actMap, false),
                 new Action("DoPrepareCharge", () => DoPrepareCharge())
