@@ -104,9 +104,8 @@ namespace Survivor
             {
                 return new AITaskFailer("Hero too close");
             }
-            // Unlike healing, the flag is set before the target search, so a failed search also
-            // skips blessing next turn.
-            isLastLighting = true;
+            // The flag is set only when the blessing action actually runs, so the next turn skips
+            // blessing.
             int stayLimit = 3;
             var dstChar = lightingWeaponAct.GetAnyDstCharacter(stayLimit, hasAnimation: false, isLogFailed: true);
             if (dstChar == null)
@@ -116,7 +115,7 @@ namespace Survivor
             MoveMap moveMap = new MoveMap(this.characterBase, this.characterBase.locationTile, this.movePoint);
             return new Sequence(
                 new AIMoveAwayHero(this, moveMap, 1),
-                new Action("DoPrepaerLightingWeaponAct", () => { DoPrepaerLightingWeaponAct(dstChar); })
+                new Action("DoPrepaerLightingWeaponAct", () => { isLastLighting = true; DoPrepaerLightingWeaponAct(dstChar); })
                 );
         }
 
