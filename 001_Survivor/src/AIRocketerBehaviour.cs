@@ -66,11 +66,6 @@ namespace Survivor
                 return new AITaskFailer("no hero close");
             }
 
-            if (!this.IsTargetCloserCenterThenMe(this.tracingTarget))
-            {
-                return new AITaskFailer("No need to Charge back center");
-            }
-
             if (!this.chargeAction.IsCanPrepareCharge())
             {
                 return new AITaskFailer("Can't Charge");
@@ -82,6 +77,7 @@ namespace Survivor
                 this.movePoint, actAM);
 
             NPBehave.Sequence seq = new NPBehave.Sequence(
+                new NPBehave.Action("CheckTargetCloserCenter", () => this.IsTargetCloserCenterThenMe(this.tracingTarget)),
                 new AIFetchTargetFromMap(this, actionMap, GameTags.Hero),
                 new AIMoveToChargeForCenter(this, actionMap, false),
                 new NPBehave.Action("DoPrepareCharge", () => this.DoPrepareCharge())
