@@ -14,6 +14,7 @@ namespace Survivor
         [SerializeField] private List<AudioSource> channels;
         /// <summary>現在的頻道 Index</summary>
         [SerializeField] private int currentIndex = 0;
+        private bool isCurrentFadingOut = false;
         public enum AudioBGMPlayType { None, SamePoint, RandomPoint };
 
         #region Public function
@@ -27,7 +28,7 @@ namespace Survivor
             AudioSource audioSrc = GetChannel(currentIndex);
             // Asking again for the clip that is already playing does nothing, so repeated calls
             // never restart the music.
-            if (audioSrc.clip == clip && audioSrc.isPlaying)
+            if (audioSrc.clip == clip && audioSrc.isPlaying && !isCurrentFadingOut)
             {
                 Debug.Log("[AudioBGMPlayer] Play Same Clip: " + clip.name);
                 return;
@@ -67,6 +68,7 @@ namespace Survivor
         {
             AudioSource audioSrc = GetChannel(currentIndex);
             FadeOut(audioSrc, outDuration);
+            isCurrentFadingOut = true;
         }
         #endregion
 
@@ -122,6 +124,7 @@ namespace Survivor
             // Kills a pending fade-out on this source. Otherwise its OnComplete would stop the new
             // clip and clear it.
             src.DOKill();
+            isCurrentFadingOut = false;
             src.clip = clip;
             src.loop = isLoop;
             src.volume = 0;
