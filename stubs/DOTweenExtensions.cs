@@ -32,6 +32,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>The object that DOTween.Kill(target) finds it by.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         /// <summary>true: the tween runs on unscaled time, ignoring Time.timeScale.</summary>
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {

@@ -51,7 +51,7 @@ namespace Survivor
 			// Stops the fades left over from the last sound on this pooled source, so an old
 			// fade-out cannot mute the new sound.
 			DG.Tweening.DOTween.Kill(audioSrc);
-			Sequence sequence = DOTween.Sequence();
+			Sequence sequence = DOTween.Sequence().SetTarget(audioSrc);
 			audioSrc.clip = clip;
 			audioSrc.loop = isLoop;
 			audioSrc.pitch = pitch;
