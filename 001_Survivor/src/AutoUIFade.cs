@@ -24,6 +24,8 @@ namespace Survivor
 
         private Color originColor = Color.red;
 
+        private bool restarting;
+
         #endregion
 
         #region Private Methods
@@ -37,14 +39,19 @@ namespace Survivor
         private void OnEnable()
         {
             // Stops any fade still running on this image before a new one starts.
+            this.restarting = true;
             DOTween.Kill(ui);
+            this.restarting = false;
             this.originColor.a = fadeFrom;
             ui.color = originColor;
             // OnKill runs when the tween completes as well as when it is killed early, so the
-            // object hides either way.
+            // object hides either way, except when OnEnable itself replaces the old fade.
             ui.DOFade(fadeTo, duration).SetEase(ease).OnKill(() =>
             {
-                this.gameObject.SetActive(false);
+                if (!this.restarting)
+                {
+                    this.gameObject.SetActive(false);
+                }
             });
         }
 
