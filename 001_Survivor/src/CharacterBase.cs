@@ -962,6 +962,10 @@ namespace Survivor
                 Debug.Log("Resurrect success");
                 // The tile link is restored because SetDead cleared it when the piece died.
                 this.locationTile.SetCharacterBase(this);
+                if (this.locationTile.deadBody == this)
+                {
+                    this.locationTile.deadBody = null;
+                }
                 isDead = false;
             }
             return value;
