@@ -187,7 +187,7 @@ namespace Survivor
                     List<TileUnit> tileOfCanMoveTos = leadingCharaTile.GetNeighborTiles();
                     // Excludes tiles already held in the adjusted map, including tiles earlier
                     // followers moved to.
-                    tileOfCanMoveTos.RemoveAll(obj => adjustSpawnInfos.ContainsKey(obj));
+                    tileOfCanMoveTos.RemoveAll(obj => obj.charaBase != null || adjustSpawnInfos.ContainsKey(obj));
 
                     if (tileOfCanMoveTos.Count <= 0)
                     {
