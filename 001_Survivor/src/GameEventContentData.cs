@@ -18,7 +18,7 @@ namespace Survivor
     /// </summary>
     [SerializeField, ValueDropdown("GetContentEnum")]
     public string _gameEvent;
-    [SerializeField, ValueDropdown("GetFunctionEnum"), ShowIf("IsFunctionOk")]
+    [SerializeField, ValueDropdown("GetFunctionEnum"), ShowIf("IsShowFunction")]
     public string _function;
     [ShowIf("IsNeedValue")]
     public float value;
@@ -55,6 +55,11 @@ namespace Survivor
     }
 
     public GameEventContentFunction function => _function.ToEnum<GameEventContentFunction>();
+
+    private bool IsShowFunction()
+    {
+      return GetFunctionEnum().Any() || !IsFunctionOk();
+    }
 
     public bool IsFunctionOk()
     {
@@ -227,7 +232,7 @@ namespace Survivor
     {
       if (gameEvent == GameEventContent.AddCard || gameEvent == GameEventContent.LevelupCard || gameEvent == GameEventContent.RemoveCard)
       {
-        if (function == GameEventContentFunction.Select)
+        if (function == GameEventContentFunction.Select || (gameEvent == GameEventContent.AddCard && function == GameEventContentFunction.Add))
         {
           return true;
         }
@@ -267,7 +272,7 @@ namespace Survivor
     {
       if (gameEvent == GameEventContent.AddCharacterFlag)
       {
-        if (function == GameEventContentFunction.Select)
+        if (function == GameEventContentFunction.Add)
         {
           return true;
         }
