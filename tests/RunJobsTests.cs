@@ -698,6 +698,30 @@ namespace Survivor.Tests
         }
 
         [Fact]
+        public void AnEventThatRemovesACardOfATypeTheDeckLacksRemovesNoneAndTheRunGoesOn()
+        {
+            var burn = ScriptableObject.CreateInstance<GameEventData>();
+            burn.name = "Burn";
+            burn.usingStage = GameEventUsingStage.All;
+            burn.selections = new[]
+            {
+                new GameEventSelectionData { desc = "Burn a trap.", contentDatas = new[] { new GameEventContentData { _gameEvent = "RemoveCard", _function = "RandomByCardType", cardTypes = new[] { CardType.Trap } } } },
+            };
+            var events = ScriptableObject.CreateInstance<GameEventDatabase>();
+            Set(events, "datas", new List<GameEventData> { burn });
+            var first = this.StartNewRunAt(GameProgressEventType.Event);
+            this.main.uiRootCtrl.uiGameProgressCtrl.gameEventDB = events;
+            int deckCount = this.play.cardCtrl.deckCardCount;
+            ClickNode(first);
+
+            this.Choose(0);
+            this.MapWaitingForClick();
+
+            Assert.Equal(deckCount, this.play.cardCtrl.deckCardCount);
+            Assert.Equal("Burn", this.Saved().gameProgressEvents[0].GetLastSavedGameProgressEvent().selectGameEventKey);
+        }
+
+        [Fact]
         public void APlayedEventIsNotOfferedAgainAndAnEventNodeWithNoneLeftIsStillConsumed()
         {
             // The shipped first stage's events: the Armory, played, and the Shrine, whose first option heals 10 hp.

@@ -622,6 +622,11 @@ namespace Survivor
                         // random; the deck count check above does not promise that any card of
                         // those types exists.
                         var cards = gamePlayCtrl.cardCtrl.GetDeckCards(cardTypes);
+                        if (cards == null || !cards.Any())
+                        {
+                            Debug.Log("[GameEventData] DoRemoveCardFunction fail, no card of these types");
+                            yield break;
+                        }
                         var card = cards.GetRandomOne();
                         var uiPlayCardGotoCtrl = gamePlayCtrl.uiRootCtrl.uiPlayCardGotoCtrl;
                         yield return uiPlayCardGotoCtrl.Play(UIPlayCardGotoMode.RemoveCard, card);
