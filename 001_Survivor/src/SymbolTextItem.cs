@@ -115,6 +115,8 @@ namespace Survivor
         {
             KillSequence();
             this.ShowText(worldPos, text, icon, 0, color);
+            textMesh.transform.localPosition = Vector3.zero;
+            iconRenderer.SetAlpha(1);
         }
 
         private void ShowText(Vector3 worldPos, string text, Sprite icon, int sortingOrder, Color color)
@@ -170,10 +172,11 @@ namespace Survivor
             if (onComplete == null)
                 return;
 
-            // The field is cleared after the call, so a callback that starts a new Play keeps its
-            // new callback only if it was set before this point returns.
-            onComplete();
+            // The field is cleared before the call, so a callback that starts a new Play keeps its
+            // new callback.
+            Action callback = onComplete;
             onComplete = null;
+            callback();
         }
     }
 }
