@@ -148,6 +148,8 @@ namespace Survivor {
 
         public void Play() {
             this.StartDropCoinSFX();
+            this.throwCoinTween.Kill();
+            this.throwGemTween.Kill();
 
             foreach (ParticleSystem ps in this.particles.particleCoins) {
                 ps.Play();
