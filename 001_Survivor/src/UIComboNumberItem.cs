@@ -42,7 +42,7 @@ namespace Survivor
             }
             
             rootCanvasGroup.alpha = 0;
-            rootCanvasGroup.DOFade(1, 0.15f);
+            rootCanvasGroup.DOFade(1, 0.15f).SetUpdate(true);
             rootTrans.anchoredPosition = originPos;
             // From() animates from fromPos to originPos. SetUpdate(true) keeps the motion running
             // while timeScale is 0.
