@@ -261,6 +261,7 @@ namespace Survivor {
             onBorderClick = null;
             onBorderEnter = null;
             onBorderExit = null;
+            onBorderDrop = null;
             cardItem.ClearAllCallbacks();
             increaseBtn.SetCallback(null, null, null);
         }
