@@ -61,6 +61,11 @@ namespace Survivor
                     continue;
 
                 var itemHotkeyData = GetItemPackHotkeyData(i);
+                if (itemHotkeyData == null)
+                {
+                    Debug.LogWarning($"[SetHotkeyCallback] ItemPack fail: {i}");
+                    continue;
+                }
                 // Captured per slot so each key always acts on its own item widget.
                 UISmallItem smallItem = itemPackView.smallItems[i];
                 hotkeyReceiver.SetHotkeyCommand(itemHotkeyData.name, itemHotkeyData.keyCode, itemHotkeyData.cmdType, () =>
