@@ -187,6 +187,7 @@ namespace Survivor {
             view.demoScreenshotText.text = StringDB_UI.instance.GetLocString(StringDB_UI_Keys.UIMainmenu_ScreenShotText);
             var isPlayingDemo = true;
             var camCtrl = mainCtrl.camCtrl;
+            Texture2D shownTex = null;
             while (isPlayingDemo && index < 5) {
                 var tex = LoadDemoTextureFromStreamingAssets(index++);
                 if (tex == null) {
@@ -195,6 +196,10 @@ namespace Survivor {
                 yield return uiRootCtrl.WaitForFadeGlobalScreen(1,0.25f);
                 view.demoScreenshot.gameObject.SetActive(true);
                 view.demoScreenshot.texture = tex;
+                if (shownTex != null) {
+                    Destroy(shownTex);
+                }
+                shownTex = tex;
                 yield return uiRootCtrl.WaitForFadeGlobalScreen(0,0.25f);
                 camCtrl.ResetCanSkipWaittingClick();
                 var st = Time.time;
@@ -213,6 +218,10 @@ namespace Survivor {
             }
             yield return uiRootCtrl.WaitForFadeGlobalScreen(1,0.25f);
             view.demoScreenshot.gameObject.SetActive(false);
+            view.demoScreenshot.texture = null;
+            if (shownTex != null) {
+                Destroy(shownTex);
+            }
             yield return uiRootCtrl.WaitForFadeGlobalScreen(0,0.25f);
         }
         /// <summary>
