@@ -652,11 +652,10 @@ namespace Survivor {
 		#region Price System
 
 		public void StartCheckEquipMode (bool enableAddIncreaseSystem) {
-			// The enableAddIncreaseSystem field is always reset to false here, whatever the
-			// argument. The argument only decides whether the equip group's add-increase buttons
-			// get callbacks, and UpdateAddIncreaseBtns plus the three click handlers then see the
-			// field as false and stop or return early.
-			this.enableAddIncreaseSystem = false;
+			// The enableAddIncreaseSystem field takes the argument. It also decides whether the
+			// equip group's add-increase buttons get callbacks, and UpdateAddIncreaseBtns plus the
+			// three click handlers stop or return early when it is false.
+			this.enableAddIncreaseSystem = enableAddIncreaseSystem;
 			confirmedCard = null;
 
 			EnableInteractable (true, true);
