@@ -77,6 +77,7 @@ namespace Survivor
 
         public void Show()
         {
+            rootCanvasGroup.DOKill();
             rootCanvasGroup.alpha = 1;
             rootCanvasGroup.EnableInteractable();
             cardItem.ShowCard();
@@ -84,7 +85,7 @@ namespace Survivor
 
         /// <summary>
         /// Input is cut off immediately while the fade runs for half a second; Show restores full
-        /// alpha at once without killing this tween.
+        /// alpha at once and kills this tween.
         /// </summary>
         public void Hide()
         {
