@@ -54,9 +54,9 @@ namespace DrabeVan
         public void PopReceiver(HotkeyReceiver validateReceiver)
         {
             var popReceiver = GetLastReceiver();
-            if (!popReceiver.Equals(validateReceiver))
+            if (!object.Equals(popReceiver, validateReceiver))
             {
-                Debug.LogError($"HotkeyInvoker PopReceiver Fail: popReceiver[{popReceiver.receiverName}] != validateReceiver[{validateReceiver.receiverName}]");
+                Debug.LogError($"HotkeyInvoker PopReceiver Fail: popReceiver[{popReceiver?.receiverName}] != validateReceiver[{validateReceiver?.receiverName}]");
                 return;
             }
             RemoveLastReceiver();
