@@ -134,7 +134,7 @@ namespace DrabeVan
                 {
                     // 本行過長，跳行繼續加字
                     pageTexts.Add("\n" + words[i]);
-                    charCnt = charOfLine + words[i].Length;
+                    charCnt = charOfLine * nowLine + words[i].Length;
                     nowLine++;
                 }
                 else
