@@ -106,11 +106,8 @@ namespace Survivor
         protected Node DoChargeForCenter()
         {
 
-            // These checks run while the tree is built, not at tick time, so the result reflects
-            // the target as it stands when AIProcess is called.
-            if (!IsTargetCloserCenterThenMe(tracingTarget))
-                return new AITaskFailer("No need to Charge back center");
-
+            // This check runs while the tree is built, not at tick time; the target is checked
+            // once the branch has fetched it.
             if (!chargeAction.IsCanPrepareCharge())
                 return new AITaskFailer("Can't Charge");
 
@@ -118,6 +115,7 @@ namespace Survivor
             var gameMap = new AIActionMap(characterBase, characterBase.locationTile, movePoint, actAM);
             return new Sequence(
                 new AIFetchTargetFromMap(this, gameMap, GameTags.Hero),
+                new Action("CheckTargetCloserCenter", () => IsTargetCloserCenterThenMe(tracingTarget)),
                 new AIMoveToChargeForCenter(this, gameMap, false),
                 new Action("DoPrepareCharge", DoPrepareCharge)
             );
