@@ -7,7 +7,7 @@ using Xunit;
 namespace Survivor.Tests
 {
     /// <summary>
-    /// What a won fight gives (J28, J29): the fight as FightWorld (FightTests.cs) starts it, on the shipped cards,
+    /// What a won fight gives: the fight as FightWorld (FightTests.cs) starts it, on the shipped cards,
     /// items, arena and reward, equipment and dialog screens. The cards a reward may offer are the shipped pool.
     /// </summary>
     public class FightRewardsTests : FightWorld

@@ -12,7 +12,7 @@ using Xunit;
 namespace Survivor.Tests
 {
     /// <summary>
-    /// The main menu's jobs (JOBS.md §2 A), driven as the player does: the Main scene as the host
+    /// The main menu's jobs, driven as the player does: the Main scene as the host
     /// builds it, clicks on the menu's buttons, frames at 30 per second.
     /// </summary>
     public class MenuJobsTests : TestWorld

@@ -12,7 +12,7 @@ using Xunit;
 namespace Survivor.Tests
 {
     /// <summary>
-    /// Run and stage-map jobs (J14-J22), each from a run started as the program starts it: the shipped
+    /// Run and stage-map jobs, each from a run started as the program starts it: the shipped
     /// Main scene, "New Game" (or "Continue"), the difficulty confirm, then the GamePlay scene's state
     /// machine up to the stage map, where the test clicks nodes, menus and buttons. The run data is
     /// the shipped one (hero of 70 hp with four Strikes and four Defends, cards, items, fights,
