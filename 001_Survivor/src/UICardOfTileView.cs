@@ -74,7 +74,7 @@ namespace Survivor
             if (card == null)
                 return false;
 
-            return (object)this.cardItem.GetCard() == (object)card;
+            return this.cardItem.GetCard() == card;
         }
 
         public bool IsCardItem(IUIEquippable equippable)
