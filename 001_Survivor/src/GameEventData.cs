@@ -622,7 +622,7 @@ namespace Survivor
                         // random; the deck count check above does not promise that any card of
                         // those types exists.
                         var cards = gamePlayCtrl.cardCtrl.GetDeckCards(cardTypes);
-                        if (cards == null || !cards.Any())
+                        if (cards.Count <= 0)
                         {
                             Debug.Log("[GameEventData] DoRemoveCardFunction fail, no card of these types");
                             yield break;
