@@ -262,5 +262,35 @@ namespace Survivor.Tests
             this.Play(this.move, to);
             Assert.Same(to, this.theHero.locationTile);
         }
+
+        [Fact]
+        public void AnEnemyJumpingOffAnItemLeavesTheItemShownOnTheTileItLeft()
+        {
+            this.StartFight(prefab =>
+            {
+                var ai = prefab.GetComponent<AIEmptyArmorBehaviour>();
+                ai.meleeAction = ai.doubleAction = prefab.GetComponent<AIActionMeleeAttack>();
+                ai.sectorAction = prefab.GetComponent<AIActionSectorAttack>();
+                ai.prepareDirSlashAct = prefab.GetComponent<AIActionPrepare>();
+                ai.directSlashAct = prefab.GetComponent<AIActionDirectSlash>();
+                ai.dodgeFlagData = ScriptableObject.CreateInstance<CharacterFlagData>();
+                ai.dodgeFlagData.parameters = new string[0];
+                ai.dirSlashIntervalLimit = 0;
+                ai.directSlashChance.chance = 100;
+            });
+            var left = this.theEnemy.locationTile;
+            var item = this.game.itemCtrl.PutDownItemForce(left, new Card(MainController.instance.itemDB.GetData("Potion")));
+            left.UpdateItemView();   // as a piece landing on an item hides it
+            Assert.False(item.itemView.enabled);
+
+            this.EndTurn();
+            for (int i = 0; i < 300 && (this.theEnemy.locationTile == left || this.theEnemy.transform.position != this.theEnemy.locationTile.transform.position); i++)
+            {
+                StandIn.Step(1f / 30f);
+            }
+
+            Assert.NotSame(left, this.theEnemy.locationTile);
+            Assert.True(item.itemView.enabled);   // on landing, not only when the round's end redraws every tile
+        }
     }
 }

@@ -83,10 +83,8 @@ namespace Survivor
                 }
             }
 
-            // The logical tile changes before srcTile is read, so srcTile already equals
-            // jumpToTile here. Only the visual jump uses both.
-            characterBase.ResetLocationTile(jumpToTile);
             TileUnit srcTile = characterBase.locationTile;
+            characterBase.ResetLocationTile(jumpToTile);
             AnimationCurve jumpCurve = aiBeha.osn.executeSystem.jumpCurve;
             float time = 0.5f;
             float jumpHigh = 1.5f;
