@@ -85,15 +85,15 @@ namespace Survivor{
             this.currentActionHand = actionHand;
         }
         /// <summary>
-        /// Order matters: state and action hand are written before the hand controllers are
-        /// swapped, then the single-weapon blend is set last.
+        /// Order matters: the hand controllers are swapped first, as swapping resets an animator's
+        /// parameters, then state, action hand and the single-weapon blend are written.
         /// </summary>
         public void UpdateAllAnimatorVisual(bool isForceUpdate = false){
             if(!isForceUpdate && isAttacking)return;
             
+            this.UpdateAnimatorEquipment();
             this.UpdateAnimatorCharacterState();
             this.UpdateAnimatorActionHand();
-            this.UpdateAnimatorEquipment();
             this.UpdateAnimatorEquipmentIsSingle();
         }
 
